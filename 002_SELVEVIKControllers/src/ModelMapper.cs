@@ -1,0 +1,43 @@
+using AutoMapper;
+using SELVEVIK.Controllers.Player;
+using SELVEVIK.Models;
+using SELVEVIK.Services.Discovery;
+using System;
+using System.Globalization;
+using System.Linq.Expressions;
+
+namespace SELVEVIK.Controllers
+{
+    public static class ModelMapper
+    {
+        /// <summary>
+        /// Registers every mapping on the static Mapper, so it must run once before any Map call in
+        /// this layer.
+        /// </summary>
+        public static void AutoMap()
+        {
+            Mapper.CreateMap<NetworkConfiguration, NetworkConfiguration>();
+            Mapper.CreateMap<NetworkConfiguration, FirmwareUpdateStatus>();
+
+            Mapper
+                .CreateMap<DiscoveredPanelEventArgs, NetworkConfiguration>()
+                .ForMember(n => n.Address, opt => opt.MapFrom(d => d.Address.ToString(CultureInfo.InvariantCulture)))
+                .ForMember(n => n.Role, opt =>
+                {
+                    // Discovery may report no role, which maps to null; an unknown role name still
+                    // makes Enum.Parse throw.
+                    opt.MapFrom(d => (d.Role != null) ? Enum.Parse(typeof(Role), d.Role) : null);
+                });
+
+            Mapper.CreateMap<NetworkConfiguration, StatusCheckEventArgs>();
+
+            Mapper
+                .CreateMap<StatusCheckedEventArgs, NetworkConfiguration>()
+                .ForMember(n => n.Role, opt => opt.MapFrom(p => Enum.Parse(typeof(Role), p.Role)))
+                .ForMember(n => n.Mode, opt => opt.MapFrom(p => Enum.Parse(typeof(Mode), p.Mode)));
+
+            Mapper.CreateMap<DiscoverPanel, DiscoveredPanelEventArgs>();
+            Mapper.CreateMap<Panel, StatusCheckedEventArgs>();
+        }
+    }
+}
