@@ -33,7 +33,7 @@ namespace SELVEVIK.Controllers
                 // The field is copied into a local before the null test. If a subscriber is
                 // removed on another thread between the test and the call, the local still holds a
                 // non-null delegate, so no NullReferenceException can occur.
-                EventHandler<InventoryItemAddedEventArg> handler = this.aau;
+                EventHandler<InventoryItemAddedEventArg> handler = this.InventoryItemAddedSuccesfully;
                 // If nobody is subscribed when mediaController raises the notice, nothing is
                 // queued. A subscriber added later never sees that notice.
                 if (handler != null)
@@ -49,7 +49,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.InventoryItemImportFailed += (s, e) =>
             {
-                EventHandler handler = this.aav;
+                EventHandler handler = this.InventoryItemImportFailed;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -57,7 +57,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.InventoryItemRemoved += (s, e) =>
             {
-                EventHandler<InventoryItemRemovedEventArgs> handler = this.aaw;
+                EventHandler<InventoryItemRemovedEventArgs> handler = this.InventoryItemRemoved;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -65,7 +65,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.InventoryItemRemovedIsInUse += (s, e) =>
             {
-                EventHandler<InventoryItemRemovedIsInUseEventArgs> handler = this.aax;
+                EventHandler<InventoryItemRemovedIsInUseEventArgs> handler = this.InventoryItemRemovedIsInUse;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -73,7 +73,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.InventoryItemChanged += (s, e) =>
             {
-                EventHandler<InventoryItemChangedEventArgs> handler = this.aay;
+                EventHandler<InventoryItemChangedEventArgs> handler = this.InventoryItemChanged;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -81,7 +81,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.InventoryItemChangeNotSuccesfullBecauseNoEqualContent += (s, e) =>
             {
-                EventHandler handler = this.aaz;
+                EventHandler handler = this.InventoryItemChangeNotSuccesfullBecauseNoEqualContent;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -89,7 +89,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.StopPlayingInventoryItem += (s, e) =>
             {
-                EventHandler handler = this.aba;
+                EventHandler handler = this.StopPlayingInventoryItem;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -97,7 +97,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.PlaylistCreated += (s, e) =>
             {
-                EventHandler<PlaylistCreatedEventArgs> handler = this.abb;
+                EventHandler<PlaylistCreatedEventArgs> handler = this.PlaylistCreated;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -105,7 +105,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.PlaylistRemoved += (s, e) =>
             {
-                EventHandler<PlaylistRemovedEventArgs> handler = this.abc;
+                EventHandler<PlaylistRemovedEventArgs> handler = this.PlaylistRemoved;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -113,7 +113,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.PlaylistChanged += (s, e) =>
             {
-                EventHandler<PlaylistChangedEventArgs> handler = this.abd;
+                EventHandler<PlaylistChangedEventArgs> handler = this.PlaylistChanged;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -121,7 +121,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.PlaylistSelectionChanged += (s, e) =>
             {
-                EventHandler<PlaylistSelectionChangedEventArgs> handler = this.abe;
+                EventHandler<PlaylistSelectionChangedEventArgs> handler = this.PlaylistSelectionChanged;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -129,7 +129,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.PlaylistItemRemoved += (s, e) =>
             {
-                EventHandler<PlaylistItemRemovedEventArgs> handler = abf;
+                EventHandler<PlaylistItemRemovedEventArgs> handler = PlaylistItemRemoved;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -137,7 +137,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.PlaylistItemChanged += (s, e) =>
             {
-                EventHandler<PlaylistItemChangedEventArgs> handler = this.abg;
+                EventHandler<PlaylistItemChangedEventArgs> handler = this.PlaylistItemChanged;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -145,7 +145,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.PlaylistItemAddedToPlaylist += (s, e) =>
             {
-                EventHandler<PlaylistItemAddedToPlaylistEventArgs> handler = this.abh;
+                EventHandler<PlaylistItemAddedToPlaylistEventArgs> handler = this.PlaylistItemAddedToPlaylist;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -153,7 +153,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.CumulativeDurationUpdate += (s, e) =>
             {
-                EventHandler<CumulativeDurationUpdateEventArgs> handler = this.abi;
+                EventHandler<CumulativeDurationUpdateEventArgs> handler = this.CumulativeDurationUpdate;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -161,7 +161,7 @@ namespace SELVEVIK.Controllers
             };
             mediaController.PlaylistItemFadingBlockChanging += (s, e) =>
             {
-                EventHandler<PlaylistItemFadingBlockChangingEventArgs> handler = this.abj;
+                EventHandler<PlaylistItemFadingBlockChangingEventArgs> handler = this.PlaylistItemFadingBlockChanging;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -184,7 +184,7 @@ namespace SELVEVIK.Controllers
             // dropped silently.
             dataController.LoadingProjectFailed += (s, e) =>
             {
-                EventHandler<LoadingProjectFailedEventArgs> handler = this.abk;
+                EventHandler<LoadingProjectFailedEventArgs> handler = this.LoadingProjectFailed;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -192,7 +192,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.ProjectLoaded += (s, e) =>
             {
-                EventHandler handler = this.abl;
+                EventHandler handler = this.ProjectLoaded;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -200,7 +200,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.ProjectLoading += (s, e) =>
             {
-                EventHandler handler = this.abm;
+                EventHandler handler = this.ProjectLoading;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -208,7 +208,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.ProjectCreating += (s, e) =>
             {
-                EventHandler handler = this.abn;
+                EventHandler handler = this.ProjectCreating;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -216,7 +216,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.ProjectCreated += (s, e) =>
             {
-                EventHandler handler = this.abo;
+                EventHandler handler = this.ProjectCreated;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -224,7 +224,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.ImportingSurfaceFailed += (s, e) =>
             {
-                EventHandler<ImportingSurfaceFailedEventArgs> handler = this.abp;
+                EventHandler<ImportingSurfaceFailedEventArgs> handler = this.ImportingSurfaceFailed;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -232,7 +232,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.SurfaceImported += (s, e) =>
             {
-                EventHandler handler = this.abq;
+                EventHandler handler = this.SurfaceImported;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -240,7 +240,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.SurfaceImporting += (s, e) =>
             {
-                EventHandler handler = this.abr;
+                EventHandler handler = this.SurfaceImporting;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -248,7 +248,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.StartingPacking += (s, e) =>
             {
-                EventHandler handler = this.abs;
+                EventHandler handler = this.StartingPacking;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -256,7 +256,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.FinishedPacking += (s, e) =>
             {
-                EventHandler handler = this.abt;
+                EventHandler handler = this.FinishedPacking;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -264,7 +264,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.CancelledPacking += (s, e) =>
             {
-                EventHandler handler = this.abu;
+                EventHandler handler = this.CancelledPacking;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -272,7 +272,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.FailedPacking += (s, e) =>
             {
-                EventHandler<FailedPackingEventArgs> handler = this.abv;
+                EventHandler<FailedPackingEventArgs> handler = this.FailedPacking;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -282,7 +282,7 @@ namespace SELVEVIK.Controllers
             // raise, so handlers see every reported value, not only the latest one.
             dataController.ProgressPacking += (s, e) =>
             {
-                EventHandler<ProgressPackingEventArgs> handler = this.abw;
+                EventHandler<ProgressPackingEventArgs> handler = this.ProgressPacking;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -290,7 +290,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.RecentProjectsChanged += (s, e) =>
             {
-                EventHandler<RecentProjectsChangedEventArgs> handler = this.abx;
+                EventHandler<RecentProjectsChangedEventArgs> handler = this.RecentProjectsChanged;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -301,7 +301,7 @@ namespace SELVEVIK.Controllers
             // is only visible to code that reads e after the dispatched call has run.
             dataController.AskForSaveWanted += (s, e) =>
             {
-                EventHandler<SaveWorkflowPackageEventArgs> handler = this.aby;
+                EventHandler<SaveWorkflowPackageEventArgs> handler = this.AskForSaveWanted;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -309,7 +309,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.AskForSaveLocation += (s, e) =>
             {
-                EventHandler<SaveWorkflowPackageEventArgs> handler = this.abz;
+                EventHandler<SaveWorkflowPackageEventArgs> handler = this.AskForSaveLocation;
                 if (handler != null)
                 {
                     uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -317,7 +317,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.ProjectSaving += (s, e) =>
             {
-                EventHandler handler = this.aca;
+                EventHandler handler = this.ProjectSaving;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -325,7 +325,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.ProjectSaved += (s, e) =>
             {
-                EventHandler handler = this.acb;
+                EventHandler handler = this.ProjectSaved;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -333,7 +333,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.FailedSavingProject += (s, e) =>
             {
-                EventHandler<FailedSavingProjectEventArgs> handler = this.acc;
+                EventHandler<FailedSavingProjectEventArgs> handler = this.FailedSavingProject;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -344,7 +344,7 @@ namespace SELVEVIK.Controllers
             // of dataController.
             dataController.CloseApplication += (s, e) =>
             {
-                EventHandler handler = this.acd;
+                EventHandler handler = this.CloseApplication;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -352,7 +352,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.ClosingApplication += (s, e) =>
             {
-                EventHandler handler = this.ace;
+                EventHandler handler = this.ClosingApplication;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -360,7 +360,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.LoadProjectAction += (s, e) =>
             {
-                EventHandler handler = this.acf;
+                EventHandler handler = this.LoadProjectAction;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -368,7 +368,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.PackAndGoAction += (s, e) =>
             {
-                EventHandler handler = this.acg;
+                EventHandler handler = this.PackAndGoAction;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -376,7 +376,7 @@ namespace SELVEVIK.Controllers
             };
             dataController.UploadAction += (s, e) =>
             {
-                EventHandler handler = this.ach;
+                EventHandler handler = this.UploadAction;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
@@ -384,12 +384,15 @@ namespace SELVEVIK.Controllers
             };
             dataController.ProjectChanged += (s, e) =>
             {
-                EventHandler<ProjectChangedEventArgs> handler = aci;
+                EventHandler<ProjectChangedEventArgs> handler = ProjectChanged;
                 if (handler != null)
                 {
                     this.uiDispatcher.BeginInvoke(() => handler(this, e));
                 }
             };
+            dataController.SurfaceExporting += (s, e) => { var handler = this.SurfaceExporting; if (handler != null) this.uiDispatcher.BeginInvoke(() => handler(this, e)); };
+            dataController.SurfaceExported += (s, e) => { var handler = this.SurfaceExported; if (handler != null) this.uiDispatcher.BeginInvoke(() => handler(this, e)); };
+            dataController.FailedExportingSurface += (s, e) => { var handler = this.FailedExportingSurface; if (handler != null) this.uiDispatcher.BeginInvoke(() => handler(this, e)); };
         }
         #endregion
     }

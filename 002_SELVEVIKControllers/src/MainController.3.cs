@@ -92,6 +92,27 @@ namespace SELVEVIK.Controllers
         public event EventHandler<NetworkConfigurationAddedEventArgs> NetworkConfigurationAdded;
         public event EventHandler<NetworkConfigurationRemovedEventArgs> NetworkConfigurationRemoved;
         public event EventHandler<NetworkConfigurationUpdatedEventArgs> NetworkConfigurationUpdated;
+        public event EventHandler<AssignedNetworkConfigurationsRetrievedEventArgs> AssignedNetworkConfigurationsRetrieved;
+        public event EventHandler DiscoveringPanels;
+        public event EventHandler DiscoveredPanels;
+        public event EventHandler RetrievingNetworkAdapters;
+        public event EventHandler<RetrievedNetworkAdaptersEventArgs> RetrievedNetworkAdapters;
+        public event EventHandler NetworkAddressChanged;
+        public event EventHandler<UploadingContentEventArgs> UploadingContent;
+        public event EventHandler UploadedContent;
+        public event EventHandler CancelledUploadingContent;
+        public event EventHandler<ProgressUploadingContentEventArgs> ProgressUploadingContent;
+        public event EventHandler<FailedUploadingContentEventArgs> FailedUploadingContent;
+        public event EventHandler<NewVersionAvailableEventArgs> NewVersionAvailable;
+        public event EventHandler<MultipleAssignedMasterPanelsEventArgs> MultipleAssignedMasterPanels;
+        public event EventHandler<MultipleAssignedPanelsWithRemoteEventArgs> MultipleAssignedPanelsWithRemote;
+        public event EventHandler<FailedImportingOnlineSurfaceEventArgs> FailedImportingOnlineSurface;
+        public event EventHandler<EventArgs> ImportedOnlineSurface;
+        public event EventHandler<MultipleMastersImportingOnlineSurfaceEventArgs> MultipleMastersImportingOnlineSurface;
+        public event EventHandler<AuthenticationEventArgs> Authenticating;
+        public event EventHandler<AuthenticatedEventArgs> Authenticated;
+        public event EventHandler<AuthenticationEventArgs> Unauthenticated;
+        public event EventHandler<AuthenticationFailedEventArgs> AuthenticatingFailed;
         #endregion
 
         #region SurfaceMemento

@@ -5,32 +5,17 @@ using SELVEVIK.Controllers.Data;
 using SELVEVIK.Controllers.Firmware;
 using SELVEVIK.Controllers.Media;
 using SELVEVIK.Controllers.Network;
-using SELVEVIK.Controllers.Failovers;
 using SELVEVIK.Controllers.Preview;
 using SELVEVIK.Controllers.Render;
 using SELVEVIK.Controllers.Wall;
 using SELVEVIK.Models;
-using SELVEVIK.Models.Base;
 using SELVEVIK.Services;
-using SELVEVIK.Services.Factories;
-using SELVEVIK.Services.Failovers;
-using SELVEVIK.Services.FileImportUtils;
-using SELVEVIK.Services.FileImportUtils.Validators;
-using SELVEVIK.Services.FilesAccess;
 
 using Microsoft.Win32;
 
-using PostSharp.Aspects;
-
-using FrameRate = SELVEVIK.Controllers.Data.FrameRate;
 using IDataController = SELVEVIK.Controllers.Data.IDataController;
 using ISurfaceMemento = SELVEVIK.Controllers.Data.ISurfaceMemento;
 using IWallController = SELVEVIK.Controllers.Wall.IWallController;
-using ResolutionDescription = SELVEVIK.Controllers.Wall.ResolutionDescription;
-using ResolutionRange = SELVEVIK.Controllers.Wall.ResolutionRange;
-using SerializationOptions = SELVEVIK.Controllers.Wall.SerializationOptions;
-
-using SupportedFileFormats = SELVEVIK.Controllers.Media.SupportedFileFormats;
 
 namespace SELVEVIK.Controllers
 {
@@ -43,6 +28,8 @@ namespace SELVEVIK.Controllers
 		/// null first. Each also holds its handlers strongly, keeping a subscriber reachable as
 		/// long as this controller unless it unsubscribes.
 		/// </summary>
+		public event EventHandler<InventoryItemAddedEventArg>		InventoryItemAddedSuccesfully;
+		public event EventHandler									InventoryItemImportFailed;
 		public event EventHandler<InventoryItemRemovedEventArgs>	InventoryItemRemoved;
 		public event EventHandler<InventoryItemRemovedIsInUseEventArgs> InventoryItemRemovedIsInUse;
 		public event EventHandler<InventoryItemChangedEventArgs>	InventoryItemChanged;

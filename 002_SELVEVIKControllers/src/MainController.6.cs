@@ -15,40 +15,19 @@ namespace SELVEVIK.Controllers {
    public partial class MainController : ControllerBase, IWallController, IMediaController, IMediaControllerMemento, IPreviewController, IRenderController, IDataController, INetworkController, IDisposable, ISurfaceMemento, IPlaylistEditorMemento, IFirmwareUpdateController {
       #region IPreviewController
       /// <summary>
-      /// Each event stores its handlers in a delegate field through explicit add and remove
-      /// accessors, so code that raises it invokes that field, not the event. Adding the same
+      /// Each event is field-like, so code that raises it reads the event as a delegate. Adding the same
       /// handler twice makes it run twice per raise. Removing takes out only its last occurrence,
       /// and removing a handler that was never added changes nothing.
       /// </summary>
-      public event EventHandler PausePlayingPreview {
-         add { acu += value; }
+      public event EventHandler PausePlayingPreview;
 
-         remove { acu -= value; }
-      }
+      public event EventHandler ContinuePlayingPreview;
 
-      public event EventHandler ContinuePlayingPreview {
-         add { acv += value; }
+      public event EventHandler<StartPlayingPlaylistItemEventArgs> StartPlayingPlaylistItem;
 
-         remove { acv -= value; }
-      }
+      public event EventHandler<PreviewModeChangedEventArgs> PreviewModeChanged;
 
-      public event EventHandler<StartPlayingPlaylistItemEventArgs> StartPlayingPlaylistItem {
-         add { acw += value; }
-
-         remove { acw -= value; }
-      }
-
-      public event EventHandler<PreviewModeChangedEventArgs> PreviewModeChanged {
-         add { acx += value; }
-
-         remove { acx -= value; }
-      }
-
-      public event EventHandler<WallOffsetChangedEventArgs> WallOffsetChanged {
-         add { acy += value; }
-
-         remove { acy -= value; }
-      }
+      public event EventHandler<WallOffsetChangedEventArgs> WallOffsetChanged;
       #endregion
 
       #region IRenderController       
@@ -56,145 +35,56 @@ namespace SELVEVIK.Controllers {
       /// A handler left subscribed keeps its target object reachable from this controller for as
       /// long as the field holds it, so short-lived listeners should remove their handlers.
       /// </summary>
-      public event EventHandler StartingRendering {
-         add { acz += value; }
+      public event EventHandler StartingRendering;
 
-         remove { acz -= value; }
-      }
+      public event EventHandler<StartRenderingFailedEventArgs> StartRenderingFailed;
 
-      public event EventHandler<StartRenderingFailedEventArgs> StartRenderingFailed {
-         add { ada += value; }
+      public event EventHandler FinishedRendering;
 
-         remove { ada -= value; }
-      }
+      public event EventHandler CanceledRendering;
 
-      public event EventHandler FinishedRendering {
-         add { adb += value; }
+      public event EventHandler NoPanelsOnWall;
 
-         remove { adb -= value; }
-      }
+      public event EventHandler NoPlaylistToRender;
 
-      public event EventHandler CanceledRendering {
-         add { adc += value; }
+      public event EventHandler<EmptyPlaylistRenderingEventArgs> EmptyPlaylistRendering;
 
-         remove { adc -= value; }
-      }
+      public event EventHandler<RenderSettingsChangedEventArgs> RenderSettingsChanged;
 
-      public event EventHandler NoPanelsOnWall {
-         add { ade += value; }
+      public event EventHandler<RenderProgressUpdatedEventArgs> RenderProgressUpdated;
 
-         remove { ade -= value; }
-      }
+      public event EventHandler<RenderFrameUpdatedEventArgs> RenderFrameUpdated;
 
-      public event EventHandler NoPlaylistToRender {
-         add { adf += value; }
+      public event EventHandler<FailedFrameGrabbingPlaylistItemEventArgs> FailedFrameGrabbingPlaylistItem;
 
-         remove { adf -= value; }
-      }
-
-      public event EventHandler<EmptyPlaylistRenderingEventArgs> EmptyPlaylistRendering {
-         add { adg += value; }
-
-         remove { adg -= value; }
-
-      }
-
-      public event EventHandler<RenderSettingsChangedEventArgs> RenderSettingsChanged {
-         add { adh += value; }
-
-         remove { adh -= value; }
-      }
-
-      public event EventHandler<RenderProgressUpdatedEventArgs> RenderProgressUpdated {
-         add { adi += value; }
-
-         remove { adi -= value; }
-      }
-
-      public event EventHandler<RenderFrameUpdatedEventArgs> RenderFrameUpdated {
-         add { adj += value; }
-
-         remove { adj -= value; }
-      }
-
-      public event EventHandler<FailedFrameGrabbingPlaylistItemEventArgs> FailedFrameGrabbingPlaylistItem {
-         add { adk += value; }
-
-         remove { adk -= value; }
-      }
-
-      public event EventHandler<FailedRenderingEventArgs> FailedRendering {
-         add { adl += value; }
-
-         remove { adl -= value; }
-      }
+      public event EventHandler<FailedRenderingEventArgs> FailedRendering;
       #endregion
 
       #region ISurfaceMemento
       /// <summary>
       /// Begin and End are separate events with separate fields. A listener that pairs them has to
-      /// subscribe to both, because these accessors do not link the two.
+      /// subscribe to both, because nothing links the two.
       /// </summary>
-      public event EventHandler RedoSurfaceConfiguratorBegin {
-         add { adm += value; }
+      public event EventHandler RedoSurfaceConfiguratorBegin;
 
-         remove { adm -= value; }
-      }
+      public event EventHandler RedoSurfaceConfiguratorEnd;
 
-      public event EventHandler RedoSurfaceConfiguratorEnd {
-         add { adn += value; }
+      public event EventHandler UndoSurfaceConfiguratorBegin;
 
-         remove { adn -= value; }
-      }
-
-      public event EventHandler UndoSurfaceConfiguratorBegin {
-         add { ado += value; }
-
-         remove { ado -= value; }
-      }
-
-      public event EventHandler UndoSurfaceConfiguratorEnd {
-         add { adp += value; }
-
-         remove { adp -= value; }
-      }
+      public event EventHandler UndoSurfaceConfiguratorEnd;
       #endregion
       #region IPlaylistEditorMemento
-      public event EventHandler RedoPlaylistEditorBegin {
-         add { adq += value; }
+      public event EventHandler RedoPlaylistEditorBegin;
 
-         remove { adq -= value; }
-      }
+      public event EventHandler RedoPlaylistEditorEnd;
 
-      public event EventHandler RedoPlaylistEditorEnd {
-         add { adr += value; }
+      public event EventHandler UndoPlaylistEditorBegin;
 
-         remove { adr -= value; }
-      }
+      public event EventHandler UndoPlaylistEditorEnd;
 
-      public event EventHandler UndoPlaylistEditorBegin {
-         add { ads += value; }
+      public event EventHandler UpdatingPanels;
 
-         remove { ads -= value; }
-      }
-
-      public event EventHandler UndoPlaylistEditorEnd {
-         add { adt += value; }
-
-         remove { adt -= value; }
-      }
-
-      public event EventHandler UpdatingPanels {
-         add { adu += value; }
-
-         remove { adu -= value; }
-      }
-
-      public event EventHandler UpdatedPanels {
-         add { adv += value; }
-
-         remove { adv -= value; }
-      }
+      public event EventHandler UpdatedPanels;
       #endregion
    }
 

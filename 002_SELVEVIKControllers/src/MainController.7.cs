@@ -539,6 +539,13 @@ namespace SELVEVIK.Controllers
             previewController.Dispose();
             renderController.Dispose();
             wallController.Dispose();
+            firmwareUpdateController.Dispose();
+            slicerThreadSeparator.Dispose();
+            slicerController.Dispose();
+            playerThreadSeparator.Dispose();
+            playerController.Dispose();
+            // The pack and go separator also disposes packAndGoController.
+            packAndGoThreadSeperator.Dispose();
         }
 
         #endregion IDisposable

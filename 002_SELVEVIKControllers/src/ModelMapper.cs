@@ -11,15 +11,15 @@ namespace SELVEVIK.Controllers
     public static class ModelMapper
     {
         /// <summary>
-        /// Registers every mapping on the static Mapper, so it must run once before any Map call in
-        /// this layer.
+        /// Registers every mapping of this layer on the configuration that the one Mapper.Initialize at
+        /// start hands in, so it must run before any Map call in this layer.
         /// </summary>
-        public static void AutoMap()
+        public static void AutoMap(IMapperConfigurationExpression cfg)
         {
-            Mapper.CreateMap<NetworkConfiguration, NetworkConfiguration>();
-            Mapper.CreateMap<NetworkConfiguration, FirmwareUpdateStatus>();
+            cfg.CreateMap<NetworkConfiguration, NetworkConfiguration>();
+            cfg.CreateMap<NetworkConfiguration, FirmwareUpdateStatus>();
 
-            Mapper
+            cfg
                 .CreateMap<DiscoveredPanelEventArgs, NetworkConfiguration>()
                 .ForMember(n => n.Address, opt => opt.MapFrom(d => d.Address.ToString(CultureInfo.InvariantCulture)))
                 .ForMember(n => n.Role, opt =>
@@ -29,15 +29,15 @@ namespace SELVEVIK.Controllers
                     opt.MapFrom(d => (d.Role != null) ? Enum.Parse(typeof(Role), d.Role) : null);
                 });
 
-            Mapper.CreateMap<NetworkConfiguration, StatusCheckEventArgs>();
+            cfg.CreateMap<NetworkConfiguration, StatusCheckEventArgs>();
 
-            Mapper
+            cfg
                 .CreateMap<StatusCheckedEventArgs, NetworkConfiguration>()
                 .ForMember(n => n.Role, opt => opt.MapFrom(p => Enum.Parse(typeof(Role), p.Role)))
                 .ForMember(n => n.Mode, opt => opt.MapFrom(p => Enum.Parse(typeof(Mode), p.Mode)));
 
-            Mapper.CreateMap<DiscoverPanel, DiscoveredPanelEventArgs>();
-            Mapper.CreateMap<Panel, StatusCheckedEventArgs>();
+            cfg.CreateMap<DiscoverPanel, DiscoveredPanelEventArgs>();
+            cfg.CreateMap<Panel, StatusCheckedEventArgs>();
         }
     }
 }

@@ -12,7 +12,7 @@ namespace SELVEVIK.Models
         public string FirmwareStatusCheckId { get; set; }
 
         /// <summary>
-        /// Only the Uploading state is cancellable; once the status moves to Applying or later this
+        /// Only the Uploading state is cancellable; once the status moves to Installing or later this
         /// turns false.
         /// </summary>
         public bool CanCancel => Status == UpdateStatus.Uploading;
@@ -36,10 +36,10 @@ namespace SELVEVIK.Models
         {
             Idle,
             Uploading,
-            Applying,
-            Confirming,
-            Success,
-            Failed,
+            Installing,
+            Validating,
+            Updated,
+            UpdateFailed,
             Cancelled
         }
     }

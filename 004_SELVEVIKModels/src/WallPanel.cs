@@ -245,10 +245,17 @@ namespace SELVEVIK.Models
             {
                 if (value == pitch)
                     return;
-                // Only the pitch changes here. The LED counts keep their values until a size or
-                // count is set again.
+                // The size stays and the LED counts follow the new pitch, so a panel loaded or
+                // copied with its pitch set after its size still gets the right counts.
                 pitch = value;
+                if (pitch != 0)
+                {
+                    widthInLeds = Math.Floor(width / pitch);
+                    heightInLeds = Math.Floor(height / pitch);
+                }
                 RaisePropertyChangedEvent("Pitch");
+                RaisePropertyChangedEvent("WidthInLeds");
+                RaisePropertyChangedEvent("HeightInLeds");
             }
         }
 

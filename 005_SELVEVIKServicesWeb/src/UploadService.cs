@@ -83,7 +83,7 @@ namespace SELVEVIK.Services.Web
         {
             var args = new ProgressEventArgs();
             args.BytesTransferred = e.BytesTransferred;
-            args.ProgressPercentage = e.ProgressPercentage / 100;
+            args.ProgressPercentage = e.ProgressPercentage / 100.0;
             args.TotalBytes = e.TotalBytes.HasValue ? e.TotalBytes.GetValueOrDefault() : 0;
             RaiseProgressEvent(args);
         }

@@ -144,7 +144,7 @@ namespace SELVEVIK.Services.Web
             await HttpCall<EmptyContract>(c => c.PatchAsync(RequestUri("/api/config/dateTime"),
                                                   new ConfigDateTimePatchContract
                                                   {
-                                                      DateTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ssK")
+                                                      DateTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ssK", System.Globalization.CultureInfo.InvariantCulture)
                                                   }, new JsonMediaTypeFormatter()));
         }
 

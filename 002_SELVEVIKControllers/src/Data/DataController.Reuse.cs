@@ -831,6 +831,18 @@ namespace SELVEVIK.Controllers.Data
     /// <param name="projectName">Name of the project.</param>
     private void StoreProjectFile(string projectDirectory, string projectName)
     {
+      // File.Create overwrites an existing project file of the same name.
+      using (FileStream stream = File.Create(Path.Combine(projectDirectory, projectName + ProjectExtension)))
+      {
+        SerializeProject(stream, projectName, location => GenerateRelativePath(projectDirectory, location));
+      }
+    }
+
+    /// <summary>
+    ///   Serializes the project, with each media location converted by <paramref name="convertLocation" />.
+    /// </summary>
+    private void SerializeProject(Stream serializationDestination, string projectName, Func<string, string> convertLocation)
+    {
       // A clone is used because locations are rewritten to relative paths below, while the live
       // media data keeps its absolute paths. Empty playlists are left out of the file, so they are
       // gone after reloading.
@@ -855,20 +867,16 @@ namespace SELVEVIK.Controllers.Data
       {
         // Paths are made relative to the folder the file is written into. LoadProject resolves
         // them against the folder of the project file, which is the same folder.
-        inventoryItem.Location = GenerateRelativePath(projectDirectory, inventoryItem.Location);
+        inventoryItem.Location = convertLocation(inventoryItem.Location);
       }
 
       // convert all absolute paths into a relative path compared to the projectDirectory
       foreach (var playListItem in project.Playlists.SelectMany(playLists => playLists.Items))
       {
-        playListItem.Location = GenerateRelativePath(projectDirectory, playListItem.Location);
+        playListItem.Location = convertLocation(playListItem.Location);
       }
 
-      // File.Create overwrites an existing project file of the same name.
-      using (FileStream stream = File.Create(Path.Combine(projectDirectory, projectName + ProjectExtension)))
-      {
-        Serialize(project, stream);
-      }
+      Serialize(project, serializationDestination);
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using SELVEVIK.Common.Enumerations;
 using SELVEVIK.Controllers.Memento;
 using SELVEVIK.Controllers.Wall;
 using SELVEVIK.Controllers.Network;

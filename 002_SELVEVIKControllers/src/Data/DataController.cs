@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Resources;
 using System.Xml.Serialization;
 using SELVEVIK.Common;
-using SELVEVIK.Common.Interfaces;
 using SELVEVIK.Controllers.Memento;
 using SELVEVIK.Controllers.Media;
 using SELVEVIK.Controllers.Network;
@@ -545,6 +544,39 @@ namespace SELVEVIK.Controllers.Data
       }
 
       return items;
+    }
+
+    /// <summary>
+    /// Packs the project, its surface, its media and each panel's output folder into one zip file
+    /// at filePath\fileName. The calls are queued on the pack and go thread in this order.
+    /// </summary>
+    public void PackAndGo(string filePath, string fileName, bool removeUnusedInventoryItems = true, bool compress = true)
+    {
+      if (removeUnusedInventoryItems)
+      {
+        MediaController.RemoveUnusedInventoryItems();
+      }
+
+      byte[] project, surface;
+      using (var stream = new MemoryStream())
+      {
+        // Inside the package every media file lies in the Content folder beside the project file.
+        SerializeProject(stream, ProjectName, location => Path.Combine(ContentDirectory, Path.GetFileName(location)));
+        project = stream.ToArray();
+      }
+      using (var stream = new MemoryStream())
+      {
+        SerializeSurface(stream);
+        surface = stream.ToArray();
+      }
+
+      packAndGoController.CreatePackage(Path.Combine(filePath, fileName.EndsWith(".zip", StringComparison.OrdinalIgnoreCase) ? fileName : fileName + ".zip"), compress);
+      packAndGoController.SetProjectName(ProjectName);
+      packAndGoController.AddContentFiles(MediaData.Inventory.Select(i => i.Location).ToList());
+      packAndGoController.AddOutputFolders(WallData.WallPanels.Select(p => Path.Combine(ProjectDirectory, p.PlayerName)).ToList());
+      packAndGoController.AddProjectFile(project, ProjectName);
+      packAndGoController.AddSurfaceFile(surface, ProjectName);
+      packAndGoController.SavePackage();
     }
 
     /// <summary>

@@ -174,7 +174,7 @@ namespace SELVEVIK.Controllers.Firmware
                 uploader.UploadCompleted += (s, e) => WaitForPanelToRebootAndCheckStatus(firmwareUpdateStatus, selectedConfiguration);
 
                 ChangePanelStatus(firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus.Uploading);
-                uploader.UploadCompleted += (s, e) => ChangePanelStatus(firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus.UpdateSuccessful);
+                uploader.UploadCompleted += (s, e) => ChangePanelStatus(firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus.Installing);
                 uploader.UploadFirmware(phytecFiles);
             }
         }
@@ -238,7 +238,7 @@ namespace SELVEVIK.Controllers.Firmware
             networkConfiguration = (NetworkConfiguration)networkConfiguration.Clone();
             networkConfiguration.ConnectionId = firmwareUpdateStatus.FirmwareStatusCheckId;
 
-            ChangePanelStatus(firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus.Checking);
+            ChangePanelStatus(firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus.Validating);
             playerController.CheckStatusOfPanel(networkConfiguration);
         }
 
@@ -272,7 +272,7 @@ namespace SELVEVIK.Controllers.Firmware
         private void CancelledUpdatingPanel(FirmwareUpdateStatus firmwareUpdateStatus)
         {
             firmwareUpdateStatuses.Remove(firmwareUpdateStatus);
-            ChangePanelStatus(firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus.Canceled);
+            ChangePanelStatus(firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus.Cancelled);
         }
 
         private void ChangePanelStatus(FirmwareUpdateStatus firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus status, string message)

@@ -13,7 +13,7 @@ namespace SELVEVIK.Controllers.Media
     /// <summary>
     /// Controller that control all the logic and data related to the media. E.g. Inventory, Playlists, Playlisttems, Fadingblocks
     /// </summary>
-    public class MediaController : ControllerBase, IMediaController
+    public class MediaController : ControllerBase, IMediaController, IMediaControllerData
     {
         #region Constants
 
@@ -430,35 +430,35 @@ namespace SELVEVIK.Controllers.Media
                     double totalRightCrossFadeDurationTicks = 0.0;
 
                     // check left side
-                    if (currentPlaylistItem.FadingBlockLeft.Type != FadeType.Crossfade)
+                    if (currentPlaylistItem.FadingBlockLeft.Type != FadeType.CrossFade)
                     {
                         totalLeftCrossFadeDurationTicks = currentPlaylistItem.FadingBlockLeft.DurationTicks * 2;
                     }
-                    else if (currentPlaylistItem.FadingBlockLeft.Type == FadeType.Crossfade)
+                    else if (currentPlaylistItem.FadingBlockLeft.Type == FadeType.CrossFade)
                     {
                         totalLeftCrossFadeDurationTicks = currentPlaylistItem.FadingBlockLeft.DurationTicks;
                     }
 
                     // A crossfade held by the previous item on the shared edge replaces the value
                     // taken from this item's own left block.
-                    if (playlistItemIndex - 1 >= 0 && playlist.Items[playlistItemIndex - 1].FadingBlockRight.Type == FadeType.Crossfade)
+                    if (playlistItemIndex - 1 >= 0 && playlist.Items[playlistItemIndex - 1].FadingBlockRight.Type == FadeType.CrossFade)
                     {
                         totalLeftCrossFadeDurationTicks = playlist.Items[playlistItemIndex - 1].FadingBlockRight.DurationTicks;
                     }
 
                     // check right side
-                    if (currentPlaylistItem.FadingBlockRight.Type != FadeType.Crossfade)
+                    if (currentPlaylistItem.FadingBlockRight.Type != FadeType.CrossFade)
                     {
                         totalRightCrossFadeDurationTicks = currentPlaylistItem.FadingBlockRight.DurationTicks * 2;
                     }
-                    else if (currentPlaylistItem.FadingBlockRight.Type == FadeType.Crossfade)
+                    else if (currentPlaylistItem.FadingBlockRight.Type == FadeType.CrossFade)
                     {
                         totalRightCrossFadeDurationTicks = currentPlaylistItem.FadingBlockRight.DurationTicks;
                     }
 
                     // The same replacement applies on the right edge, using the next item's left
                     // crossfade.
-                    if (playlistItemIndex + 1 < playlist.Items.Count && playlist.Items[playlistItemIndex + 1].FadingBlockLeft.Type == FadeType.Crossfade)
+                    if (playlistItemIndex + 1 < playlist.Items.Count && playlist.Items[playlistItemIndex + 1].FadingBlockLeft.Type == FadeType.CrossFade)
                     {
                         totalRightCrossFadeDurationTicks = playlist.Items[playlistItemIndex + 1].FadingBlockLeft.DurationTicks;
                     }
@@ -710,13 +710,13 @@ namespace SELVEVIK.Controllers.Media
             {
                 currentCumulativeDuration += TimeSpan.FromTicks(playlistItem.InventoryItem.Duration.Ticks * playlistItem.RepetitionCount);
 
-                if (playlistItem.FadingBlockLeft.Type == FadeType.Crossfade)
+                if (playlistItem.FadingBlockLeft.Type == FadeType.CrossFade)
                 {
                     currentCumulativeDuration -= TimeSpan.FromSeconds(playlistItem.FadingBlockLeft.Duration.TotalSeconds);
                 }
                 playlistItem.CumulativeDuration = currentCumulativeDuration;
 
-                if (playlistItem.FadingBlockRight.Type == FadeType.Crossfade)
+                if (playlistItem.FadingBlockRight.Type == FadeType.CrossFade)
                 {
                     currentCumulativeDuration -= TimeSpan.FromSeconds(playlistItem.FadingBlockRight.Duration.TotalSeconds);
                 }
@@ -937,7 +937,7 @@ namespace SELVEVIK.Controllers.Media
 
                 var foundPlaylistItem = playlist.Items[foundIndex];
                 playlist.Items.Remove(foundPlaylistItem);
-                CheckFadeblockSanityOverAllPlaylistItems(MediaData.SelectedPlaylist);
+                CheckFadeblockSanityOverAllPlaylistItems(playlist);
                 RaisePlaylistItemRemoved(new PlaylistItemRemovedEventArgs((PlaylistItem)foundPlaylistItem.Clone()));
                 UpdateCumulativeDurations(playlist);
                 break;
@@ -997,7 +997,7 @@ namespace SELVEVIK.Controllers.Media
 
                     // A left crossfade is also limited by the previous clip, using the same
                     // half-of-clip rule.
-                    if (index - 1 >= 0 && playlistItem.FadingBlockLeft.Type == FadeType.Crossfade)
+                    if (index - 1 >= 0 && playlistItem.FadingBlockLeft.Type == FadeType.CrossFade)
                     {
                         var previousItemInventoryDuration = playlist.Items[index - 1].InventoryItem.Duration;
                         var previousItemInventoryDurationMilliseconds = previousItemInventoryDuration.TotalMilliseconds;
@@ -1008,10 +1008,10 @@ namespace SELVEVIK.Controllers.Media
                         }
                     }
 
-                    // A fade cut down to zero falls back to the neutral left type.
+                    // A fade cut down to zero falls back to None.
                     if (playlistItem.FadingBlockLeft.Duration == TimeSpan.Zero)
                     {
-                        playlistItem.FadingBlockLeft.Type = FadeType.FadeIn;
+                        playlistItem.FadingBlockLeft.Type = FadeType.None;
                     }
 
                     if (rightFadeDurationStillNotSetRightMilliSeconds > inventoryItemDurationMilliseconds)
@@ -1019,7 +1019,7 @@ namespace SELVEVIK.Controllers.Media
                         playlistItem.FadingBlockRight.Duration = TimeSpan.FromSeconds(Math.Floor(inventoryItemDurationMilliseconds / 2 / 1000));
                     }
 
-                    if (index + 1 <= playlist.Items.Count - 1 && playlistItem.FadingBlockRight.Type == FadeType.Crossfade)
+                    if (index + 1 <= playlist.Items.Count - 1 && playlistItem.FadingBlockRight.Type == FadeType.CrossFade)
                     {
                         var nextItemInventoryDuration = playlist.Items[index + 1].InventoryItem.Duration;
                         var nextItemInventoryDurationMilliseconds = nextItemInventoryDuration.TotalMilliseconds;
@@ -1030,14 +1030,14 @@ namespace SELVEVIK.Controllers.Media
                         }
                     }
 
-                    // A fade cut down to zero falls back to the neutral right type.
+                    // A fade cut down to zero falls back to None.
                     if (playlistItem.FadingBlockRight.Duration == TimeSpan.Zero)
                     {
-                        playlistItem.FadingBlockRight.Type = FadeType.FadeOut;
+                        playlistItem.FadingBlockRight.Type = FadeType.None;
                     }
 
                     // If it is the first item, never change the left size (inner and totals don't change) and notify that the playlist changes
-                    if (index == 0 && playlistItem.FadingBlockLeft.Type == FadeType.Crossfade)
+                    if (index == 0 && playlistItem.FadingBlockLeft.Type == FadeType.CrossFade)
                     {
                         // Each rejection from here on re-sends the stored, unchanged item so the
                         // view drops the edit. It then leaves the loop without storing anything.
@@ -1045,21 +1045,21 @@ namespace SELVEVIK.Controllers.Media
                         break;
                     }
                     // Never change into a fade to black on the left side and notify that the playlist changes
-                    if (playlistItem.FadingBlockLeft.Type == FadeType.FadeToBlack)
+                    if (playlistItem.FadingBlockLeft.Type == FadeType.FadeOut)
                     {
                         RaisePlaylistItemChangedEvent(new PlaylistItemChangedEventArgs { PlaylistItem = (PlaylistItem)item.Clone() });
                         break;
                     }
 
                     // If it is the last item, never change the right size (inner and totals don't change) and notify that the playlist changes
-                    if (index == playlist.Items.Count - 1 && playlistItem.FadingBlockRight.Type == FadeType.Crossfade)
+                    if (index == playlist.Items.Count - 1 && playlistItem.FadingBlockRight.Type == FadeType.CrossFade)
                     {
                         RaisePlaylistItemChangedEvent(new PlaylistItemChangedEventArgs { PlaylistItem = (PlaylistItem)item.Clone() });
                         break;
                     }
 
                     // Never change into a black to fade on the right side and notify that the playlist changes
-                    if (playlistItem.FadingBlockRight.Type == FadeType.BlackToFade)
+                    if (playlistItem.FadingBlockRight.Type == FadeType.FadeIn)
                     {
                         RaisePlaylistItemChangedEvent(new PlaylistItemChangedEventArgs {PlaylistItem = (PlaylistItem)item.Clone()});
                         break;
@@ -1068,16 +1068,16 @@ namespace SELVEVIK.Controllers.Media
                     // If there is a left item, and it effects a right crossfade or isn't going to effect any crossfade, check it it's right type exists
                     if (index - 1 >= 0)
                     {
-                        // A crossfade on the previous item's right side may only border a FadeIn
+                        // A crossfade on the previous item's right side may only border None
                         // on this side.
-                        if (playlist.Items[index - 1].FadingBlockRight.Type == FadeType.Crossfade && playlistItem.FadingBlockLeft.Type != FadeType.FadeIn)
+                        if (playlist.Items[index - 1].FadingBlockRight.Type == FadeType.CrossFade && playlistItem.FadingBlockLeft.Type != FadeType.None)
                         {
                             RaisePlaylistItemChangedEvent(new PlaylistItemChangedEventArgs { PlaylistItem = (PlaylistItem)item.Clone() });
                             break;
                         }
                         // A left crossfade here needs the previous item's right side to be
-                        // FadeOut, so an overlap is stored on one side only.
-                        if (playlist.Items[index - 1].FadingBlockRight.Type != FadeType.FadeOut && playlistItem.FadingBlockLeft.Type == FadeType.Crossfade)
+                        // None, so an overlap is stored on one side only.
+                        if (playlist.Items[index - 1].FadingBlockRight.Type != FadeType.None && playlistItem.FadingBlockLeft.Type == FadeType.CrossFade)
                         {
                             RaisePlaylistItemChangedEvent(new PlaylistItemChangedEventArgs { PlaylistItem = (PlaylistItem)item.Clone() });
                             break;
@@ -1089,12 +1089,12 @@ namespace SELVEVIK.Controllers.Media
                     {
                         // These two checks mirror the previous-item checks, applied to the next
                         // item.
-                        if (playlist.Items[index + 1].FadingBlockLeft.Type == FadeType.Crossfade && playlistItem.FadingBlockRight.Type != FadeType.FadeOut)
+                        if (playlist.Items[index + 1].FadingBlockLeft.Type == FadeType.CrossFade && playlistItem.FadingBlockRight.Type != FadeType.None)
                         {
                             RaisePlaylistItemChangedEvent(new PlaylistItemChangedEventArgs { PlaylistItem = (PlaylistItem)item.Clone() });
                             break;
                         }
-                        if (playlist.Items[index + 1].FadingBlockLeft.Type != FadeType.FadeIn && playlistItem.FadingBlockRight.Type == FadeType.Crossfade)
+                        if (playlist.Items[index + 1].FadingBlockLeft.Type != FadeType.None && playlistItem.FadingBlockRight.Type == FadeType.CrossFade)
                         {
                             RaisePlaylistItemChangedEvent(new PlaylistItemChangedEventArgs { PlaylistItem = (PlaylistItem)item.Clone() });
                             break;
@@ -1122,19 +1122,18 @@ namespace SELVEVIK.Controllers.Media
         /// <param name="playlistItem">The playlist item.</param>
         private static void CheckAndUpdateFadingBlockBoundariesWithRespectToDuration(PlaylistItem playlistItem)
         {
-            // Under 1 s a fade is switched off, with zero length and the neutral type (FadeIn on
-            // the left, FadeOut on the right). Over 10 s it is capped. Example: 0.5 s becomes a 0
-            // s FadeIn, and 12 s becomes 10 s.
+            // Under 1 s a fade is switched off, with zero length and type None. Over 10 s it is
+            // capped. Example: 0.5 s becomes a 0 s None, and 12 s becomes 10 s.
             if (playlistItem.FadingBlockLeft.Duration < TimeSpan.FromSeconds(MinimumFadeDurationSeconds))
             {
                 playlistItem.FadingBlockLeft.Duration = TimeSpan.Zero;
-                playlistItem.FadingBlockLeft.Type = FadeType.FadeIn;
+                playlistItem.FadingBlockLeft.Type = FadeType.None;
             }
 
             if (playlistItem.FadingBlockRight.Duration < TimeSpan.FromSeconds(MinimumFadeDurationSeconds))
             {
                 playlistItem.FadingBlockRight.Duration = TimeSpan.Zero;
-                playlistItem.FadingBlockRight.Type = FadeType.FadeOut;
+                playlistItem.FadingBlockRight.Type = FadeType.None;
             }
 
             if (playlistItem.FadingBlockLeft.Duration > TimeSpan.FromSeconds(MaximumFadeDurationSeconds))
@@ -1224,10 +1223,10 @@ namespace SELVEVIK.Controllers.Media
                 return;
             }
 
-            // A missing neighbour counts as FadeIn. It is the index checks further down that keep
+            // A missing neighbour counts as None. It is the index checks further down that keep
             // the first and last items from being offered a crossfade.
-            FadeType leftNeighbourFadeType = FadeType.FadeIn;
-            FadeType rightNeighbourFadeType = FadeType.FadeIn;
+            FadeType leftNeighbourFadeType = FadeType.None;
+            FadeType rightNeighbourFadeType = FadeType.None;
 
             // Despite their names, these two hold seconds, taken from TotalSeconds.
             var durationLeftNeightbourInMilliseconds = 0.0;
@@ -1247,9 +1246,9 @@ namespace SELVEVIK.Controllers.Media
                 durationRightNeightbourInMilliseconds = durationOfRightNeightbourInMilliseconds.TotalSeconds;
             }
 
-            // FadeIn is always offered. A clip shorter than 2 s gets only FadeIn, with both
+            // None is always offered. A clip shorter than 2 s gets only None, with both
             // maximums at 0.
-            List<FadeType> allowedCrossFadeTypes = new List<FadeType> { FadeType.FadeIn };
+            List<FadeType> allowedCrossFadeTypes = new List<FadeType> { FadeType.None };
             double maximumFadeDuration = 0;
             double maximumFadeDurationInMilliSeconds = 0;
             // first check for the maximum value
@@ -1259,14 +1258,14 @@ namespace SELVEVIK.Controllers.Media
                 maximumFadeDuration = Math.Floor(playlistItem.InventoryItem.Duration.TotalSeconds / 2);
                 if (fadeSide == FadeSide.Left)
                 {
-                    // When the left neighbour already holds a crossfade on this edge, only FadeIn
+                    // When the left neighbour already holds a crossfade on this edge, only None
                     // is offered.
-                    if (leftNeighbourFadeType != FadeType.Crossfade)
+                    if (leftNeighbourFadeType != FadeType.CrossFade)
                     {
-                        allowedCrossFadeTypes.Add(FadeType.BlackToFade);
-                        if (playlistItemIndex != 0 && leftNeighbourFadeType == FadeType.FadeIn && durationLeftNeightbourInMilliseconds >= 2)
+                        allowedCrossFadeTypes.Add(FadeType.FadeIn);
+                        if (playlistItemIndex != 0 && leftNeighbourFadeType == FadeType.None && durationLeftNeightbourInMilliseconds >= 2)
                         {
-                            allowedCrossFadeTypes.Add(FadeType.Crossfade);
+                            allowedCrossFadeTypes.Add(FadeType.CrossFade);
                             // A crossfade is limited by the shorter of the two clips. Example:
                             // this clip at 9 s and the neighbour at 5 s give Floor(5 / 2) = 2 s.
                             var maximumIngoingFadeDuration = Math.Min(durationLeftNeightbourInMilliseconds, playlistItem.InventoryItem.Duration.TotalSeconds);
@@ -1276,12 +1275,12 @@ namespace SELVEVIK.Controllers.Media
                 }
                 else
                 {
-                    if (rightNeighbourFadeType != FadeType.Crossfade)
+                    if (rightNeighbourFadeType != FadeType.CrossFade)
                     {
-                        allowedCrossFadeTypes.Add(FadeType.FadeToBlack);
-                        if (playlistItemIndex != MediaData.SelectedPlaylist.Items.Count - 1 && rightNeighbourFadeType == FadeType.FadeIn && durationRightNeightbourInMilliseconds >= 2)
+                        allowedCrossFadeTypes.Add(FadeType.FadeOut);
+                        if (playlistItemIndex != MediaData.SelectedPlaylist.Items.Count - 1 && rightNeighbourFadeType == FadeType.None && durationRightNeightbourInMilliseconds >= 2)
                         {
-                            allowedCrossFadeTypes.Add(FadeType.Crossfade);
+                            allowedCrossFadeTypes.Add(FadeType.CrossFade);
                             var maximumIngoingFadeDuration = Math.Min(durationRightNeightbourInMilliseconds, playlistItem.InventoryItem.Duration.TotalSeconds);
                             maximumFadeDurationInMilliSeconds = (int)Math.Floor((maximumIngoingFadeDuration) / 2);
                         }
@@ -1351,20 +1350,20 @@ namespace SELVEVIK.Controllers.Media
             }
 
             //On which the Fade to black starts
-            if (playlistItemLeft == null && (playlistItemRight.FadingBlockLeft.Type != FadeType.BlackToFade && playlistItemRight.FadingBlockLeft.Type != FadeType.FadeIn))
+            if (playlistItemLeft == null && (playlistItemRight.FadingBlockLeft.Type != FadeType.FadeIn && playlistItemRight.FadingBlockLeft.Type != FadeType.None))
             {
-                // The first item's left side may only be BlackToFade or FadeIn. Anything else,
-                // such as a crossfade with no previous item, is reset to FadeIn.
-                playlistItemRight.FadingBlockLeft.Type = FadeType.FadeIn;
+                // The first item's left side may only be FadeIn or None. Anything else,
+                // such as a crossfade with no previous item, is reset to None.
+                playlistItemRight.FadingBlockLeft.Type = FadeType.None;
                 RaisePlaylistItemChangedEventAndClonesPlaylistItem(playlistItemRight);
             }
 
             //On which the Fade to black ends
-            if (playlistItemRight == null && (playlistItemLeft.FadingBlockRight.Type != FadeType.FadeToBlack && playlistItemLeft.FadingBlockRight.Type != FadeType.FadeOut))
+            if (playlistItemRight == null && (playlistItemLeft.FadingBlockRight.Type != FadeType.FadeOut && playlistItemLeft.FadingBlockRight.Type != FadeType.None))
             {
-                // The last item's right side may only be FadeToBlack or FadeOut. Anything else is
-                // reset to FadeOut.
-                playlistItemLeft.FadingBlockRight.Type = FadeType.FadeOut;
+                // The last item's right side may only be FadeOut or None. Anything else is
+                // reset to None.
+                playlistItemLeft.FadingBlockRight.Type = FadeType.None;
                 RaisePlaylistItemChangedEventAndClonesPlaylistItem(playlistItemLeft);
             }
 
@@ -1372,14 +1371,14 @@ namespace SELVEVIK.Controllers.Media
             if (playlistItemRight != null && playlistItemLeft != null)
             {
                 // check if crossfade is still correct
-                if (playlistItemLeft.FadingBlockRight.Type == FadeType.Crossfade)
+                if (playlistItemLeft.FadingBlockRight.Type == FadeType.CrossFade)
                 {
-                    // A crossfade on the left item's right side requires FadeIn on the partner
-                    // side. Otherwise both sides are reset to their neutral types.
-                    if (playlistItemRight.FadingBlockLeft.Type != FadeType.FadeIn)
+                    // A crossfade on the left item's right side requires None on the partner
+                    // side. Otherwise both sides are reset to None.
+                    if (playlistItemRight.FadingBlockLeft.Type != FadeType.None)
                     {
-                        playlistItemLeft.FadingBlockRight.Type = FadeType.FadeOut;
-                        playlistItemRight.FadingBlockLeft.Type = FadeType.FadeIn;
+                        playlistItemLeft.FadingBlockRight.Type = FadeType.None;
+                        playlistItemRight.FadingBlockLeft.Type = FadeType.None;
                         RaisePlaylistItemChangedEventAndClonesPlaylistItem(playlistItemLeft);
                         RaisePlaylistItemChangedEventAndClonesPlaylistItem(playlistItemRight);
                         return;
@@ -1389,24 +1388,24 @@ namespace SELVEVIK.Controllers.Media
                     var maximumFadeDurationInSeconds = Math.Floor(Math.Min(playlistItemLeft.InventoryItem.Duration.TotalSeconds, playlistItemRight.InventoryItem.Duration.TotalSeconds) / 2);
                     // Example: clips of 5 s and 9 s allow Floor(2.5) = 2 s, so a 4 s crossfade is
                     // cut to 2 s. If either clip is under 2 s, the limit is 0 and the crossfade
-                    // becomes a plain FadeOut.
+                    // becomes None.
                     if (playlistItemLeft.FadingBlockRight.Duration.TotalSeconds > maximumFadeDurationInSeconds)
                     {
                         playlistItemLeft.FadingBlockRight.Duration = TimeSpan.FromSeconds(maximumFadeDurationInSeconds);
                         if (playlistItemLeft.FadingBlockRight.Duration == TimeSpan.Zero)
                         {
-                            playlistItemLeft.FadingBlockRight.Type = FadeType.FadeOut;
+                            playlistItemLeft.FadingBlockRight.Type = FadeType.None;
                         }
                         RaisePlaylistItemChangedEventAndClonesPlaylistItem(playlistItemLeft);
                         return;
                     }
                 }
-                else if (playlistItemRight.FadingBlockLeft.Type == FadeType.Crossfade)
+                else if (playlistItemRight.FadingBlockLeft.Type == FadeType.CrossFade)
                 {
-                    if (playlistItemLeft.FadingBlockRight.Type != FadeType.FadeIn)
+                    if (playlistItemLeft.FadingBlockRight.Type != FadeType.None)
                     {
-                        playlistItemLeft.FadingBlockRight.Type = FadeType.FadeOut;
-                        playlistItemRight.FadingBlockLeft.Type = FadeType.FadeIn;
+                        playlistItemLeft.FadingBlockRight.Type = FadeType.None;
+                        playlistItemRight.FadingBlockLeft.Type = FadeType.None;
                         RaisePlaylistItemChangedEventAndClonesPlaylistItem(playlistItemLeft);
                         RaisePlaylistItemChangedEventAndClonesPlaylistItem(playlistItemRight);
                         return;
@@ -1419,7 +1418,7 @@ namespace SELVEVIK.Controllers.Media
                         playlistItemRight.FadingBlockLeft.Duration = TimeSpan.FromSeconds(maximumFadeDurationInSeconds);
                         if (playlistItemRight.FadingBlockLeft.Duration == TimeSpan.Zero)
                         {
-                            playlistItemRight.FadingBlockLeft.Type = FadeType.FadeIn;
+                            playlistItemRight.FadingBlockLeft.Type = FadeType.None;
                         }
                         RaisePlaylistItemChangedEventAndClonesPlaylistItem(playlistItemRight);
                     }

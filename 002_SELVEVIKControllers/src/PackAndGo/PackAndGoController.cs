@@ -196,7 +196,7 @@ namespace SELVEVIK.Controllers.PackAndGo
                 IsPacking = true;
 
                 // determine total number of bytes to process
-                TotalBytesToProcess = 0;
+                TotalBytesToProcess = this.projectFile.Length + this.surfaceFile.Length;
                 // Summed before any entry is written, so the timer has a fixed denominator.
                 foreach (var file in this.filesToAdd)
                 {
@@ -204,8 +204,8 @@ namespace SELVEVIK.Controllers.PackAndGo
                 }
                 foreach (var folder in this.foldersToAdd)
                 {
-                    // Only files with the panel content extension count toward the total.
-                    var files = folder.GetFiles(string.Format("*{0}", DataController.FileExtensionPanelContent));
+                    // Every file of an output folder is packed, so every one counts toward the total.
+                    var files = folder.GetFiles();
                     foreach (var file in files)
                     {
                         TotalBytesToProcess += file.Length;
@@ -223,7 +223,7 @@ namespace SELVEVIK.Controllers.PackAndGo
                     // files from different folders get the same entry name.
                     var zipFilePath = Path.Combine(this.projectName, "Content");
                     zipFilePath = Path.Combine(zipFilePath, fileNameInZip);
-                    var fileEntry = new ZipEntry(zipFilePath)
+                    var fileEntry = new ZipEntry(ZipEntry.CleanName(zipFilePath))
                     {
                         DateTime = file.LastWriteTime,
                         Size = (long)file.Length
@@ -250,7 +250,7 @@ namespace SELVEVIK.Controllers.PackAndGo
                         // are not descended into.
                         var zipFilePath = Path.Combine(this.projectName, directory.Name);
                         zipFilePath = Path.Combine(zipFilePath, fileNameInZip);
-                        var fileEntry = new ZipEntry(zipFilePath)
+                        var fileEntry = new ZipEntry(ZipEntry.CleanName(zipFilePath))
                         {
                             DateTime = file.LastWriteTime,
                             Size = (long)file.Length
@@ -268,7 +268,7 @@ namespace SELVEVIK.Controllers.PackAndGo
                 // Definitions go last, at the project root, with .lcp and .lsc appended to their
                 // names.
                 var projectFileNameInZip = ZipEntry.CleanName(this.projectFileName + ".lcp");
-                var projectFileEntry = new ZipEntry(Path.Combine(this.projectName, projectFileNameInZip))
+                var projectFileEntry = new ZipEntry(ZipEntry.CleanName(Path.Combine(this.projectName, projectFileNameInZip)))
                 {
                     DateTime = DateTime.Now,
                     Size = (long)this.projectFile.Length
@@ -284,7 +284,7 @@ namespace SELVEVIK.Controllers.PackAndGo
                 BaseBytesProcessed += this.projectFile.Length;
 
                 var surfaceFileNameInZip = ZipEntry.CleanName(this.surfaceFileName + ".lsc");
-                var surfaceFileEntry = new ZipEntry(Path.Combine(this.projectName, surfaceFileNameInZip))
+                var surfaceFileEntry = new ZipEntry(ZipEntry.CleanName(Path.Combine(this.projectName, surfaceFileNameInZip)))
                 {
                     DateTime = DateTime.Now,
                     Size = (long)this.surfaceFile.Length

@@ -1,14 +1,11 @@
 using SELVEVIK.Common;
-using SELVEVIK.Controllers.Core;
 using SELVEVIK.Controllers.Data;
 using SELVEVIK.Controllers.Media;
 using SELVEVIK.Controllers.Memento;
-using SELVEVIK.Controllers.Persist;
 using SELVEVIK.Controllers.Render;
 using SELVEVIK.Controllers.Slicer;
 using SELVEVIK.Models;
 using SELVEVIK.Services;
-using SELVEVIK.Services.FakeFactories;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +18,7 @@ namespace SELVEVIK.Controllers.Preview
     /// Tracks a preview session with two flags: initiatedPlaying marks a started session, and
     /// pausedPlaying marks it paused. A pause only counts while a session has been started.
     /// </summary>
-    public class PreviewController : ControllerBase, IPreviewController
+    public class PreviewController : ControllerBase, IPreviewController, IPreviewControllerData
     {
         #region Private Fields
         private bool pausedPlaying;

@@ -181,7 +181,7 @@ namespace SELVEVIK.Controllers.Render {
     public void Init(Stream stream, int numberOfPlaylists, Size size) {
 
       // Init may run only once per instance; a finalized generator also fails this check.
-      if (this.lcfGeneratorState != LcfGeneratorState.NotInitialized) {
+      if (this.lcfGeneratorState != LcfGeneratorState.Uninitialized) {
 
         throw new InvalidOperationException("Init cannot be called twice.");
 

@@ -7,7 +7,6 @@ namespace SELVEVIK.Controllers.Render
     using System.Linq;
     using SELVEVIK.Common;
     using SELVEVIK.Controllers.Data;
-    using SELVEVIK.Controllers.Render.Lcf;
     using SELVEVIK.Controllers.Slicer;
     using SELVEVIK.Models;
 
@@ -247,11 +246,11 @@ namespace SELVEVIK.Controllers.Render
 
                 SaveWorkflowPackage package = new SaveWorkflowPackage
                 {
-                    FinishedAction = SaveWorkflowPackage.Action.StartRendering,
+                    FinishedAction = SaveWorkflowPackage.Action.Render,
                     SaveWanted = true,
                 };
                 // Rendering is not started here. The package asks the save workflow to run its
-                // StartRendering action once saving completes.
+                // Render action once saving completes.
                 this.DataController.ExecuteSaveWorkflow(package);
             }
         }
@@ -299,8 +298,8 @@ namespace SELVEVIK.Controllers.Render
                 return;
             }
 
-            // This path returns without raising any event.
-            if (string.IsNullOrEmpty(this.DataController.ProjectDirectory))
+            // This path, like a first playlist without a wall offset, returns without raising any event.
+            if (string.IsNullOrEmpty(this.DataController.ProjectDirectory) || wallOffset == null)
             {
                 return;
             }
@@ -457,13 +456,11 @@ namespace SELVEVIK.Controllers.Render
             var totalPlaylistItemCount = this.DataController.MediaData.Playlists.Sum(playlist => playlist.Items.Count);
             var playlistItemsDone = 0;
 
-            // Example: playlists with 3, 2 and 5 items give a total of 10. With
+            // The finished playlists are the first currentLcfPlaylistId non-empty ones. Example:
+            // playlists with 3, 2 and 5 items give a total of 10. With
             // currentLcfPlaylistId 1 and item index 1, progress is (3 + 1) / 10 = 0.4. With no
             // items at all, the double division yields NaN rather than throwing.
-            for (int i = 0; i < this.currentLcfPlaylistId; i++)
-            {
-                playlistItemsDone += this.DataController.MediaData.Playlists[i].Items.Count;
-            }
+            playlistItemsDone += this.DataController.MediaData.Playlists.Where(p => p.Items.Count > 0).Take(this.currentLcfPlaylistId).Sum(p => p.Items.Count);
 
             playlistItemsDone += this.currentPlaylistItemIndex;
 
@@ -554,6 +551,9 @@ namespace SELVEVIK.Controllers.Render
             {
                 lcfGenerator.FinalizeFile();
             }
+
+            // Each generator is finalized once; a later call (failure, dispose) finds none.
+            this.lcfGenerators.Clear();
 
             // Once cleared, late item-finished or cancelled notifications from the slicer are
             // ignored.

@@ -31,15 +31,15 @@ namespace SELVEVIK.Controllers.Slicer {
       // ArgumentOutOfRangeException.
       switch (fadeType) {
 
-        case FadeType.Cross:
+        case FadeType.CrossFade:
 
           return new CrossFadeAlgorithm();
 
-        case FadeType.FadeInBlack:
+        case FadeType.FadeIn:
 
           return new FadeInAlgorithm();
 
-        case FadeType.FadeOutBlack:
+        case FadeType.FadeOut:
 
           return new FadeOutAlgorithm();
 

@@ -272,7 +272,7 @@ namespace SELVEVIK.Controllers.Slicer
             if (index - 1 >= 0)
             {
                 var previousPlaylistItem = playlist.Items[index - 1];
-                if (previousPlaylistItem.FadingBlockRight.Type == FadeType.Adjacent)
+                if (previousPlaylistItem.FadingBlockRight.Type == FadeType.CrossFade)
                 {
                     return true;
                 }
@@ -281,7 +281,7 @@ namespace SELVEVIK.Controllers.Slicer
             if (index + 1 <= playlist.Items.Count - 1)
             {
                 var nextPlaylistItem = playlist.Items[index + 1];
-                if (nextPlaylistItem.FadingBlockLeft.Type == FadeType.Adjacent)
+                if (nextPlaylistItem.FadingBlockLeft.Type == FadeType.CrossFade)
                 {
                     return true;
                 }
@@ -360,11 +360,11 @@ namespace SELVEVIK.Controllers.Slicer
                 else
                 {
                     // adds frames of fading out of the previous playlistitem
-                    if (playlistItem.FadingBlockLeft.Type == FadeType.Blue || playlistItem.FadingBlockLeft.Type == FadeType.White)
+                    if (playlistItem.FadingBlockLeft.Type == FadeType.FadeIn || playlistItem.FadingBlockLeft.Type == FadeType.FadeOut)
                     {
                         // The faded frames replace the start of the item. Each is added with a
                         // fixed duration of 40 ms, not its source duration.
-                        var frames = lcfReader.GetFrames(0, playlistItem.FadingBlockLeft.Duration.TotalMilliseconds, 25);
+                        var frames = lcfReader.GetFrames(0, playlistItem.FadingBlockLeft.Duration.TotalMilliseconds, 25, 0);
                         var fadingAlgorithm = fadingAlgorithmFactory.Create(playlistItem.FadingBlockLeft.Type);
                         frames = fadingAlgorithm.Apply(frames);
 
@@ -374,13 +374,13 @@ namespace SELVEVIK.Controllers.Slicer
                         }
                     }
 
-                    // Worked example: duration 10000 ms, a white left fade of 1000 ms and a blue
+                    // Worked example: duration 10000 ms, a left fade of 1000 ms and a
                     // right fade of 500 ms give cutFromStart 1000 and a body of 8500 ms.
                     double cutFromStart = 0;
                     double durationOfPlaylistItem = playlistItem.InventoryItem.Duration.TotalMilliseconds;
                     // check if previous playlistitem fades out with adjacent fade
                     var index = playlist.Items.FindIndex(item => item.Id == playlistItem.Id);
-                    var previousPlaylistItemHasAdjacentFading = index - 1 >= 0 && playlist.Items[index - 1].FadingBlockRight.Type == FadeType.Adjacent;
+                    var previousPlaylistItemHasAdjacentFading = index - 1 >= 0 && playlist.Items[index - 1].FadingBlockRight.Type == FadeType.CrossFade;
 
                     if (previousPlaylistItemHasAdjacentFading)
                     {
@@ -389,27 +389,27 @@ namespace SELVEVIK.Controllers.Slicer
                     }
 
                     // cut fadingblock left
-                    if (playlistItem.FadingBlockLeft.Type == FadeType.Blue || playlistItem.FadingBlockLeft.Type == FadeType.White  || playlistItem.FadingBlockLeft.Type == FadeType.Adjacent)
+                    if (playlistItem.FadingBlockLeft.Type == FadeType.FadeIn || playlistItem.FadingBlockLeft.Type == FadeType.FadeOut  || playlistItem.FadingBlockLeft.Type == FadeType.CrossFade)
                     {
                         cutFromStart = playlistItem.FadingBlockLeft.Duration.TotalMilliseconds;
                         durationOfPlaylistItem -= playlistItem.FadingBlockLeft.Duration.TotalMilliseconds;
                     }
 
                     // cut duration of fading
-                    if (playlistItem.FadingBlockRight.Type == FadeType.Blue || playlistItem.FadingBlockRight.Type == FadeType.White)
+                    if (playlistItem.FadingBlockRight.Type == FadeType.FadeIn || playlistItem.FadingBlockRight.Type == FadeType.FadeOut)
                     {
                         durationOfPlaylistItem -= playlistItem.FadingBlockRight.Duration.TotalMilliseconds;
                     }
                     else
                     {
                         // cut duration of adjacent fading
-                        var nextPlaylistItemHasAdjacentFading = index + 1 < playlist.Items.Count && playlist.Items[index + 1].FadingBlockLeft.Type == FadeType.Adjacent;
+                        var nextPlaylistItemHasAdjacentFading = index + 1 < playlist.Items.Count && playlist.Items[index + 1].FadingBlockLeft.Type == FadeType.CrossFade;
                         var fadingBlock = playlistItem.FadingBlockRight;
                         if (nextPlaylistItemHasAdjacentFading)
                         {
                             fadingBlock = playlist.Items[index + 1].FadingBlockLeft;
                         }
-                        if (fadingBlock.Type == FadeType.Adjacent)
+                        if (fadingBlock.Type == FadeType.CrossFade)
                         {
                             durationOfPlaylistItem -= fadingBlock.Duration.TotalMilliseconds;
                         }
@@ -424,12 +424,12 @@ namespace SELVEVIK.Controllers.Slicer
                     }
 
                     // add frames of fading out of the next playlistitem, cut first part
-                    if (playlistItem.FadingBlockRight.Type == FadeType.Blue || playlistItem.FadingBlockRight.Type == FadeType.White)
+                    if (playlistItem.FadingBlockRight.Type == FadeType.FadeIn || playlistItem.FadingBlockRight.Type == FadeType.FadeOut)
                     {
                         // The right fade takes the last part of the item; with 10000 ms and a 500
                         // ms fade it starts at 9500 ms.
                         var cutFrom = playlistItem.InventoryItem.Duration - playlistItem.FadingBlockRight.Duration;
-                        var frames = lcfReader.GetFrames(cutFrom.TotalMilliseconds, playlistItem.FadingBlockRight.Duration.TotalMilliseconds, 25);
+                        var frames = lcfReader.GetFrames(cutFrom.TotalMilliseconds, playlistItem.FadingBlockRight.Duration.TotalMilliseconds, 25, 0);
                         var fadingAlgorithm = fadingAlgorithmFactory.Create(playlistItem.FadingBlockRight.Type);
                         frames = fadingAlgorithm.Apply(frames);
 
@@ -442,13 +442,13 @@ namespace SELVEVIK.Controllers.Slicer
                     {
                         // blend duration of adjacent fading of current item and next item
                         index = playlist.Items.FindIndex(item => item.Id == playlistItem.Id);
-                        var nextPlaylistItemHasAdjacentFading = index + 1 < playlist.Items.Count && playlist.Items[index + 1].FadingBlockLeft.Type == FadeType.Adjacent;
+                        var nextPlaylistItemHasAdjacentFading = index + 1 < playlist.Items.Count && playlist.Items[index + 1].FadingBlockLeft.Type == FadeType.CrossFade;
                         var fadingBlock = playlistItem.FadingBlockRight;
                         if (nextPlaylistItemHasAdjacentFading)
                         {
                             fadingBlock = playlist.Items[index + 1].FadingBlockLeft;
                         }
-                        if (fadingBlock.Type == FadeType.Adjacent)
+                        if (fadingBlock.Type == FadeType.CrossFade)
                         {
                             var nextItem = playlist.Items[index + 1];
                             ILcfReader otherLcfReader = lcfReader;
@@ -467,14 +467,14 @@ namespace SELVEVIK.Controllers.Slicer
                                     otherLcfReader.Open(otherLcfFs);
                                 }
 
-                                var adjacentFadingAlgorithm = fadingAlgorithmFactory.Create(FadeType.Adjacent);
+                                var adjacentFadingAlgorithm = fadingAlgorithmFactory.Create(FadeType.CrossFade);
                                 // Blends the last fadingBlock.Duration ms of this item with the
                                 // first fadingBlock.Duration ms of the next. The next item cuts
                                 // the same span from its own start, so the overlap is written
                                 // once.
                                 var cutFrom = playlistItem.InventoryItem.Duration.TotalMilliseconds - fadingBlock.Duration.TotalMilliseconds;
-                                var currentFrames = lcfReader.GetFrames(cutFrom, fadingBlock.Duration.TotalMilliseconds, 25);
-                                var nextFrames = otherLcfReader.GetFrames(0, fadingBlock.Duration.TotalMilliseconds, 25);
+                                var currentFrames = lcfReader.GetFrames(cutFrom, fadingBlock.Duration.TotalMilliseconds, 25, 0);
+                                var nextFrames = otherLcfReader.GetFrames(0, fadingBlock.Duration.TotalMilliseconds, 25, 0);
 
                                 var frames = adjacentFadingAlgorithm.Apply(currentFrames, nextFrames);
 
@@ -585,7 +585,7 @@ namespace SELVEVIK.Controllers.Slicer
                 // 65535 ms don't fit in a ushort.
                 var durationInMilliSeconds = (ushort)TimeSpan.FromSeconds(frameDuration).TotalMilliseconds;
 
-                lcfGenerators[wallPanel.Id].AddImage(data, durationInMilliSeconds);
+                lcfGenerators[wallPanel.Id].AddImage(data, durationInMilliSeconds, 0);
             }
         }
 

@@ -1,7 +1,6 @@
 using SELVEVIK.Common;
 using SELVEVIK.Controllers.Data;
 using SELVEVIK.Controllers.Memento;
-using SELVEVIK.Controllers.Wall.EventArgs;
 using SELVEVIK.Models;
 using System;
 using System.Collections.Generic;
@@ -495,7 +494,7 @@ namespace SELVEVIK.Controllers.Wall
                     // naming no current configuration are reset instead of linked.
                     if (foundLink == null)
                     {
-                        panel.NetworkConfigurationId = WallPanel.UnassignedNetworkConfigurationId;
+                        SetNetworkConfigurationIdOnWallPanel(panel, WallPanel.UnassignedNetworkConfigurationId);
                         continue;
                     }
 

@@ -148,7 +148,7 @@ namespace SELVEVIK.Controllers.Network.Http.Download
                     {
                         Address = this.address,
                         Port = this.port,
-                        PercentageCompleted = e.ProgressPercentage / 100
+                        PercentageCompleted = e.ProgressPercentage
                     };
 
                     this.RaiseProgressUpdateEvent(progress);

@@ -97,11 +97,11 @@ namespace SELVEVIK.Services.Status
         }
 
         /// <summary>
-        /// The postfix group is lazy and nothing follows it, so it matches as little as it can.
+        /// The postfix group takes the rest of the string after major.minor.build.
         /// </summary>
         private static Match FirmwareMatch(string version)
         {
-            return Regex.Match(version, @"(?<major>[0-9]{1,})\.(?<minor>[0-9]{1,})\.(?<build>[0-9]{1,})(?<postfix>.*?)");
+            return Regex.Match(version, @"(?<major>[0-9]{1,})\.(?<minor>[0-9]{1,})\.(?<build>[0-9]{1,})(?<postfix>.*)");
         }
 
         /// <summary>

@@ -1,0 +1,7 @@
+namespace SELVEVIK.Controllers.Slicer
+{
+    public interface IFrameGrabberFactory
+    {
+        IFrameGrabber Create(string mediaFileLocation);
+    }
+}
