@@ -121,6 +121,9 @@ namespace Telerik.Windows.Controls
         public SelectionMode SelectionMode { get { return (SelectionMode)GetValue(SelectionModeProperty); } set { SetValue(SelectionModeProperty, value); } }
         public bool IsReadOnly { get { return (bool)GetValue(IsReadOnlyProperty); } set { SetValue(IsReadOnlyProperty, value); } }
         public bool ShowGroupPanel { get { return (bool)GetValue(ShowGroupPanelProperty); } set { SetValue(ShowGroupPanelProperty, value); } }
+
+        /// <summary>The selected rows' items (the inner grid's own list).</summary>
+        public IList SelectedItems { get { return this.grid.SelectedItems; } }
     }
 
     /// <summary>

@@ -34,6 +34,7 @@ namespace SELVEVIK.Tests
         private readonly IDispatcher logic;
         private readonly PlayerThreadSeparator player;
         private readonly NetworkController network;
+        private string projectDirectory;
 
         public NetworkTests()
         {
@@ -47,6 +48,7 @@ namespace SELVEVIK.Tests
         {
             panels.ForEach(p => { if (!p.HasExited) p.Kill(); });
             logic.Invoke(network.Dispose);
+            if (projectDirectory != null) Directory.Delete(projectDirectory, true);
         }
 
         [Fact]
@@ -140,9 +142,8 @@ namespace SELVEVIK.Tests
         [Fact]
         public void ContentIsUploadedToTwoPanelsWithProgressAndCanBeCancelled()
         {
-            var data = Upload(new[] { (41361, "Upload 1"), (41362, "Upload 2") });
+            Upload(new[] { (41361, "Upload 1"), (41362, "Upload 2") });
             var progress = new List<double>();
-            network.FailedUploadingContent += (s, e) => Console.Error.WriteLine("DEBUG " + e.Exception);
             network.ProgressUploadingContent += (s, e) => progress.Add(e.TotalProgress);
             Next<EventArgs>(h => network.UploadedContent += (s, e) => h(s, e), () => network.UploadContentToPanels(UploadOptions.Project | UploadOptions.Surface | UploadOptions.Output));
             Assert.Contains(progress, p => p > 0 && p < 1);
@@ -153,7 +154,8 @@ namespace SELVEVIK.Tests
             network.UploadedContent += (s, e) => ends.Add("uploaded");
             network.FailedUploadingContent += (s, e) => ends.Add("failed");
             network.CancelledUploadingContent += (s, e) => ends.Add("cancelled");
-            network.ProgressUploadingContent += (s, e) => { if (e.Progress > 0) network.CancelContentUpload(); };
+            var cancel = true;
+            network.ProgressUploadingContent += (s, e) => { if (e.Progress > 0 && cancel) { cancel = false; network.CancelContentUpload(); } };
             logic.Invoke(() => network.UploadContentToPanels(UploadOptions.Project | UploadOptions.Surface | UploadOptions.Output));
             Until(() => ends.Count > 0);
             Thread.Sleep(1000);
@@ -225,7 +227,8 @@ namespace SELVEVIK.Tests
         /// </summary>
         private Data Upload((int Port, string Name)[] targets)
         {
-            var data = new Data(network) { ProjectDirectory = Path.Combine(Path.GetTempPath(), "SELVEVIK.NetworkTests", Guid.NewGuid().ToString()) };
+            projectDirectory = Path.Combine(Path.GetTempPath(), "SELVEVIK.NetworkTests", Guid.NewGuid().ToString());
+            var data = new Data(network) { ProjectDirectory = projectDirectory };
             data.RenderSettings.LcfFileName = "show";
             foreach (var (port, name) in targets)
             {
@@ -302,6 +305,7 @@ namespace SELVEVIK.Tests
         internal class Data : IDataControllerData
         {
             private readonly NetworkController network;
+        private string projectDirectory;
 
             public Data(NetworkController network)
             {

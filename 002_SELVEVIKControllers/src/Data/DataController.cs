@@ -573,7 +573,7 @@ namespace SELVEVIK.Controllers.Data
       packAndGoController.CreatePackage(Path.Combine(filePath, fileName.EndsWith(".zip", StringComparison.OrdinalIgnoreCase) ? fileName : fileName + ".zip"), compress);
       packAndGoController.SetProjectName(ProjectName);
       packAndGoController.AddContentFiles(MediaData.Inventory.Select(i => i.Location).ToList());
-      packAndGoController.AddOutputFolders(WallData.WallPanels.Select(p => Path.Combine(ProjectDirectory, p.PlayerName)).ToList());
+      packAndGoController.AddOutputFolders(WallData.WallPanels.Select(p => Path.Combine(ProjectDirectory, p.PlayerName)).Distinct().ToList());
       packAndGoController.AddProjectFile(project, ProjectName);
       packAndGoController.AddSurfaceFile(surface, ProjectName);
       packAndGoController.SavePackage();

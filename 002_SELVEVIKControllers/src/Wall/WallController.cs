@@ -585,7 +585,7 @@ namespace SELVEVIK.Controllers.Wall
 
             // correct to resolution for whole network configuration
             foundPanel.WidthInLeds = config.Dimension.Width;
-            // Only the LED counts change; Width, Height and position are left as they are.
+            // Setting the LED counts also sets Width and Height (count * pitch); the position stays.
             foundPanel.HeightInLeds = config.Dimension.Height;
 
             // trigger update
