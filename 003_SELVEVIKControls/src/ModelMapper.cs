@@ -10,16 +10,19 @@ namespace SELVEVIK.Controls
     public static class ModelMapper
     {
         /// <summary>
-        /// Registers the maps on AutoMapper's static Mapper; this must run before any Mapper.Map
-        /// call that uses these types.
+        /// Registers the maps on the configuration of AutoMapper's static Mapper; this must run, inside
+        /// the one Mapper.Initialize, before any Mapper.Map call that uses these types.
         /// </summary>
-        public static void AutoMap()
+        public static void AutoMap(IMapperConfigurationExpression cfg)
         {
-            Mapper.CreateMap<PlaylistItemViewModel, PlaylistItem>()
+            cfg.CreateMap<PlaylistItemViewModel, PlaylistItem>()
                 .ForMember(p => p.Thumbnail, opt => opt.Ignore());
-            Mapper.CreateMap<Playlist, PlaylistViewModel>();
-            Mapper.CreateMap<PlaylistViewModel, Playlist>();
-            Mapper.CreateMap<PlaylistItem, PlaylistItemViewModel>()
+            cfg.CreateMap<Playlist, PlaylistViewModel>();
+            cfg.CreateMap<PlaylistViewModel, Playlist>();
+            // RepetitionCount is mapped last: its setter sends the item back only when it differs
+            // from PlaylistItem, which is then already the mapped one.
+            cfg.CreateMap<PlaylistItem, PlaylistItemViewModel>()
+                .ForMember(pvm => pvm.RepetitionCount, opt => opt.SetMappingOrder(1))
                 .ForMember(pvm => pvm.PlaylistItem, opt => opt.MapFrom(p => p))
                 .ForMember(pvm => pvm.Name, opt => opt.MapFrom(p => p.InventoryItem.FileName))
                 .ForMember(pvm => pvm.Duration, opt => opt.MapFrom(p => new System.TimeSpan(p.InventoryItem.Duration.Ticks * p.RepetitionCount)))
@@ -28,26 +31,26 @@ namespace SELVEVIK.Controls
                 .ForMember(pvm => pvm.CanDecode, opt => opt.MapFrom(p => p.InventoryItem.CanDecode))
                 .ForMember(pvm => pvm.IsFound, opt => opt.MapFrom(p => p.InventoryItem.IsFound));
 
-            Mapper.CreateMap<NetworkConfiguration, FirmwareUpdateConfiguration>()
+            cfg.CreateMap<NetworkConfiguration, FirmwareUpdateConfiguration>()
                 .ForMember(f => f.Status, o => o.Ignore())
                 .ForMember(f => f.NeedsUpdate, o => o.MapFrom(n => n.IsUpdateRequired && n.IsAssigned));
 
-            Mapper.CreateMap<FirmwareUpdateConfiguration, NetworkConfiguration>()
+            cfg.CreateMap<FirmwareUpdateConfiguration, NetworkConfiguration>()
                 .ForMember(f => f.Role, n => n.Ignore());
 
-            Mapper.CreateMap<NetworkConfiguration, UploadConfiguration>()
+            cfg.CreateMap<NetworkConfiguration, UploadConfiguration>()
                 .ForMember(u => u.IsSupported, o => o.MapFrom(n => n.Revision >= new System.Version(3, 0, 0)))
                 .ForMember(u => u.IsAuthorized, o => o.MapFrom(n => n.IsAuthenticated))
                 .ForMember(u => u.IsConnected, o => o.MapFrom(n => n.IsOnline));
 
-            Mapper.CreateMap<FirmwareUpdateStatus, FirmwareUpdateConfiguration>();
-            Mapper.CreateMap<FirmwareUpdateConfiguration, FirmwareUpdateStatus>();
+            cfg.CreateMap<FirmwareUpdateStatus, FirmwareUpdateConfiguration>();
+            cfg.CreateMap<FirmwareUpdateConfiguration, FirmwareUpdateStatus>();
             
             // Self-map, so one view model can be copied onto another.
-            Mapper.CreateMap<NetworkConfigurationViewModel, NetworkConfigurationViewModel>();
-            Mapper.CreateMap<NetworkConfiguration, NetworkConfigurationViewModel>()
+            cfg.CreateMap<NetworkConfigurationViewModel, NetworkConfigurationViewModel>();
+            cfg.CreateMap<NetworkConfiguration, NetworkConfigurationViewModel>()
                 .ForMember(nvm => nvm.Configuration, opt => opt.MapFrom(n => n));
-            Mapper.CreateMap<NetworkConfigurationViewModel, NetworkConfiguration>();
+            cfg.CreateMap<NetworkConfigurationViewModel, NetworkConfiguration>();
         }
     }
 }

@@ -112,8 +112,16 @@ namespace SELVEVIK.Tests
                 network.SetDhcpOff(id, "10.0.0.5", "255.255.255.0", "10.0.0.1");
                 network.SetRotation90(id);
                 network.SynchronizeTime(id);
+                network.CheckPeriodicallyNetworkConfigurations();
             });
+            var log = new List<string>();
+            network.SendingConfigurationToPlayerFailed += (s, e) => log.Add("failed " + e.Exception);
+            network.SentConfigurationToPlayer += (s, e) => log.Add("sent");
+            player.StatusChecked += (s, e) => log.Add($"checked {e.Name} {e.Role} {e.Mode} {e.Dhcp} {e.StaticIp} {e.Rotation}");
+            player.StatusCheckingFailed += (s, e) => log.Add($"checkfailed");
+            try {
             Until(() => Stored(41341) is var c && c.Name == "Renamed" && c.Role == Role.Standalone && c.Mode == Mode.Streaming && !c.Dhcp && c.StaticIp == "10.0.0.5" && c.Rotation == 90);
+            } catch (Exception) { var c = Stored(41341); throw new Exception(string.Join("\n", log) + $"\nSTORED {c.Name} {c.Role} {c.Mode} {c.Dhcp} {c.StaticIp} {c.Rotation} {c.IsCheckingStatus} {c.IsOnline}"); }
             logic.Invoke(() => network.SetDhcpOn(id));
             Until(() => Stored(41341).Dhcp);
 

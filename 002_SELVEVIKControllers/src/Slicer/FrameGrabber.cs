@@ -18,7 +18,7 @@ namespace SELVEVIK.Controllers.Slicer
         private readonly string location;
         private readonly object sync = new object();
         private Process process;
-        private bool cancelled;
+        private volatile bool cancelled;
         private bool finished;
 
         public event EventHandler<FrameGrabbedEventArgs> FrameGrabbed;
@@ -104,6 +104,7 @@ namespace SELVEVIK.Controllers.Slicer
                 {
                     finished = true;
                     wasCancelled = cancelled;
+                    process?.Dispose();
                 }
                 (wasCancelled ? GrabbedCancelled : Grabbed)?.Invoke(this, EventArgs.Empty);
             }

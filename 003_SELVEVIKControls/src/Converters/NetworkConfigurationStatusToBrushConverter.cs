@@ -15,29 +15,29 @@ namespace SELVEVIK.Controls.Converters
         {
             if (values.Length != 1)
             {
-                return ((Enum)NetworkConfigurationStatus.Unknown).GetDescription();
+                return ((Enum)NetworkConfigurationStatus.UnassignedOffline).GetDescription();
             }
 
-            // A null value or a value of another type is treated as Unknown.
-            var status = values[0] is NetworkConfigurationStatus enumValue ? enumValue : NetworkConfigurationStatus.Unknown;
+            // A null value or a value of another type is treated as UnassignedOffline.
+            var status = values[0] is NetworkConfigurationStatus enumValue ? enumValue : NetworkConfigurationStatus.UnassignedOffline;
 
             return GetBrushFromNetworkConfigurationStatus(status);
         }
 
         private static Brush GetBrushFromNetworkConfigurationStatus(NetworkConfigurationStatus enumeration)
         {
-            // All fully opaque. Unknown and any status not listed below keep this default colour.
+            // All fully opaque. UnassignedOffline and any status not listed below keep this default colour.
             var color = Color.FromArgb(255, 204, 204, 204);
 
             switch (enumeration)
             {
-                case NetworkConfigurationStatus.NoDataAvailable:
+                case NetworkConfigurationStatus.Offline:
                     color = Color.FromArgb(255, 205, 32, 44);
                     break;
-                case NetworkConfigurationStatus.Ok:
+                case NetworkConfigurationStatus.Online:
                     color = Color.FromArgb(255, 91, 143, 34);
                     break;
-                case NetworkConfigurationStatus.BoardsAreDown:
+                case NetworkConfigurationStatus.UnassignedOnline:
                     color = Color.FromArgb(255, 233, 131, 0);
                     break;
             }

@@ -18,7 +18,7 @@ namespace SELVEVIK.Controls.Converters
                 throw new ArgumentException("UploadTypeToBooleanMatchConverter can only convert from UploadTypes");
 
             //All types
-            if ((UploadType) value == UploadType.SurfaceFile) return true;
+            if ((UploadType) value == UploadType.Surface) return true;
             // The comparison ignores case, so a parameter of "surfacefile" or "SURFACEFILE"
             // matches the same enum member.
             if (((UploadType) value).ToString().ToLower() == parameter.ToString().ToLower()) return true;

@@ -207,14 +207,13 @@ namespace SELVEVIK.Controls.UserControls
             MainController.Instance.ProjectChanged += OnProjectChanged;
             MainController.Instance.AskForSaveWanted += OnAskForSaveWanted;
             MainController.Instance.AskForSaveLocation += OnAskForSaveLocation;
-            MainController.Instance.ProjectCreated += OnProjectCreated;
             MainController.Instance.PackAndGoAction += OnPackAndGoAction;
 
             this.isProjectChanged = false;
             this.UpdateWindowTitle();
 
             this.defaultProjectDirectory = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            this.defaultProjectDirectory = Path.Combine(this.defaultProjectDirectory, @"Example Lighting\Content Manager");
+            this.defaultProjectDirectory = Path.Combine(this.defaultProjectDirectory, @"Zentevik SELVEVIK\Content Manager");
 
             this.defaultProjectName = "default";
         }
@@ -494,7 +493,7 @@ namespace SELVEVIK.Controls.UserControls
 
             var package = new SaveWorkflowPackage
             {
-                FinishedAction = SaveWorkflowPackage.Action.LoadProject
+                FinishedAction = SaveWorkflowPackage.Action.Load
             };
 
             MainController.Instance.ExecuteSaveWorkflow(package);
@@ -507,7 +506,7 @@ namespace SELVEVIK.Controls.UserControls
         {
             var package = new SaveWorkflowPackage
             {
-                FinishedAction = SaveWorkflowPackage.Action.LoadDefaultProject
+                FinishedAction = SaveWorkflowPackage.Action.OpenDefault
             };
 
             MainController.Instance.ExecuteSaveWorkflow(package);
@@ -598,7 +597,7 @@ namespace SELVEVIK.Controls.UserControls
 
             var package = new SaveWorkflowPackage
             {
-                FinishedAction = SaveWorkflowPackage.Action.LoadProject
+                FinishedAction = SaveWorkflowPackage.Action.Load
             };
 
             MainController.Instance.ExecuteSaveWorkflow(package);
@@ -611,7 +610,7 @@ namespace SELVEVIK.Controls.UserControls
         {
             var package = new SaveWorkflowPackage
             {
-                FinishedAction = SaveWorkflowPackage.Action.CloseApplication
+                FinishedAction = SaveWorkflowPackage.Action.Close
             };
 
             MainController.Instance.ExecuteSaveWorkflow(package);
@@ -636,7 +635,6 @@ namespace SELVEVIK.Controls.UserControls
             if (this.listNavigation.SelectedIndex == 0)
             {
                 this.HasPreviousApplicationView = false;
-                return;
             }
 
             if (this.listNavigation.SelectedIndex == this.listNavigation.Items.Count - 1)
@@ -845,7 +843,7 @@ namespace SELVEVIK.Controls.UserControls
         /// </summary>
         public void OnImportOnlineSurfaceCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (this.CurrentApplicationView.Id != ViewIdentifier.ContentManager)
+            if (this.CurrentApplicationView.Id != ViewIdentifier.SurfaceConfigurator)
             {
                 e.CanExecute = false;
                 return;

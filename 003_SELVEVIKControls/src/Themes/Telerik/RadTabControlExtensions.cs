@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using Telerik.Windows.Controls;
 
 namespace SELVEVIK.Controls.Themes.Telerik

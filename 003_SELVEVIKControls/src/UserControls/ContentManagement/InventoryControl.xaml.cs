@@ -139,9 +139,8 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
                 return;
             }
             
-            // Every item of each listed playlist is removed, not only the items that play this
-            // content. The playlist items go first, then the content itself.
-            foreach ( PlaylistItem item in e.Playlists.SelectMany(playlist => playlist.Items) )
+            // The playlist items that play this content go first, then the content itself.
+            foreach ( PlaylistItem item in e.Playlists.SelectMany(playlist => playlist.Items).Where(item => item.Location == e.InventoryItem.Location) )
             {
                 MainController.Instance.RemovePlaylistItem(item);
             }

@@ -71,7 +71,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
         // A tile keeps its previous thumbnail when the new item has none. The frozen copy lets the
         // image be read off the thread that created it.
         if (inventoryItem.Thumbnail != null)
-          Thumbnail = inventoryItem.Thumbnail.GetAsFrozen();
+          Thumbnail = (ImageSource)inventoryItem.Thumbnail.GetAsFrozen();
         MediaFileLocation = inventoryItem.FileName;
         CanDecode = inventoryItem.CanDecode;
         // These go through the property setters, which also toggle the "Cannot decode" and "File

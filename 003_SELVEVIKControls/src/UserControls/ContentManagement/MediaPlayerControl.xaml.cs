@@ -324,7 +324,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
         {
             switch (e.PreviewMode)
             {
-                case PreviewMode.WallSimulation:
+                case PreviewMode.Enabled:
                     SetBlurringEffectForPanels(e.WallOffset, e.WallData);
                     break;
                 default:
@@ -425,7 +425,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
             {
                 // playlistItemIndex - 1 >= 0 --> playlistIndex != 0
                 var previousPlaylistItem = playlist.Items[playlistItemIndex - 1];
-                if (previousPlaylistItem.FadingBlockRight.Type == FadeType.Crossfade)
+                if (previousPlaylistItem.FadingBlockRight.Type == FadeType.CrossFade)
                 {
                     mediaElement.FadeInDuration = previousPlaylistItem.FadingBlockRight.Duration;
                 }
@@ -435,7 +435,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
             if (playlistItem.FadingBlockRight.Type != FadeType.None)
             {
                 mediaElement.FadeOutDuration = playlistItem.FadingBlockRight.Duration;
-                if (playlistItem.FadingBlockRight.Type == FadeType.Crossfade)
+                if (playlistItem.FadingBlockRight.Type == FadeType.CrossFade)
                 {
                     mediaElement.IsFadeOutCrossfade = true;
                     // Only crossfading items raise StartedCrossfade, which starts the next cached
@@ -447,7 +447,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
             {
                 // playlistItemIndex + 1 < playlist.Items.Count --> playlistIndex != playList.Items.Count -1
                 var nextPlaylistItem = playlist.Items[playlistItemIndex + 1];
-                if (nextPlaylistItem.FadingBlockLeft.Type == FadeType.Crossfade)
+                if (nextPlaylistItem.FadingBlockLeft.Type == FadeType.CrossFade)
                 {
                     mediaElement.FadeOutDuration = nextPlaylistItem.FadingBlockLeft.Duration;
                     mediaElement.IsFadeOutCrossfade = true;

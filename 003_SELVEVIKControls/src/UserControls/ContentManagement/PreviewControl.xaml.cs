@@ -122,14 +122,14 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
         /// </summary>
         private static void OnPreviewControlUnloaded(object sender, RoutedEventArgs e)
         {
-            MainController.Instance.SetPreviewMode(PreviewMode.Empty);
+            MainController.Instance.SetPreviewMode(PreviewMode.Disabled);
         }
 
         private void OnPreviewModeChanged(object sender, PreviewModeChangedEventArgs e)
         {
             // Clipping is on unless the mode is Empty.
-            clipGrid.ClipToBounds = e.PreviewMode != PreviewMode.Empty;
-            checkPreview.IsChecked = e.PreviewMode == PreviewMode.On;
+            clipGrid.ClipToBounds = e.PreviewMode != PreviewMode.Disabled;
+            checkPreview.IsChecked = e.PreviewMode == PreviewMode.Enabled;
         }
 
         private void OnStartPlayingPreview(object sender, StartPlayingPreviewEventArgs e)
@@ -298,12 +298,12 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
 
         private void OnPreviewOff(object sender, RoutedEventArgs e)
         {
-            MainController.Instance.SetPreviewMode(PreviewMode.Empty);
+            MainController.Instance.SetPreviewMode(PreviewMode.Disabled);
         }
 
         private void OnPreviewOn(object sender, RoutedEventArgs e)
         {
-            MainController.Instance.SetPreviewMode(PreviewMode.On);
+            MainController.Instance.SetPreviewMode(PreviewMode.Enabled);
         }
 
         private void SubscribeToSeekingToSpecificPositionOnClickingTrack()

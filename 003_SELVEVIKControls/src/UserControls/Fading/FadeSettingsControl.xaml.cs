@@ -140,7 +140,7 @@ namespace SELVEVIK.Controls.UserControls.Fading
         /// </param>
         private void SetDurationInMaskedTextBox(TimeSpan value)
         {
-            this.txtDuration.Value = value.Seconds;
+            this.txtDuration.Value = value.TotalSeconds;
         }
 
         /// <summary>

@@ -2,9 +2,12 @@ namespace SELVEVIK.Controls.UserControls.Firmware
 {
     #region Using Directives
 
+    using System.Collections.Specialized;
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;
+
+    using Telerik.Windows.Controls;
 
     #endregion
 
@@ -30,8 +33,51 @@ namespace SELVEVIK.Controls.UserControls.Firmware
             }
 
             this.DataContext = context;
+            ((FirmwareControlViewModel)context).SelectedFirmwareUpdateConfigurations.CollectionChanged += this.OnSelectedConfigurationsChanged;
         }
         #endregion //Constructor
+
+        private bool isSynchronizingSelection;
+
+        /// <summary>
+        /// The panels the view model pre-selects are selected in the grid too.
+        /// </summary>
+        private void OnSelectedConfigurationsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (this.isSynchronizingSelection || e.NewItems == null)
+            {
+                return;
+            }
+
+            this.isSynchronizingSelection = true;
+            foreach (var item in e.NewItems)
+            {
+                this.gridView.SelectedItems.Add(item);
+            }
+
+            this.isSynchronizingSelection = false;
+        }
+
+        /// <summary>
+        /// The rows the user selects are the panels the view model updates.
+        /// </summary>
+        private void OnGridViewSelectionChanged(object sender, SelectionChangeEventArgs e)
+        {
+            if (this.isSynchronizingSelection)
+            {
+                return;
+            }
+
+            this.isSynchronizingSelection = true;
+            var selected = ((FirmwareControlViewModel)this.DataContext).SelectedFirmwareUpdateConfigurations;
+            selected.Clear();
+            foreach (FirmwareUpdateConfiguration configuration in this.gridView.SelectedItems)
+            {
+                selected.Add(configuration);
+            }
+
+            this.isSynchronizingSelection = false;
+        }
 
     }
 }

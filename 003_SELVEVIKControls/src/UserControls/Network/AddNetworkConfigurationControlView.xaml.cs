@@ -1,8 +1,6 @@
 using SELVEVIK.Controllers;
 using SELVEVIK.Controllers.Network;
-using SELVEVIK.ManagerGUI;
 using SELVEVIK.Models;
-using SELVEVIK.Shaders.ValueConverters;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -1,8 +1,7 @@
 using SELVEVIK.Controllers;
 using SELVEVIK.Controllers.Network;
-using SELVEVIK.ManagerGUI;
+using SELVEVIK.Controls.Windows;
 using SELVEVIK.Models;
-using SELVEVIK.Shaders.ValueConverters;
 using System;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
@@ -160,6 +159,18 @@ namespace SELVEVIK.Controls.UserControls.Network
 		/// </summary>
 		/// <param name="sender">The sender, the configuration class</param>
 		/// <param name="e">Nothing special</param>
+		/// <summary>
+		/// Asks for the panel's user name and password and logs in to the panel with them.
+		/// </summary>
+		private void OnLoginClick(object sender, RoutedEventArgs e)
+		{
+			var dialog = new UsernamePasswordDialog { Owner = Application.Current.MainWindow };
+			if (dialog.ShowDialog() == true)
+			{
+				MainController.Instance.Authenticate(this.Configuration.Configuration, dialog.UsernamePasswordDialogResult.Username, dialog.UsernamePasswordDialogResult.Password);
+			}
+		}
+
 		private void OnConfigurationChanged(object sender, PropertyChangedEventArgs e)
 		{
 			if (this.Configuration == null)

@@ -1,8 +1,6 @@
 using SELVEVIK.Controllers;
 using SELVEVIK.Controllers.Network;
-using SELVEVIK.ManagerGUI;
 using SELVEVIK.Models;
-using SELVEVIK.Shaders.ValueConverters;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -410,7 +408,7 @@ namespace SELVEVIK.Controls.UserControls.Network
 			}
 
 			// check and update mode combo box
-			this.CanChangeMode = this.EditableConfiguration.Role != Role.last || this.EditableConfiguration.Role == null;
+			this.CanChangeMode = this.EditableConfiguration.Role != Role.Slave || this.EditableConfiguration.Role == null;
 
 			// if org and edit are same return (no update from twoway binding)
 			if (this.EditableConfiguration.Role == this.OriginalNetworkConfiguration.Role)
@@ -423,15 +421,15 @@ namespace SELVEVIK.Controls.UserControls.Network
 			// A role outside these three cases sends nothing.
 			switch (this.EditableConfiguration.Role)
 			{
-				case Role.first:
+				case Role.Master:
 					MainController.Instance.SetPlayerToMaster(id);
 					break;
 
-				case Role.last:
+				case Role.Slave:
 					MainController.Instance.SetPlayerToSlave(id);
 					break;
 
-				case Role.standalone:
+				case Role.Standalone:
 					MainController.Instance.SetPlayerToStandalone(id);
 					break;
 			}
@@ -503,11 +501,11 @@ namespace SELVEVIK.Controls.UserControls.Network
 
 			switch (this.EditableConfiguration.Mode)
 			{
-				case Mode.player:
+				case Mode.Player:
 					MainController.Instance.SetModePlayer(id);
 					break;
 
-				case Mode.streaming:
+				case Mode.Streaming:
 					MainController.Instance.SetModeStreaming(id);
 					break;
 			}

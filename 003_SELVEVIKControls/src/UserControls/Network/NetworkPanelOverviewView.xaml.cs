@@ -305,15 +305,14 @@ namespace SELVEVIK.Controls.UserControls.Network
             if (supportedNetworkConfigurations.Count - 1 > 0)
             {
                 var index = supportedNetworkConfigurations.IndexOf(viewModel);
-                // The row above is preferred; removing the first row (index 0) falls back to index
-                // 0, which after removal is the row that was below it.
+                // The row above is preferred; removing the first row selects the row below it.
                 index--;
                 if (index < 0)
                 {
                     index = 0;
                 }
 
-                newSelectedItem = supportedNetworkConfigurations[index];
+                newSelectedItem = supportedNetworkConfigurations[index] == viewModel ? supportedNetworkConfigurations[index + 1] : supportedNetworkConfigurations[index];
             }
 
             // Selection moves before the item leaves the collection, so the shared data context

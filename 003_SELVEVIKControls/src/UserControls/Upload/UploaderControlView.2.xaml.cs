@@ -180,7 +180,7 @@ namespace SELVEVIK.Controls.UserControls.Upload
         }
         private void OnUploadAction(object sender, EventArgs e)
         {
-            MainController.Instance.UploadContentToPanels(UploadOptions.ServerMarkf_Screenshot_Snapshot);
+            MainController.Instance.UploadContentToPanels(UploadOptions.Project | UploadOptions.Surface | UploadOptions.Output);
         }
 
         private void OnUploadProgress(object sender, ProgressUploadingContentEventArgs e)

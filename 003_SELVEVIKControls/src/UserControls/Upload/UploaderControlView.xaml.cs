@@ -17,6 +17,7 @@ namespace SELVEVIK.Controls.UserControls.Upload
         public UploaderControlView()
         {
             InitializeComponent();
+            DataContext = new UploaderControlViewModel();
 
             // Subscriptions are made on the singleton controller, so they outlive this view until
             // the closing handler detaches them.

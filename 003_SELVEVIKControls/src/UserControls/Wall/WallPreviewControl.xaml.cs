@@ -88,12 +88,12 @@ namespace SELVEVIK.Controls.UserControls.Wall
         {
             switch(e.PreviewMode)
             {
-                case PreviewMode.Edit:
+                case PreviewMode.Disabled:
                     Opacity = 1;
                     IsHitTestVisible = true;
                     break;
 
-                case PreviewMode.Preview:
+                case PreviewMode.Enabled:
                     Opacity = 0.25;
                     IsHitTestVisible = false;
                     break;
@@ -154,8 +154,8 @@ namespace SELVEVIK.Controls.UserControls.Wall
             wallView.Width = wallData.Wall.Width;
             wallView.Height = wallData.Wall.Height;
             
-            // Rectangles are added to blurCanvas and the old ones are never cleared here, so after
-            // each change the canvas holds the panels of every earlier layout as well.
+            // The rectangles of the previous layout are cleared before the current panels are added.
+            wallView.blurCanvas.Children.Clear();
             foreach (WallPanel wallPanel in wallData.WallPanels)
             {
                 var r = new Rectangle { Width = wallPanel.Width, Height = wallPanel.Height };

@@ -151,8 +151,13 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement.Playlists
         OnPropertyChanged("RepetitionCount");
 
         // Only this setter writes back to the model. It copies this view model's values onto
-        // PlaylistItem and sends that to the controller. Because of the equality check above,
-        // assigning the current count sends nothing.
+        // PlaylistItem and sends that to the controller. Assigning the current count, or the
+        // model's own count while the model is mapped in, sends nothing.
+        if (PlaylistItem == null || PlaylistItem.RepetitionCount == value)
+        {
+          return;
+        }
+
         Mapper.Map(this, PlaylistItem);
         MainController.Instance.UpdatePlaylistItem(PlaylistItem);
       }
