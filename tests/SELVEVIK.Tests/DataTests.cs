@@ -64,6 +64,18 @@ namespace SELVEVIK.Tests
         }
 
         [Fact]
+        public void AspectMarkedEditChecksWhetherTheProjectChanged()
+        {
+            var checks = 0;
+            logic.Invoke(() =>
+            {
+                wall.AddWallPanel();
+                checks = ((NetworkTests.Data)wall.DataController).ProjectChangedChecks;
+            });
+            Assert.Equal(1, checks);
+        }
+
+        [Fact]
         public void WallEditIsUndoneAndRedone()
         {
             var counts = new List<int>();

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -23,8 +24,8 @@ namespace SELVEVIK.Tests
 {
     /// <summary>
     /// Jobs 13-20 and 22 against stand-in panels (stubs/Panel) on 127.0.0.1, each started the way
-    /// MainController starts it. DataController names WPF types and does not load under Mono, so a
-    /// small IDataControllerData (Data below) takes its place; upload and online-surface import are
+    /// MainController starts it. DataController's upload preparation reads MediaData, whose
+    /// InventoryItem names a WPF type and does not load under Mono, so a small IDataControllerData (Data below) takes its place; upload and online-surface import are
     /// tested up to that interface.
     /// </summary>
     public class NetworkTests : IDisposable
@@ -46,9 +47,9 @@ namespace SELVEVIK.Tests
 
         public void Dispose()
         {
-            panels.ForEach(p => { if (!p.HasExited) p.Kill(); });
+            panels.ForEach(p => { if (!p.HasExited) p.Kill(); p.WaitForExit(); p.Dispose(); });
             logic.Invoke(network.Dispose);
-            if (projectDirectory != null) Directory.Delete(projectDirectory, true);
+            if (Directory.Exists(projectDirectory ?? string.Empty)) Directory.Delete(projectDirectory, true);
         }
 
         [Fact]
@@ -114,14 +115,7 @@ namespace SELVEVIK.Tests
                 network.SynchronizeTime(id);
                 network.CheckPeriodicallyNetworkConfigurations();
             });
-            var log = new List<string>();
-            network.SendingConfigurationToPlayerFailed += (s, e) => log.Add("failed " + e.Exception);
-            network.SentConfigurationToPlayer += (s, e) => log.Add("sent");
-            player.StatusChecked += (s, e) => log.Add($"checked {e.Name} {e.Role} {e.Mode} {e.Dhcp} {e.StaticIp} {e.Rotation}");
-            player.StatusCheckingFailed += (s, e) => log.Add($"checkfailed");
-            try {
             Until(() => Stored(41341) is var c && c.Name == "Renamed" && c.Role == Role.Standalone && c.Mode == Mode.Streaming && !c.Dhcp && c.StaticIp == "10.0.0.5" && c.Rotation == 90);
-            } catch (Exception) { var c = Stored(41341); throw new Exception(string.Join("\n", log) + $"\nSTORED {c.Name} {c.Role} {c.Mode} {c.Dhcp} {c.StaticIp} {c.Rotation} {c.IsCheckingStatus} {c.IsOnline}"); }
             logic.Invoke(() => network.SetDhcpOn(id));
             Until(() => Stored(41341).Dhcp);
 
@@ -255,9 +249,20 @@ namespace SELVEVIK.Tests
 
         private Process Panel(int port, string name, string role = "Master")
         {
-            var process = Process.Start(new ProcessStartInfo("mono", $"\"{PanelExe}\" {port} \"{name}\" {role}") { UseShellExecute = false, RedirectStandardOutput = true });
+            var process = Process.Start(new ProcessStartInfo("mono", $"\"{PanelExe}\" {port} \"{name}\" {role}") { UseShellExecute = false });
             panels.Add(process);
-            Assert.StartsWith("listening", process.StandardOutput.ReadLine());
+            Until(() =>
+            {
+                try
+                {
+                    new TcpClient("127.0.0.1", port).Close();
+                    return true;
+                }
+                catch (SocketException)
+                {
+                    return false;
+                }
+            });
             return process;
         }
 
@@ -339,7 +344,8 @@ namespace SELVEVIK.Tests
             public void LinkWallPanelOnNetworkConfiguration(int networkConfigurationId, string wallPanelId) { }
             public void LinkNetworkConfigurationOnWallPanel(string wallPanelId, int networkConfigurationId) { }
             public void IdentifyPlayer(int networkConfigurationId) { }
-            public void CheckProjectChanged() { }
+            public int ProjectChangedChecks;
+            public void CheckProjectChanged() => ProjectChangedChecks++;
             public void ExecuteSaveWorkflow(SaveWorkflowPackage package) { }
         }
     }

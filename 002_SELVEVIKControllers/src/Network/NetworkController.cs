@@ -21,7 +21,6 @@ using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading.Tasks;
 
 namespace SELVEVIK.Controllers.Network
 {
@@ -527,7 +526,7 @@ namespace SELVEVIK.Controllers.Network
 
         private void OnAuthenticating(object sender, AuthenticationEventArgs e)
         {
-            if (Match(e.NetworkConfiguration) != null)
+            if (Match(e.NetworkConfiguration.Id, e.NetworkConfiguration.ConnectionId) != null)
             {
                 Authenticating?.Invoke(this, e);
             }
@@ -535,7 +534,7 @@ namespace SELVEVIK.Controllers.Network
 
         private void OnAuthenticated(object sender, AuthenticatedEventArgs e)
         {
-            var configuration = Match(e.NetworkConfiguration);
+            var configuration = Match(e.NetworkConfiguration.Id, e.NetworkConfiguration.ConnectionId);
             if (configuration == null) return;
 
             configuration.Mac = e.Mac;
@@ -547,7 +546,7 @@ namespace SELVEVIK.Controllers.Network
 
         private void OnUnauthenticated(object sender, AuthenticationEventArgs e)
         {
-            var configuration = Match(e.NetworkConfiguration);
+            var configuration = Match(e.NetworkConfiguration.Id, e.NetworkConfiguration.ConnectionId);
             if (configuration == null) return;
 
             configuration.IsAuthenticated = false;
@@ -558,7 +557,7 @@ namespace SELVEVIK.Controllers.Network
 
         private void OnAuthenticatingFailed(object sender, AuthenticationFailedEventArgs e)
         {
-            var configuration = Match(e.NetworkConfiguration);
+            var configuration = Match(e.NetworkConfiguration.Id, e.NetworkConfiguration.ConnectionId);
             if (configuration == null) return;
 
             configuration.IsAuthenticated = false;
@@ -574,7 +573,7 @@ namespace SELVEVIK.Controllers.Network
         /// </summary>
         private void OnStatusChecked(object sender, StatusCheckedEventArgs e)
         {
-            var configuration = NetworkData.NetworkConfigurations.FirstOrDefault(c => c.Id == e.Id && c.ConnectionId == e.ConnectionId);
+            var configuration = Match(e.Id, e.ConnectionId);
             if (configuration == null) return;
 
             Mapper.Map(e, configuration);
@@ -587,7 +586,7 @@ namespace SELVEVIK.Controllers.Network
 
         private void OnStatusCheckingFailed(object sender, StatusCheckEventArgs e)
         {
-            var configuration = NetworkData.NetworkConfigurations.FirstOrDefault(c => c.Id == e.Id && c.ConnectionId == e.ConnectionId);
+            var configuration = Match(e.Id, e.ConnectionId);
             if (configuration == null) return;
 
             configuration.IsOnline = false;
@@ -846,9 +845,9 @@ namespace SELVEVIK.Controllers.Network
             return NetworkData.NetworkConfigurations.FirstOrDefault(c => c.Id == networkConfigurationId);
         }
 
-        private NetworkConfiguration Match(NetworkConfiguration configuration)
+        private NetworkConfiguration Match(int networkConfigurationId, string connectionId)
         {
-            return NetworkData.NetworkConfigurations.FirstOrDefault(c => c.Id == configuration.Id && c.ConnectionId == configuration.ConnectionId);
+            return NetworkData.NetworkConfigurations.FirstOrDefault(c => c.Id == networkConfigurationId && c.ConnectionId == connectionId);
         }
 
         private int NextId()

@@ -155,11 +155,6 @@ namespace SELVEVIK.Controls.UserControls.Network
 		}
 
 		/// <summary>
-		/// Called when the configurations properties have changed.
-		/// </summary>
-		/// <param name="sender">The sender, the configuration class</param>
-		/// <param name="e">Nothing special</param>
-		/// <summary>
 		/// Asks for the panel's user name and password and logs in to the panel with them.
 		/// </summary>
 		private void OnLoginClick(object sender, RoutedEventArgs e)
@@ -171,6 +166,11 @@ namespace SELVEVIK.Controls.UserControls.Network
 			}
 		}
 
+		/// <summary>
+		/// Called when the configurations properties have changed.
+		/// </summary>
+		/// <param name="sender">The sender, the configuration class</param>
+		/// <param name="e">Nothing special</param>
 		private void OnConfigurationChanged(object sender, PropertyChangedEventArgs e)
 		{
 			if (this.Configuration == null)
