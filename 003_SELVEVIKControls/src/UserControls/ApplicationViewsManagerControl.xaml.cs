@@ -181,6 +181,9 @@ namespace SELVEVIK.Controls.UserControls
             {
                 this.CurrentApplicationView = this.ApplicationViews[0];
             }
+
+            // Views added after the first change no selection, so the previous/next state is updated here too.
+            this.OnApplicationViewChanged(this, null);
         }
 
         private void Initialize()
