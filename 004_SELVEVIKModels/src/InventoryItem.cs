@@ -44,12 +44,16 @@ namespace SELVEVIK.Models
             set { Duration = new TimeSpan(value); }
         }
 
+        [XmlIgnore]
         public string FramesPerSecond { get; private set; }
 
+        [XmlIgnore]
         public Size Resolution { get; private set; }
 
+        [XmlIgnore]
         public bool CanDecode { get; private set; }
 
+        [XmlIgnore]
         public bool IsFound { get; private set; }
 
         [XmlIgnore]

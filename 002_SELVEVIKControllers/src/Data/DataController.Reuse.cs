@@ -186,6 +186,7 @@ namespace SELVEVIK.Controllers.Data
             // StoreProjectFile wrote them against.
             inventoryItem.Location = GenerateAbsolutePath(Path.GetDirectoryName(projectFile), inventoryItem.Location);
             inventoryItem.UpdateMediaInformation();
+            inventoryItem.UpdateThumbnail();
 
             foreach (var playlistItem in playlistItems)
             {

@@ -758,6 +758,7 @@ namespace SELVEVIK.Controllers.Media
             // The selection is found by its index in data.Playlists and then read from
             // MediaData.Playlists at the same index, so the selected playlist comes from
             // MediaData's own list.
+            MediaData.SelectedPlaylist = null;
             if (data.SelectedPlaylist != null)
             {
                 var selectedPlaylistIndex = data.Playlists.FindIndex(p => p.Id == data.SelectedPlaylist.Id);
