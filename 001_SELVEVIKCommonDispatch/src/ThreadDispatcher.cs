@@ -8,7 +8,7 @@ namespace SELVEVIK.Common.Dispatch
     /// <summary>
     /// A dispatcher with a thread of its own that runs the queued actions one after another.
     /// </summary>
-    public class ThreadDispatcher : IDispatcher, IDisposable
+    public class ThreadDispatcher : IDispatcher
     {
         private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         private readonly Thread thread;
@@ -57,11 +57,6 @@ namespace SELVEVIK.Common.Dispatch
             {
                 ExceptionDispatchInfo.Capture(error).Throw();
             }
-        }
-
-        public void Dispose()
-        {
-            queue.CompleteAdding();
         }
 
         private void Run()

@@ -13,6 +13,8 @@ using SELVEVIK.Services;
 
 using Microsoft.Win32;
 
+using PostSharp.Aspects;
+
 using IDataController = SELVEVIK.Controllers.Data.IDataController;
 using ISurfaceMemento = SELVEVIK.Controllers.Data.ISurfaceMemento;
 using IWallController = SELVEVIK.Controllers.Wall.IWallController;

@@ -105,6 +105,11 @@ namespace SELVEVIK.Services.Web
             return await HttpCall<ConfigNetworkGetResponseContract>(c => c.GetAsync(RequestUri("/api/config/network")));
         }
 
+        public async Task<ContentAlbumsGetResponseContract> GetContentAlbums()
+        {
+            return await HttpCall<ContentAlbumsGetResponseContract>(c => c.GetAsync(RequestUri("/api/content/albums")));
+        }
+
         public async Task Identify()
         {
             await HttpCall<EmptyContract>(c => c.PutAsync(RequestUri("/api/control/identify"), new EmptyContract(), new JsonMediaTypeFormatter()));

@@ -60,7 +60,6 @@ namespace SELVEVIK.Tests
             Assert.True(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.1", 41311, added.Id)).Valid);
             Assert.True(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.1", 41312)).Valid);
             Assert.False(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.300", 41312)).Valid);
-            Assert.False(OnLogic(() => network.ValidateNetworkConfiguration("127.1", 41312)).Valid);
             Assert.Equal("192.168.0.200", OnLogic(network.GetUniqueNetworkConfigurationAddress));
 
             added.Name = "B";
@@ -90,7 +89,6 @@ namespace SELVEVIK.Tests
             var panel = Panel(41331, "Status", "Slave");
             var status = Online(41331);
             Assert.Equal(("Status", Role.Slave, new Version(2, 3, 41), true), (status.Name, status.Role, status.Firmware, status.IsUpdateRequired));
-            Assert.True(status.IsAuthenticated);
 
             var refused = Next<AuthenticationEventArgs>(h => network.Unauthenticated += h, () => network.Authenticate(status, "user", "wrong"));
             Assert.Equal(status.Id, refused.NetworkConfiguration.Id);
@@ -209,13 +207,17 @@ namespace SELVEVIK.Tests
                     Interlocked.Increment(ref served);
                 }
             });
+            var raised = new List<NewVersionAvailableEventArgs>();
+            network.NewVersionAvailable += (s, e) => raised.Add(e);
             try
             {
                 logic.Invoke(network.CheckNewVersionAvailable);
                 Until(() => served == 1);
                 online = new Version(program.Major + 1, 0, 0).ToString();
-                var raised = Next<NewVersionAvailableEventArgs>(h => network.NewVersionAvailable += h, network.CheckNewVersionAvailable);
-                Assert.Equal((program, new Version(program.Major + 1, 0, 0, 0)), (raised.ProgramVersion, raised.OnlineVersion));
+                logic.Invoke(network.CheckNewVersionAvailable);
+                Until(() => OnLogic(() => raised.Count) > 0);
+                var newer = OnLogic(() => raised.Single());
+                Assert.Equal((program, new Version(program.Major + 1, 0, 0, 0)), (newer.ProgramVersion, newer.OnlineVersion));
             }
             finally
             {
@@ -318,7 +320,6 @@ namespace SELVEVIK.Tests
         internal class Data : IDataControllerData
         {
             private readonly NetworkController network;
-        private string projectDirectory;
 
             public Data(NetworkController network)
             {

@@ -161,7 +161,9 @@ namespace SELVEVIK.Tests
             var frames = new List<byte[]> { new byte[] { 200, 100, 50 }, new byte[] { 200, 100, 50 } };
             Assert.Equal(new byte[] { 0, 0, 0 }, factory.Create(FadeType.FadeIn).Apply(frames)[0]);
             Assert.Equal(new byte[] { 0, 0, 0 }, factory.Create(FadeType.FadeOut).Apply(frames)[1]);
-            Assert.Equal(new byte[] { 200, 100, 50 }, factory.Create(FadeType.CrossFade).Apply(frames, frames)[1]);
+            var left = new List<byte[]> { frames[0], frames[0], frames[0] };
+            var right = new List<byte[]> { new byte[3], new byte[3], new byte[3] };
+            Assert.Equal(new byte[] { 100, 50, 25 }, factory.Create(FadeType.CrossFade).Apply(left, right)[1]);
         }
 
         [Fact]

@@ -863,15 +863,13 @@ namespace SELVEVIK.Controllers.Data
         RenderSettings = RenderController.RenderSettings,
       };
 
-      // convert all absolute paths into a relative path compared to the projectDirectory
+      // convert all absolute paths into the paths the written file holds
       foreach (var inventoryItem in project.Inventory)
       {
-        // Paths are made relative to the folder the file is written into. LoadProject resolves
-        // them against the folder of the project file, which is the same folder.
         inventoryItem.Location = convertLocation(inventoryItem.Location);
       }
 
-      // convert all absolute paths into a relative path compared to the projectDirectory
+      // convert all absolute paths into the paths the written file holds
       foreach (var playListItem in project.Playlists.SelectMany(playLists => playLists.Items))
       {
         playListItem.Location = convertLocation(playListItem.Location);

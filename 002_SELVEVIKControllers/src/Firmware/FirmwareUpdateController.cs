@@ -170,7 +170,7 @@ namespace SELVEVIK.Controllers.Firmware
                 uploader.UploadFailed += (s, e) => FailedUpdatingPanel(firmwareUpdateStatus, e.Exception);
                 uploader.UploadProgressUpdate += (s, e) => ProgressUploadingFirmwareToPanel(firmwareUpdateStatus, e.PercentageCompleted);
                 // UploadCompleted runs both handlers in the order they were attached: first the
-                // reboot wait is started, then UpdateSuccessful is reported.
+                // reboot wait is started, then Installing is reported.
                 uploader.UploadCompleted += (s, e) => WaitForPanelToRebootAndCheckStatus(firmwareUpdateStatus, selectedConfiguration);
 
                 ChangePanelStatus(firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus.Uploading);

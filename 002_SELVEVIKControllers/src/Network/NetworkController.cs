@@ -745,15 +745,7 @@ namespace SELVEVIK.Controllers.Network
             var configuration = Find(networkConfiguration?.Id) ?? networkConfiguration;
             try
             {
-                ContentAlbumsGetResponseContract albums;
-                using (var client = new HttpClient())
-                {
-                    client.DefaultRequestHeaders.Add("x-access-token", AuthService.Instance.GetToken(configuration.Mac));
-                    var response = await client.GetAsync(string.Format("http://{0}:{1}/api/content/albums", configuration.Address, configuration.Port));
-                    response.EnsureSuccessStatusCode();
-                    albums = await response.Content.ReadAsAsync<ContentAlbumsGetResponseContract>();
-                }
-
+                var albums = await new WebServiceFactory().Create(configuration.Address, configuration.Port, configuration.Mac).GetContentAlbums();
                 var surfaceFile = albums.Where(a => a.Surface != null).OrderBy(a => a.Surface.Date).Select(a => a.Surface.FileName).LastOrDefault();
                 if (surfaceFile == null) throw new Exception("The master panel holds no surface.");
                 logicDispatcher.BeginInvoke(() => DownloadSurface(configuration, surfaceFile));
