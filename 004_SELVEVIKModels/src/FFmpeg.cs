@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
@@ -55,26 +56,21 @@ namespace SELVEVIK.Models
             framesPerSecond = "0";
             resolution = Size.Empty;
 
-            var output = Run("ffprobe", string.Format("-v error -select_streams v:0 -show_entries stream=width,height,avg_frame_rate:format=duration -of default=noprint_wrappers=1 \"{0}\"", location));
             int width = 0, height = 0;
             double seconds = 0;
-            foreach (var line in output.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (var pair in ProbeEntries(location))
             {
-                var pair = line.Split('=');
-                if (pair.Length != 2) continue;
-                switch (pair[0])
+                switch (pair.Key)
                 {
-                    case "width": int.TryParse(pair[1], out width); break;
-                    case "height": int.TryParse(pair[1], out height); break;
-                    case "duration": double.TryParse(pair[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds); break;
+                    case "width": int.TryParse(pair.Value, out width); break;
+                    case "height": int.TryParse(pair.Value, out height); break;
+                    case "duration": double.TryParse(pair.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds); break;
                     case "avg_frame_rate":
                         // A rate such as 30000/1001 is shown as 29.97.
-                        var fraction = pair[1].Split('/');
-                        double numerator, denominator;
-                        if (fraction.Length == 2 && double.TryParse(fraction[0], NumberStyles.Float, CultureInfo.InvariantCulture, out numerator)
-                            && double.TryParse(fraction[1], NumberStyles.Float, CultureInfo.InvariantCulture, out denominator) && denominator > 0)
+                        var rate = ParseRate(pair.Value);
+                        if (rate > 0)
                         {
-                            framesPerSecond = Math.Round(numerator / denominator, 2).ToString(CultureInfo.InvariantCulture);
+                            framesPerSecond = Math.Round(rate, 2).ToString(CultureInfo.InvariantCulture);
                         }
                         break;
                 }
@@ -89,6 +85,42 @@ namespace SELVEVIK.Models
             duration = TimeSpan.FromSeconds(seconds);
             resolution = new Size(width, height);
             return true;
+        }
+
+        /// <summary>
+        /// The width, height and frame rates (avg_frame_rate, r_frame_rate) of a media file's first video stream and
+        /// the file's duration, as ffprobe prints them; an entry ffprobe does not print is missing.
+        /// </summary>
+        public static Dictionary<string, string> ProbeEntries(string location)
+        {
+            var entries = new Dictionary<string, string>();
+            var output = Run("ffprobe", string.Format("-v error -select_streams v:0 -show_entries stream=width,height,avg_frame_rate,r_frame_rate:format=duration -of default=noprint_wrappers=1 \"{0}\"", location));
+            foreach (var line in output.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var pair = line.Split(new[] { '=' }, 2);
+                if (pair.Length == 2 && !entries.ContainsKey(pair[0]))
+                {
+                    entries.Add(pair[0], pair[1]);
+                }
+            }
+
+            return entries;
+        }
+
+        /// <summary>
+        /// The frames per second of a rate such as "30000/1001" or "25"; 0 when it is unknown ("0/0") or unreadable.
+        /// </summary>
+        public static double ParseRate(string rate)
+        {
+            var parts = rate.Split('/');
+            double numerator, denominator = 1;
+            if (parts.Length > 2 || !double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out numerator)
+                || (parts.Length == 2 && !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out denominator)) || denominator <= 0)
+            {
+                return 0;
+            }
+
+            return numerator / denominator;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -60,18 +59,12 @@ namespace SELVEVIK.Controllers.Slicer
         {
             try
             {
-                var info = new Dictionary<string, string>();
-                foreach (var line in FFmpeg.Run("ffprobe", "-v error -select_streams v:0 -show_entries stream=width,height,avg_frame_rate,r_frame_rate:format=duration -of default=noprint_wrappers=1 \"" + location + "\"").Split('\n'))
-                {
-                    var pair = line.Trim().Split(new[] { '=' }, 2);
-                    if (pair.Length == 2 && !info.ContainsKey(pair[0]))
-                        info.Add(pair[0], pair[1]);
-                }
+                var info = FFmpeg.ProbeEntries(location);
                 int width = int.Parse(info["width"]), height = int.Parse(info["height"]);
-                var frameRate = ParseRate(info["avg_frame_rate"]) ?? ParseRate(info["r_frame_rate"]) ?? "25";
+                var frameRate = KnownRate(info["avg_frame_rate"]) ?? KnownRate(info["r_frame_rate"]) ?? "25";
                 double duration;
                 TotalDuration = double.TryParse(info.ContainsKey("duration") ? info["duration"] : null, NumberStyles.Float, CultureInfo.InvariantCulture, out duration) ? duration : 0;
-                var frameDuration = 1 / ParseDouble(frameRate);
+                var frameDuration = 1 / FFmpeg.ParseRate(frameRate);
 
                 lock (sync)
                 {
@@ -113,16 +106,9 @@ namespace SELVEVIK.Controllers.Slicer
         /// <summary>
         /// Returns a rate such as "30000/1001" as given, or null when it is unknown ("0/0").
         /// </summary>
-        private static string ParseRate(string rate)
+        private static string KnownRate(string rate)
         {
-            return rate != null && ParseDouble(rate) > 0 ? rate : null;
-        }
-
-        private static double ParseDouble(string rate)
-        {
-            var parts = rate.Split('/');
-            var value = double.Parse(parts[0], CultureInfo.InvariantCulture);
-            return parts.Length == 2 ? value / double.Parse(parts[1], CultureInfo.InvariantCulture) : value;
+            return rate != null && FFmpeg.ParseRate(rate) > 0 ? rate : null;
         }
 
         private static bool ReadFully(System.IO.Stream stream, byte[] buffer)
