@@ -64,7 +64,8 @@ namespace SELVEVIK.Tests
 
             added.Name = "B";
             added.Port = 41312;
-            var updated = Next<NetworkConfigurationUpdatedEventArgs>(h => network.NetworkConfigurationUpdated += h, () => network.UpdateNetworkConfiguration(added)).NetworkConfiguration;
+            // The failed login to the first address may still report the entry as it was, so wait for the new port.
+            var updated = Next<NetworkConfigurationUpdatedEventArgs>(h => network.NetworkConfigurationUpdated += (s, e) => { if (e.NetworkConfiguration.Port == 41312) h(s, e); }, () => network.UpdateNetworkConfiguration(added)).NetworkConfiguration;
             Assert.Equal(("B", (ushort)41312), (updated.Name, updated.Port));
             Next<NetworkConfigurationRemovedEventArgs>(h => network.NetworkConfigurationRemoved += h, () => network.RemoveNetworkConfiguration(added));
             Assert.Empty(OnLogic(() => network.NetworkData.NetworkConfigurations.ToList()));
