@@ -37,7 +37,9 @@ namespace SELVEVIK.Controllers
                 .ForMember(n => n.Mode, opt => opt.MapFrom(p => Enum.Parse(typeof(Mode), p.Mode)));
 
             cfg.CreateMap<DiscoverPanel, DiscoveredPanelEventArgs>();
-            cfg.CreateMap<Panel, StatusCheckedEventArgs>();
+            cfg
+                .CreateMap<Panel, StatusCheckedEventArgs>()
+                .ForMember(e => e.Revision, opt => opt.MapFrom(p => new Version((int)p.Revision, 0, 0)));
         }
     }
 }

@@ -22,6 +22,8 @@ namespace SELVEVIK.Models
         {
             Port = 80;
             Dimension = Size.Empty;
+            // The status service speaks revision 3 only; discovery may report an older panel.
+            Revision = new Version(3, 0, 0);
         }
 
         public int Id { get; set; }

@@ -32,8 +32,8 @@ namespace SELVEVIK.Panel
 
     public class PanelApi
     {
-        // The values of AuthService.DefaultCredential in the program.
-        private const string UserName = "<USERNAME>", Password = "<PASSWORD>";
+        // The values of AuthService.DefaultCredential in the program; the password may be changed at start.
+        public const string UserName = "<USERNAME>", DefaultPassword = "<PASSWORD>";
         private static readonly TimeSpan RebootTime = TimeSpan.FromSeconds(4), IdentifyTime = TimeSpan.FromSeconds(10);
         private static readonly string[] Roles = { "Master", "Slave", "Standalone" }, Modes = { "Player", "Streaming" };
 
@@ -42,6 +42,7 @@ namespace SELVEVIK.Panel
         private readonly Dictionary<string, (byte[] Data, DateTime On)> files = new Dictionary<string, (byte[], DateTime)>();
         private readonly List<Dictionary<string, string>> albums = new List<Dictionary<string, string>>();
         private readonly byte[] mac;
+        private readonly string password;
         private string name, role, mode = "Player", firmware;
         private string staticAddress = "127.0.0.1", staticGateway = "127.0.0.1", staticNetmask = "255.0.0.0";
         private bool dhcp = true;
@@ -49,8 +50,9 @@ namespace SELVEVIK.Panel
         private TimeSpan clockOffset;
         private DateTime identifyUntil, offlineUntil;
 
-        public PanelApi(string name, string role, byte[] mac, string firmware)
+        public PanelApi(string name, string role, byte[] mac, string firmware, string password)
         {
+            this.password = password;
             this.name = name;
             this.role = role;
             this.mac = mac;
@@ -134,7 +136,7 @@ namespace SELVEVIK.Panel
 
         private Reply Login(JObject body)
         {
-            if ((string)body["username"] != UserName || (string)body["password"] != Password)
+            if ((string)body["username"] != UserName || (string)body["password"] != password)
             {
                 return Reply.Json(401, new { error = "Invalid credentials." });
             }

@@ -26,7 +26,7 @@ namespace SELVEVIK.Panel
         {
             if (args.Length < 1 || !ushort.TryParse(args[0], out var port))
             {
-                Console.Error.WriteLine("usage: SELVEVIK.Panel.exe <port> [name] [role] [mac] [firmware]");
+                Console.Error.WriteLine("usage: SELVEVIK.Panel.exe <port> [name] [role] [mac] [firmware] [password]");
                 Environment.ExitCode = 2;
                 return;
             }
@@ -35,7 +35,8 @@ namespace SELVEVIK.Panel
                 args.Length > 1 ? args[1] : "Panel " + port,
                 args.Length > 2 ? args[2] : "Master",
                 args.Length > 3 ? ParseMac(args[3]) : new byte[] { 2, 0, 0, 0, (byte)(port >> 8), (byte)port },
-                args.Length > 4 ? args[4] : "2.3.41");
+                args.Length > 4 ? args[4] : "2.3.41",
+                args.Length > 5 ? args[5] : PanelApi.DefaultPassword);
 
             var discovery = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             discovery.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);

@@ -60,7 +60,7 @@ namespace SELVEVIK.Tests
             Assert.True(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.1", 41311, added.Id)).Valid);
             Assert.True(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.1", 41312)).Valid);
             Assert.False(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.300", 41312)).Valid);
-            Assert.Equal("192.168.0.200", OnLogic(network.GetUniqueNetworkConfigurationAddress));
+            Assert.Equal("127.0.0.2", OnLogic(network.GetUniqueNetworkConfigurationAddress));
 
             added.Name = "B";
             added.Port = 41312;
@@ -88,8 +88,11 @@ namespace SELVEVIK.Tests
         public void LoginAndStatusChecksReportThePanel()
         {
             var panel = Panel(41331, "Status", "Slave");
+            var revisions = new List<Version>();
+            player.StatusChecked += (s, e) => revisions.Add(e.Revision);
             var status = Online(41331);
             Assert.Equal(("Status", Role.Slave, new Version(2, 3, 41), true), (status.Name, status.Role, status.Firmware, status.IsUpdateRequired));
+            Assert.Equal((new Version(3, 0, 0), new Version(3, 0, 0)), (OnLogic(() => revisions.First()), status.Revision));
 
             var refused = Next<AuthenticationEventArgs>(h => network.Unauthenticated += h, () => network.Authenticate(status, "user", "wrong"));
             Assert.Equal(status.Id, refused.NetworkConfiguration.Id);
@@ -97,6 +100,18 @@ namespace SELVEVIK.Tests
             logic.Invoke(network.CheckPeriodicallyNetworkConfigurations);
             panel.Kill();
             Until(() => !Stored(41331).IsOnline);
+        }
+
+        [Fact]
+        public void APanelWithAChangedPasswordIsOnlineAndCanBeLoggedInTo()
+        {
+            Panel(41332, "Changed", "Master", "changed");
+            logic.Invoke(() => network.AddNetworkConfiguration("Panel", "127.0.0.1", 41332));
+            Until(() => Stored(41332) is var c && c.IsOnline && !c.IsAuthenticated && !c.IsCheckingStatus);
+
+            var user = SELVEVIK.Services.Web.AuthService.Instance.DefaultCredential.UserName;
+            logic.Invoke(() => network.Authenticate(Stored(41332), user, "changed"));
+            Until(() => Stored(41332) is var c && c.IsAuthenticated && c.Name == "Changed");
         }
 
         [Fact]
@@ -250,9 +265,10 @@ namespace SELVEVIK.Tests
             return data;
         }
 
-        private Process Panel(int port, string name, string role = "Master")
+        private Process Panel(int port, string name, string role = "Master", string password = null)
         {
-            var process = Process.Start(new ProcessStartInfo("mono", $"\"{PanelExe}\" {port} \"{name}\" {role}") { UseShellExecute = false });
+            var changed = password == null ? string.Empty : $" 02-00-00-00-{port >> 8:X2}-{port & 255:X2} 2.3.41 {password}";
+            var process = Process.Start(new ProcessStartInfo("mono", $"\"{PanelExe}\" {port} \"{name}\" {role}{changed}") { UseShellExecute = false });
             panels.Add(process);
             Until(() =>
             {

@@ -311,7 +311,7 @@ namespace SELVEVIK.Controllers.Data
       // The default surface has exactly one network configuration and one wall panel. The player
       // name of that panel is the default prefix followed by 1.
       var networkData = new NetworkData();
-      networkData.NetworkConfigurations.Add(new NetworkConfiguration {Address = "192.168.0.200"});
+      networkData.NetworkConfigurations.Add(new NetworkConfiguration {Address = Network.NetworkController.DefaultPlayerAddress});
       NetworkController.ImportNetworkData(networkData);
 
       var wallData = new WallData();

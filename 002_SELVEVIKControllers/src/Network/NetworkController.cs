@@ -152,11 +152,21 @@ namespace SELVEVIK.Controllers.Network
         }
 
         /// <summary>
-        /// Counts up the last octet from the default surface's 192.168.0.200.
+        /// The address of a new project's player: the appSetting DefaultPlayerAddress, else 192.168.0.200.
+        /// </summary>
+        public static string DefaultPlayerAddress
+        {
+            get { return ConfigurationManager.AppSettings["DefaultPlayerAddress"] ?? "192.168.0.200"; }
+        }
+
+        /// <summary>
+        /// Counts up the last octet from DefaultPlayerAddress.
         /// </summary>
         public string GetUniqueNetworkConfigurationAddress()
         {
-            return Enumerable.Range(0, 254).Select(i => "192.168.0." + ((199 + i) % 254 + 1))
+            var prefix = DefaultPlayerAddress.Substring(0, DefaultPlayerAddress.LastIndexOf('.') + 1);
+            var first = int.Parse(DefaultPlayerAddress.Substring(prefix.Length));
+            return Enumerable.Range(0, 254).Select(i => prefix + ((first - 1 + i) % 254 + 1))
                 .FirstOrDefault(a => NetworkData.NetworkConfigurations.All(c => c.Address != a));
         }
 
@@ -549,6 +559,8 @@ namespace SELVEVIK.Controllers.Network
             var configuration = Match(e.NetworkConfiguration.Id, e.NetworkConfiguration.ConnectionId);
             if (configuration == null) return;
 
+            // A panel that answers 401 is reached; only its password has been changed.
+            configuration.IsOnline = true;
             configuration.IsAuthenticated = false;
             configuration.IsCheckingStatus = false;
             RaiseUpdated(configuration);

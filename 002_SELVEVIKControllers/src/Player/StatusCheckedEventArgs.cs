@@ -21,6 +21,7 @@ namespace SELVEVIK.Controllers.Player
         public bool HasRemote { get; set; }
         public bool HasFactoryData { get; set; }
         public Version Firmware { get; set; }
+        public Version Revision { get; set; }
         public bool IsOfficial { get; set; }
         public bool IsIdentifying { get; set; }
         public bool CanStream { get; set; }
