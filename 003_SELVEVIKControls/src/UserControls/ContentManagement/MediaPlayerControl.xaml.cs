@@ -324,7 +324,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
         {
             switch (e.PreviewMode)
             {
-                case PreviewMode.Enabled:
+                case PreviewMode.Disabled:
                     SetBlurringEffectForPanels(e.WallOffset, e.WallData);
                     break;
                 default:
