@@ -17,10 +17,9 @@ namespace SELVEVIK.Tests
 {
     /// <summary>
     /// Jobs 5, 6 and 21 through DataController, wired to the wall and network controllers as
-    /// MainController wires them. MediaController and MediaData name WPF types and do not load under
-    /// Mono, and DataController.CheckProjectChanged reads MediaData: so the wall and network
-    /// controllers report their edits to NetworkTests.Data, and pack and go is tested from the
-    /// PackAndGoThreadSeparator on.
+    /// MainController wires them, without a MediaController: DataController.CheckProjectChanged reads
+    /// MediaData, so the wall and network controllers report their edits to NetworkTests.Data, and
+    /// pack and go is tested from the PackAndGoThreadSeparator on.
     /// </summary>
     public class DataTests : IDisposable
     {

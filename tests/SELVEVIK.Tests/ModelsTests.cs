@@ -7,7 +7,6 @@ using Xunit;
 
 namespace SELVEVIK.Tests
 {
-    // Playlist expansion and seek read InventoryItem, which holds a BitmapSource and so does not load under Mono.
     public class ModelsTests
     {
         [Fact]

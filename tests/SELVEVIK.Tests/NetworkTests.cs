@@ -10,6 +10,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using AutoMapper;
+using HarmonyLib;
 using SELVEVIK.Common;
 using SELVEVIK.Common.Dispatch;
 using SELVEVIK.Controllers;
@@ -24,9 +25,8 @@ namespace SELVEVIK.Tests
 {
     /// <summary>
     /// Jobs 13-20 and 22 against stand-in panels (stubs/Panel) on 127.0.0.1, each started the way
-    /// MainController starts it. DataController's upload preparation reads MediaData, whose
-    /// InventoryItem names a WPF type and does not load under Mono, so a small IDataControllerData (Data below) takes its place; upload and online-surface import are
-    /// tested up to that interface.
+    /// MainController starts it. A small IDataControllerData (Data below) takes the place of
+    /// DataController's upload preparation; upload and online-surface import are tested up to that interface.
     /// </summary>
     public class NetworkTests : IDisposable
     {
@@ -331,7 +331,7 @@ namespace SELVEVIK.Tests
         }
 
         /// <summary>
-        /// Stands in for DataController (which does not load under Mono) with the project data that
+        /// Stands in for DataController with the project data that
         /// uploading, importing the online surface and the firmware update read.
         /// </summary>
         internal class Data : IDataControllerData
@@ -387,8 +387,12 @@ namespace SELVEVIK.Tests
                 }
 
                 Mapper.Initialize(ModelMapper.AutoMap);
+                // Mono's Freezable.Freeze is not implemented; the stand-in PresentationCore's thumbnails need no freezing.
+                new Harmony("SELVEVIK.Tests").Patch(typeof(System.Windows.Freezable).GetMethod(nameof(System.Windows.Freezable.Freeze), Type.EmptyTypes), new HarmonyMethod(typeof(Start), nameof(Skip)));
                 started = true;
             }
         }
+
+        private static bool Skip() => false;
     }
 }

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using SELVEVIK.Controllers.Network;
 using SELVEVIK.Controllers.Player;
-using SELVEVIK.Controllers.Preview;
 using SELVEVIK.Controllers.Render;
 using SELVEVIK.Controllers.Slicer;
 using SELVEVIK.Controllers.Wall;
@@ -16,10 +15,8 @@ using Xunit;
 namespace SELVEVIK.Tests
 {
     /// <summary>
-    /// Jobs 9 (wall offsets), 10 and 12. InventoryItem and MediaData name BitmapSource and do not
-    /// load under Mono, so MediaController, the preview's playback and RenderController.StartRendering
-    /// are not run here, and the slicer is run on a playlist item without fades or repetitions (those
-    /// read or clone its InventoryItem).
+    /// Jobs 10 and 12 from their parts; ContentTests renders through MainController. The slicer is run
+    /// on a playlist item without fades or repetitions.
     /// </summary>
     public class RenderTests : IDisposable
     {
@@ -212,24 +209,6 @@ namespace SELVEVIK.Tests
             wall.ImportWallData(imported);
 
             Assert.False(wall.WallData.WallPanels.Single().IsNetworkConfigurationAssigned);
-        }
-
-        [Fact]
-        public void VirtualFrameIsAutoSizedToThePanels()
-        {
-            var data = new NetworkTests.Data(null);
-            data.WallData.WallPanels.Add(new WallPanel { X = 100, Y = 50, Width = 200, Height = 100 });
-            data.WallData.WallPanels.Add(new WallPanel { X = 300, Y = 80, Width = 200, Height = 100 });
-            var preview = new PreviewController { DataController = data };
-            var offset = new WallOffset { PlaylistId = 4 };
-            preview.SetPreviewMode(PreviewMode.Enabled);
-            preview.UpdateOrAddWallOffset(offset);
-
-            preview.AutoSizeVirtualFrame(offset);
-
-            var sized = preview.WallOffsetData.WallOffsets.Single();
-            Assert.Equal(new System.Windows.Vector(100, 50), sized.Offset);
-            Assert.Equal(new System.Windows.Size(400, 130), sized.Size);
         }
 
         private static WallController NewWallController(out NetworkController network)

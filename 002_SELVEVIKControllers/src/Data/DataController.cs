@@ -454,9 +454,9 @@ namespace SELVEVIK.Controllers.Data
     {
       projectLocation = Path.GetFullPath(projectLocation);
 
-      if (!projectLocation.EndsWith("\\"))
+      if (!projectLocation.EndsWith(Path.DirectorySeparatorChar.ToString()))
       {
-        projectLocation += "\\";
+        projectLocation += Path.DirectorySeparatorChar;
       }
 
       // %AppData% stands for the machine-wide common application data folder, not the user's
@@ -469,7 +469,8 @@ namespace SELVEVIK.Controllers.Data
 
       // Path.Combine returns an absolute location unchanged. GetFullPath collapses ".." segments,
       // so project "C:\Shows\Demo" and "..\Media\a.wmv" give "C:\Shows\Media\a.wmv".
-      location = Path.GetFullPath(Path.Combine(projectLocation, location));
+      // The stored backslashes become the separator of the system that loads the project.
+      location = Path.GetFullPath(Path.Combine(projectLocation, location.Replace('\\', Path.DirectorySeparatorChar)));
       return location;
     }
 
