@@ -164,8 +164,9 @@ namespace SELVEVIK.Controllers.Network
         /// </summary>
         public string GetUniqueNetworkConfigurationAddress()
         {
-            var prefix = DefaultPlayerAddress.Substring(0, DefaultPlayerAddress.LastIndexOf('.') + 1);
-            var first = int.Parse(DefaultPlayerAddress.Substring(prefix.Length));
+            var address = DefaultPlayerAddress;
+            var prefix = address.Substring(0, address.LastIndexOf('.') + 1);
+            var first = int.Parse(address.Substring(prefix.Length));
             return Enumerable.Range(0, 254).Select(i => prefix + ((first - 1 + i) % 254 + 1))
                 .FirstOrDefault(a => NetworkData.NetworkConfigurations.All(c => c.Address != a));
         }
