@@ -328,7 +328,7 @@ namespace SELVEVIK.Controllers.Wall
             // --> everything ok, start the assignment process
 
             // unlink wallpanel from the old network configuration
-            DataController.LinkWallPanelOnNetworkConfiguration(panel.NetworkConfigurationId, null);
+            DataController.LinkWallPanelOnNetworkConfiguration(wallPanel.NetworkConfigurationId, null);
 
             // unassign any old wall panel which is related to the targeted network configuration
             var associated = WallData.WallPanels.FindAll((p) => p.NetworkConfigurationId == configuration.Id);
