@@ -307,8 +307,9 @@ namespace SELVEVIK.Controllers.PackAndGo
             }
             catch (Exception exception)
             {
-                // Every failure lands here, including the one Cancel causes. The partial archive
-                // is closed, then deleted.
+                // Every failure lands here, including the one Cancel causes. The source stream of
+                // the failed copy and the partial archive are closed, then the archive is deleted.
+                this.currentSourceFileStream?.Close();
                 try
                 {
                     this.zipOutputStream.Close();
@@ -419,6 +420,9 @@ namespace SELVEVIK.Controllers.PackAndGo
             // instance.
             this.progressCalculationTimer.Elapsed -= this.OnProgressTimerElapsed;
             this.progressCalculationTimer.Stop();
+            this.progressCalculationTimer.Dispose();
+            // A package created but not saved still holds its archive file open.
+            this.zipOutputStream?.Close();
         }
 
         private void RaiseStartingPackingEvent(EventArgs e)
