@@ -57,9 +57,7 @@ namespace SELVEVIK.Tests
             main.PlaylistSelectionChanged += (s, e) => selections.Add(e.Playlist);
             main.WallPanelAdded += (s, e) => panels.Add(e.WallPanel);
             main.NetworkConfigurationAdded += (s, e) => players.Add(e.NetworkConfiguration);
-            var package = Next<SaveWorkflowPackageEventArgs>(h => main.AskForSaveWanted += h, () => main.ExecuteSaveWorkflow(new SaveWorkflowPackage { FinishedAction = SaveWorkflowPackage.Action.New })).Package;
-            package.SaveWanted = false;
-            Next<EventArgs>(h => main.ProjectCreated += (s, e) => h(s, e), () => main.ExecuteSaveWorkflow(package));
+            Next<EventArgs>(h => main.ProjectCreated += (s, e) => h(s, e), () => main.ExecuteSaveWorkflow(new SaveWorkflowPackage { FinishedAction = SaveWorkflowPackage.Action.New }));
 
             Assert.Equal(playlists.Single().Id, selections.Single().Id);
             Assert.Equal("Output1", panels.Single().PlayerName);

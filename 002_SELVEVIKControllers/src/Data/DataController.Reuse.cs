@@ -593,12 +593,12 @@ namespace SELVEVIK.Controllers.Data
       if (!IsProjectChanged)
       {
         // if the project has not changed but also does not exist anymore, stop treating the lost project as a saved file
-        if (!IsProjectChanged && !File.Exists(ProjectFileLocation))
+        if (!IsProjectChanged && IsProjectSaved && !File.Exists(ProjectFileLocation))
         {
-          // File.Exists returns false for an empty location, so an unsaved, unchanged project also
-          // takes this branch. Clearing the location makes IsProjectSaved false, and the method
-          // continues to the save question instead of returning. A wanted save will therefore ask
-          // for a new location.
+          // An unsaved project has an empty location and goes to the last branch instead.
+          // Clearing the location makes IsProjectSaved false, and the method continues to the
+          // save question instead of returning. A wanted save will therefore ask for a new
+          // location.
           ProjectFileLocation = string.Empty;
           //                                               ^^^^^^^^^^^^^
           //                                                Be careful, this is essential for it to work
