@@ -459,7 +459,10 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
         private void OnStartedCrossfade(object sender, EventArgs e)
         {
             // The next element is always at the head of the cache; removing and then adding the
-            // handler guarantees it is subscribed exactly once.
+            // handler guarantees it is subscribed exactly once. Past the last item the cache is
+            // empty, and the element just fades out.
+            if (Cache.Count == 0)
+                return;
             FadingMediaElement nextFadingMediaElement = Cache.Peek();
             nextFadingMediaElement.MediaEnded -= this.OnPlayingMediaEnded;
             nextFadingMediaElement.MediaEnded += this.OnPlayingMediaEnded;

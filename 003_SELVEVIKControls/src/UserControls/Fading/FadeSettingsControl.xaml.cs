@@ -168,7 +168,13 @@ namespace SELVEVIK.Controls.UserControls.Fading
         {
             // The limit follows the chosen type: a crossfade is capped by
             // MaximumCrossFadeDuration, fade in and fade out by MaximumDuration. Both are 0 until
-            // assigned, so they must be set before a type is picked.
+            // assigned, so they must be set before a type is picked. A cleared selection adds
+            // nothing and leaves the limit as it is.
+            if (e.AddedItems.Count == 0)
+            {
+                return;
+            }
+
             this.txtDuration.Maximum = (FadeType)e.AddedItems[0] == FadeType.CrossFade
                                          ? this.MaximumCrossFadeDuration
                                          : this.MaximumDuration;  

@@ -133,8 +133,8 @@ namespace SELVEVIK.Controls.UserControls.LCF
         {
             var result = new List<byte>();
             int index = 0;
-            for (int row = 0; row < Resolution.Height; row++)
-                for (int pixel = 0; pixel < Resolution.Width; pixel++)
+            for (int row = 0; row < (int)Resolution.Height; row++)
+                for (int pixel = 0; pixel < (int)Resolution.Width; pixel++)
                     for (int val = 0; val < 3; val++)
                     {
                         // A step of 3 reaches the same channel of the neighbouring pixel in the
@@ -152,8 +152,8 @@ namespace SELVEVIK.Controls.UserControls.LCF
         {
             var result = new List<byte>();
             int index = 0;
-            for (int row = 0; row < Resolution.Height; row++)
-                for (int pixel = 0; pixel < Resolution.Width; pixel++)
+            for (int row = 0; row < (int)Resolution.Height; row++)
+                for (int pixel = 0; pixel < (int)Resolution.Width; pixel++)
                     for (int val = 0; val < 3; val++)
                     {
                         // A step of 3*Width reaches the same channel one row up or down.
