@@ -45,7 +45,7 @@ namespace SELVEVIK.Controls.UserControls
 		/// Attached property giving the header width for all LabeledTextBox children of a panel.
 		/// </summary>
 		public static readonly DependencyProperty HeaderWidthProperty =
-			DependencyProperty.RegisterAttached("HeaderWidth", typeof(double), typeof(LabeledTextBox), new UIPropertyMetadata(0.0, OnHeaderWidthChanged));
+			DependencyProperty.RegisterAttached("HeaderWidth", typeof(double), typeof(LabeledTextBox), new UIPropertyMetadata(double.NaN, OnHeaderWidthChanged));
 
 		/// <summary>
 		/// Is called when the HeaderWidthProperty is changed on any UI element.
@@ -109,7 +109,7 @@ namespace SELVEVIK.Controls.UserControls
 		/// Attached property giving the text width for all LabeledTextBox children of a panel.
 		/// </summary>
 		public static readonly DependencyProperty TextWidthProperty =
-			DependencyProperty.RegisterAttached("TextWidth", typeof(double), typeof(LabeledTextBox), new UIPropertyMetadata(0.0, OnTextWidthChanged));
+			DependencyProperty.RegisterAttached("TextWidth", typeof(double), typeof(LabeledTextBox), new UIPropertyMetadata(double.NaN, OnTextWidthChanged));
 
 		/// <summary>
 		/// Is called when the TextWidthProperty is changed on any UI element.
@@ -265,8 +265,8 @@ namespace SELVEVIK.Controls.UserControls
 			if (!(Parent is Panel))
 				return;
 
-			// A panel that never had the attached widths set returns their 0.0 default here, and
-			// that value is passed on like any other.
+			// A panel that never had the attached widths set returns their NaN default here, which
+			// leaves the children's own widths as they are.
 			SetWidthTextForAllChildren(Parent as Panel, GetTextWidth(Parent));
 			SetWidthHeaderForAllChildren(Parent as Panel, GetHeaderWidth(Parent));
 		}

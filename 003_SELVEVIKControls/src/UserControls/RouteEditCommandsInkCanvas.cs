@@ -85,9 +85,9 @@ namespace SELVEVIK.Controls.UserControls
 			foreach (var item in selected)
 			{
 				var zIndex = Panel.GetZIndex(item);
-				// Only values above 10000 are lowered, so an item never raised is not pushed below
-				// its original index.
-				if (zIndex > 10000)
+				// Only values of 10000 and above are lowered, so an item never raised is not pushed
+				// below its original index.
+				if (zIndex >= 10000)
 				{
 					Panel.SetZIndex(item, zIndex - 10000);
 				}

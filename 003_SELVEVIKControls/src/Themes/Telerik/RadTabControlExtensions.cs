@@ -17,12 +17,20 @@ namespace SELVEVIK.Controls.Themes.Telerik
         {
             // The cast means this property may only be set on a RadTabControl.
             var radTabControl = (RadTabControl)d;
-            radTabControl.ItemReordered += (s, e) =>
+            // One handler per control, which reads the control's current command, so a replaced
+            // or cleared command is never run.
+            radTabControl.ItemReordered -= OnItemReordered;
+            radTabControl.ItemReordered += OnItemReordered;
+        }
+
+        private static void OnItemReordered(object sender, RoutedEventArgs e)
+        {
+            // The command runs with the reorder event args as its parameter.
+            var command = GetReorderedCommand((RadTabControl)sender);
+            if (command != null)
             {
-                // The command runs with the reorder event args as its parameter.
-                var command = (ICommand)args.NewValue;
                 command.Execute(e);
-            };
+            }
         }
 
         /// <summary>
