@@ -83,14 +83,14 @@ namespace SELVEVIK.Controls.Windows
 
     private static Version GetApplicationVersion()
     {
-      var assembly = Assembly.GetExecutingAssembly();
+      var assembly = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
       var assemblyName = assembly.GetName();
       return assemblyName.Version;
     }
 
     private static FileVersionInfo GetApplicationFileVersionInfo()
     {
-      var assembly = Assembly.GetExecutingAssembly();
+      var assembly = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
       // This reads the file on disk at the assembly's location rather than the loaded metadata.
       var fileVersionInfo = FileVersionInfo.GetVersionInfo(assembly.Location);
       return fileVersionInfo;

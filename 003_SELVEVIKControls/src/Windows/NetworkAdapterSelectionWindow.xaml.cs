@@ -146,7 +146,12 @@ namespace SELVEVIK.Controls.Windows
         /// <param name="e">The <see cref="MouseButtonEventArgs"/> instance containing the event data.</param>
         private void OnDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            // Double click with nothing selected still returns true with NetworkAdapter null.
+            // A double click with nothing selected leaves the dialog open.
+            if (listAvailableAdapters.SelectedItem == null)
+            {
+                return;
+            }
+
             FillSelectedNetworkAdapter();
 
             DialogResult = true;

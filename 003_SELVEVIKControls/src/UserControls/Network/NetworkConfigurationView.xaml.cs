@@ -260,16 +260,14 @@ namespace SELVEVIK.Controls.UserControls.Network
 			else
 			{
 				// The same Id means the same panel. The existing copy is kept so edits in progress
-				// survive a refresh of the original.
-				if (this.OriginalNetworkConfiguration != null && this.EditableConfiguration != null && this.OriginalNetworkConfiguration.Id == this.EditableConfiguration.Id)
+				// survive a refresh of the original; while not editing, the re-copy below refreshes it.
+				if (this.OriginalNetworkConfiguration == null || this.EditableConfiguration == null || this.OriginalNetworkConfiguration.Id != this.EditableConfiguration.Id)
 				{
-					return;
+					// AutoMapper builds a separate copy, so two-way bindings never write into the
+					// original.
+					this.EditableConfiguration = AutoMapper.Mapper.Map<NetworkConfigurationViewModel>(newConfig);
+					this.IsEditing = false;
 				}
-
-				// AutoMapper builds a separate copy, so two-way bindings never write into the
-				// original.
-				this.EditableConfiguration = AutoMapper.Mapper.Map<NetworkConfigurationViewModel>(newConfig);
-				this.IsEditing = false;
 			}
 
 			// A null argument is enough here. While not editing, this re-copies the original.
