@@ -18,9 +18,9 @@ namespace SELVEVIK.Controls.Converters
             // The suffix selects the normal or hover variant, so both keys must exist for each
             // role.
             var resourceSize = "org";
-            // Any parameter other than "true" (any case), such as "false" or "1", gives the normal
-            // icon.
-            if (string.Equals(parameter.ToString().ToLower(), "true"))
+            // Any parameter other than "true" (any case), such as "false", "1" or none, gives the
+            // normal icon.
+            if (string.Equals(parameter?.ToString().ToLower(), "true"))
             {
                 resourceSize = "hov";
             }

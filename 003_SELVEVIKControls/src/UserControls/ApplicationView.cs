@@ -62,7 +62,6 @@ namespace SELVEVIK.Controls.UserControls
 
                 this.leftPaneContent = value;
                 this.OnPropertyChanged("LeftPaneContent");
-                this.RaisePropertyChangedEvent("LeftPaneContent");
             }
         }
 
@@ -88,7 +87,6 @@ namespace SELVEVIK.Controls.UserControls
 
                 this.fillPaneContent = value;
                 this.OnPropertyChanged("FillPaneContent");
-                this.RaisePropertyChangedEvent("FillPaneContent");
             }
         }
 
@@ -114,7 +112,6 @@ namespace SELVEVIK.Controls.UserControls
 
                 this.bottomPaneContent = value;
                 this.OnPropertyChanged("BottomPaneContent");
-                this.RaisePropertyChangedEvent("BottomPaneContent");
             }
         }
 
@@ -142,7 +139,6 @@ namespace SELVEVIK.Controls.UserControls
 
                 this.icon = value;
                 this.OnPropertyChanged("Icon");
-                this.RaisePropertyChangedEvent("Icon");
             }
         }
 
@@ -168,7 +164,6 @@ namespace SELVEVIK.Controls.UserControls
 
                 this.textIcon = value;
                 this.OnPropertyChanged("TextIcon");
-                this.RaisePropertyChangedEvent("TextIcon");
             }
         }
 
@@ -194,7 +189,6 @@ namespace SELVEVIK.Controls.UserControls
 
                 this.numberIdentifier = value;
                 this.OnPropertyChanged("NumberIdentifier");
-                this.RaisePropertyChangedEvent("NumberIdentifier");
             }
         }
 
@@ -222,7 +216,6 @@ namespace SELVEVIK.Controls.UserControls
 
                 this.title = value;
                 this.OnPropertyChanged("Title");
-                this.RaisePropertyChangedEvent("Title");
             }
         }
 
@@ -248,7 +241,6 @@ namespace SELVEVIK.Controls.UserControls
 
                 this.requiredFunctionality = value;
                 this.OnPropertyChanged("RequiredFunctionality");
-                this.RaisePropertyChangedEvent("RequiredFunctionality");
             }
         }
 
@@ -275,7 +267,6 @@ namespace SELVEVIK.Controls.UserControls
 
                 this.id = value;
                 this.OnPropertyChanged("Id");
-                this.RaisePropertyChangedEvent("Id");
             }
         }
 

@@ -29,7 +29,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
       set { SetValue(ThumbnailProperty, value); }
     }
 
-    public static readonly DependencyProperty IsFoundProperty = DependencyProperty.Register("IsFound", typeof(bool), typeof(InventoryControl), new UIPropertyMetadata(default(bool)));
+    public static readonly DependencyProperty IsFoundProperty = DependencyProperty.Register("IsFound", typeof(bool), typeof(InventoryItemControl), new UIPropertyMetadata(default(bool)));
     public bool IsFound
     {
       get { return (bool)GetValue(IsFoundProperty); }
@@ -47,7 +47,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
       set { SetValue(MediaFileLocationProperty, value); }
     }
 
-    public static readonly DependencyProperty CanDecodeProperty = DependencyProperty.Register("CanDecode", typeof(bool), typeof(InventoryControl), new UIPropertyMetadata(default(bool)));
+    public static readonly DependencyProperty CanDecodeProperty = DependencyProperty.Register("CanDecode", typeof(bool), typeof(InventoryItemControl), new UIPropertyMetadata(default(bool)));
     public bool CanDecode
     {
       get { return (bool)GetValue(CanDecodeProperty); }

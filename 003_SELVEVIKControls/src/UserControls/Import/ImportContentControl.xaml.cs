@@ -95,8 +95,13 @@ namespace SELVEVIK.Controls.UserControls.Import
         /// <param name="e">Event argument.</param>
         private void OnRetrieveDataCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Import is only enabled after every file has been examined, so no file is imported
-            // before its Import flag and thumbnail are set.
+            // Import is only enabled after the worker has ended, so no file is imported before its
+            // Import flag and thumbnail are set. A file that failed stopped the worker; the files
+            // not reached stay unticked, and the user is told why.
+            if (e.Error != null)
+            {
+                MessageBox.Show(Application.Current.MainWindow, e.Error.Message, "Examining the files failed", MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
             btnImport.IsEnabled = true;
         }
         /// <summary>
