@@ -216,6 +216,10 @@ namespace SELVEVIK.Controls.UserControls.Firmware
     public void Dispose()
     {
       this.UnsubscribeToFirmwareUpdateEvents();
+      foreach (var configuration in this.FirmwareUpdateConfigurations)
+      {
+        configuration.StopTimer();
+      }
     }
     #endregion
 

@@ -7,8 +7,8 @@ namespace SELVEVIK.Controls.UserControls.Firmware
   using UpdateStatus = SELVEVIK.Models.FirmwareUpdateStatus.UpdateStatus;
 
   /// <summary>
-  /// One row per panel in the firmware dialog. Its one-second timer starts in the constructor.
-  /// Ticks change nothing unless Status is Installing or Validating.
+  /// One row per panel in the firmware dialog. Its one-second timer starts in the constructor and
+  /// runs until StopTimer. Ticks change nothing unless Status is Installing or Validating.
   /// </summary>
   public class FirmwareUpdateConfiguration : INotifyPropertyChanged
   {
@@ -308,6 +308,15 @@ namespace SELVEVIK.Controls.UserControls.Firmware
       // Fraction of the estimate that has elapsed, from 0 to 1. With a 120 s estimate and 30 s
       // left, 1 - 30/120 = 0.75. With a zero estimate, 0/0 yields NaN.
       this.UploadProgress = 1 - this.InstallTimeLeft.TotalSeconds / this.EstimatedUpdateTime.TotalSeconds;
+    }
+
+    /// <summary>
+    /// Stops the countdown timer. A running DispatcherTimer is held by its dispatcher, and this
+    /// row with it, so the dialog stops every row's timer when it closes.
+    /// </summary>
+    public void StopTimer()
+    {
+      this.installDispatcherTimer.Stop();
     }
 
     public virtual void OnPropertyChanged(string propertyName)
