@@ -74,10 +74,6 @@ namespace SELVEVIK.Controls.UserControls.Wall
         /// </summary>
         private void OnNewWallCreated(object sender, NewWallCreatedEventArgs e)
         {
-            foreach (var panelControl in WallPanelControls)
-            {
-                panelControl.Unsubscribe();
-            }
             wallCanvas.Children.Clear();
 
             wallCanvas.Width = e.Wall.Width;
@@ -114,7 +110,6 @@ namespace SELVEVIK.Controls.UserControls.Wall
             var panelControls = WallPanelControls.Where(w => w.WallPanel.Id == e.WallPanel.Id).ToList();
             foreach (var panelControl in panelControls)
             {
-                panelControl.Unsubscribe();
                 wallCanvas.Children.Remove(panelControl);
             }
         }

@@ -138,8 +138,8 @@ namespace SELVEVIK.Controls.UserControls.Wall
 
 			this.AvailableNetworkConfigurations = new List<NetworkConfiguration>();
 			this.AssignedNetworkConfiguration = null;
-			// These subscriptions to the singleton controller keep the tile alive until the wall
-			// editor calls Unsubscribe when it takes the tile off the wall.
+			// These subscriptions to the singleton controller are never removed, so the controller
+			// keeps each tile alive for its own lifetime.
 			MainController.Instance.SendingControlCommandToPlayer += this.OnSendingControlCommandToPlayer;
 			MainController.Instance.SentControlCommandToPlayer += this.OnSentControlCommandToPlayer;
 			MainController.Instance.NetworkConfigurationAdded += this.OnNetworkConfigurationAdded;
@@ -152,20 +152,6 @@ namespace SELVEVIK.Controls.UserControls.Wall
 			MainController.Instance.UndoSurfaceConfiguratorBegin += this.OnRedoUndoActivated;
 			MainController.Instance.RedoSurfaceConfiguratorEnd += this.OnRedoUndoDeactivated;
 			MainController.Instance.UndoSurfaceConfiguratorEnd += this.OnRedoUndoDeactivated;
-		}
-
-		public void Unsubscribe()
-		{
-			MainController.Instance.SendingControlCommandToPlayer -= this.OnSendingControlCommandToPlayer;
-			MainController.Instance.SentControlCommandToPlayer -= this.OnSentControlCommandToPlayer;
-			MainController.Instance.NetworkConfigurationAdded -= this.OnNetworkConfigurationAdded;
-			MainController.Instance.NetworkConfigurationRemoved -= this.OnNetworkConfigurationRemoved;
-			MainController.Instance.NetworkConfigurationUpdated -= this.OnNetworkConfigurationUpdated;
-			MainController.Instance.WallPanelUpdated -= this.OnWallPanelUpdated;
-			MainController.Instance.RedoSurfaceConfiguratorBegin -= this.OnRedoUndoActivated;
-			MainController.Instance.UndoSurfaceConfiguratorBegin -= this.OnRedoUndoActivated;
-			MainController.Instance.RedoSurfaceConfiguratorEnd -= this.OnRedoUndoDeactivated;
-			MainController.Instance.UndoSurfaceConfiguratorEnd -= this.OnRedoUndoDeactivated;
 		}
 
 		private void OnRedoUndoDeactivated(object sender, System.EventArgs e)
