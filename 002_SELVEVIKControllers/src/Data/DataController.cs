@@ -263,6 +263,12 @@ namespace SELVEVIK.Controllers.Data
           throw new ArgumentException($"{nameof(PackAndGoController)} may not be null.");
         }
 
+        // Importing the instance the constructor already set must not subscribe to it twice.
+        if (value == packAndGoController)
+        {
+          return;
+        }
+
         packAndGoController = value;
         // Each packing event is raised again with this controller as sender, so listeners only
         // need to subscribe here.

@@ -189,10 +189,10 @@ namespace SELVEVIK.Controllers.Preview
             WallData currentWallData = null;
             
             // Only when disabling is the selected playlist's offset and a wall copy attached;
-            // other modes send both as null. SelectedPlaylist must be non-null here.
+            // other modes send both as null. Without a selection no offset is attached.
             if (mode == PreviewMode.Disabled)
             {
-                currentOffset = WallOffsetData.WallOffsets.Find(w => w.PlaylistId == DataController.MediaData.SelectedPlaylist.Id);
+                currentOffset = WallOffsetData.WallOffsets.Find(w => w.PlaylistId == DataController.MediaData.SelectedPlaylist?.Id);
                 
                 if (DataController.WallData != null)
                     currentWallData = (WallData)DataController.WallData.Clone();
@@ -345,7 +345,7 @@ namespace SELVEVIK.Controllers.Preview
             }
 
             // The preview is stopped before the mode is disabled. Disabling reads the selected
-            // playlist's offset, so a playlist must be selected.
+            // playlist's offset, if a playlist is selected.
             StopPreview();
             SetPreviewMode(PreviewMode.Disabled);
         }
