@@ -65,7 +65,7 @@ namespace SELVEVIK.Services.Web
 
         public void Cancel()
         {
-            tokenSource.Cancel();
+            tokenSource?.Cancel();
         }
 
         private string RequestUri(string request)

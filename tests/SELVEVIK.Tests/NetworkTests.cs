@@ -17,6 +17,9 @@ using SELVEVIK.Controllers;
 using SELVEVIK.Controllers.Data;
 using SELVEVIK.Controllers.Firmware;
 using SELVEVIK.Controllers.Network;
+using SELVEVIK.Controllers.Network.Http;
+using SELVEVIK.Controllers.Network.Http.Download;
+using SELVEVIK.Controllers.Network.Http.Upload;
 using SELVEVIK.Controllers.Player;
 using SELVEVIK.Models;
 using Xunit;
@@ -179,6 +182,21 @@ namespace SELVEVIK.Tests
         }
 
         [Fact]
+        public void AnUploaderUsedAgainReportsRisingProgress()
+        {
+            var data = Upload(new[] { (41363, "Again") });
+            var uploader = new Uploader(Stored(41363));
+            var files = new[] { Path.Combine(data.ProjectDirectory, "Again", "show.lcf") };
+            var progress = new List<double>();
+            uploader.UploadProgressUpdate += (s, e) => progress.Add(e.PercentageCompleted);
+            Next<CompletedEventArgs>(h => uploader.UploadCompleted += h, () => uploader.UploadContent(files));
+            logic.Invoke(progress.Clear);
+            Next<CompletedEventArgs>(h => uploader.UploadCompleted += h, () => uploader.UploadContent(files));
+            var again = OnLogic(() => progress.ToArray());
+            Assert.Equal(again.OrderBy(p => p), again);
+        }
+
+        [Fact]
         public void TheSurfaceIsImportedFromTheMasterPanel()
         {
             Assert.NotNull(Next<FailedImportingOnlineSurfaceEventArgs>(h => network.FailedImportingOnlineSurface += h, network.ImportOnlineSurface).Exception);
@@ -187,6 +205,17 @@ namespace SELVEVIK.Tests
             Next<EventArgs>(h => network.UploadedContent += (s, e) => h(s, e), () => network.UploadContentToPanels(UploadOptions.Surface));
             Next<EventArgs>(h => network.ImportedOnlineSurface += h, network.ImportOnlineSurface);
             Assert.Equal(File.ReadAllBytes(Path.Combine(data.ProjectDirectory, "Master", "show.lsc")), data.ImportedSurface);
+
+            // A cancel right after the start ends the download as cancelled only.
+            var downloader = new Downloader(Stored(41371));
+            var ends = new List<string>();
+            downloader.DownloadCompleted += (s, e) => ends.Add("completed");
+            downloader.DownloadFailed += (s, e) => ends.Add("failed");
+            downloader.DownloadCancelled += (s, e) => ends.Add("cancelled");
+            logic.Invoke(() => { downloader.DownloadContent("show.lsc", Path.Combine(data.ProjectDirectory, "Downloaded")); downloader.CancelDownload(); });
+            Until(() => OnLogic(() => ends.Count) > 0);
+            Thread.Sleep(1000);
+            Assert.Equal(new[] { "cancelled" }, OnLogic(() => ends.ToArray()));
         }
 
         [Fact]

@@ -134,6 +134,10 @@ namespace SELVEVIK.Controllers.Network.Http.Download
             };
             this.RaiseProgressUpdateEvent(progressEvent);
 
+            // The flag is set before the task is queued, so a cancel that comes before the task
+            // runs still reaches it.
+            this.IsDownloading = true;
+
             // The task is not awaited, so this method returns at once. Results arrive only through
             // the progress, completed, failed and cancelled events.
             Task.Factory.StartNew(async () =>
@@ -156,7 +160,6 @@ namespace SELVEVIK.Controllers.Network.Http.Download
 
                 try
                 {
-                    this.IsDownloading = true;
                     this.client.Progress += DownloadServiceOnProgress;
                     await action(this.client, file, destination);
 
@@ -199,8 +202,9 @@ namespace SELVEVIK.Controllers.Network.Http.Download
                         this.RaiseDownloadCancelledEvent(EventArgs.Empty);
                     }
 
-                    // Both flags are reset after every run, so the same instance can start another
-                    // download.
+                    // The progress handler is removed and both flags are reset after every run,
+                    // so the same instance can start another download.
+                    this.client.Progress -= DownloadServiceOnProgress;
                     this.IsCancelled = false;
                     this.IsDownloading = false;
                 }

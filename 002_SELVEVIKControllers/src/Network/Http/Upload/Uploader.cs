@@ -146,15 +146,18 @@ namespace SELVEVIK.Controllers.Network.Http.Upload
             };
             this.RaiseProgressUpdateEvent(progressEvent);
 
+            // The flag is set before the task is queued, so a cancel that comes before the task
+            // runs still reaches it.
+            IsUploading = true;
+
             // The task is not awaited. Results arrive only through events on the logic dispatcher.
             Task.Factory.StartNew(async () =>
             {
                 CompletedEventArgs completedEvent;
+                EventHandler<Services.Web.ProgressEventArgs> onProgress = null;
 
                 try
                 {
-                    IsUploading = true;
-
                     #region position calculations
                     // The total is summed from file sizes before anything is sent. A missing file
                     // throws here, inside the try, so it is reported as a failed upload.
@@ -169,7 +172,7 @@ namespace SELVEVIK.Controllers.Network.Http.Upload
                     // (for example from 0 to 0.5) the events that follow are raised until it
                     // catches up.
                     var percentageNeeded = 0.0;
-                    this.client.Progress += ((s, e) =>
+                    onProgress = (s, e) =>
                         {
                             // A zero total (no files, or only empty ones) reports 0 instead of
                             // dividing by zero. For files of 500 and 1500 bytes, 750 bytes into
@@ -191,7 +194,8 @@ namespace SELVEVIK.Controllers.Network.Http.Upload
                                                };
                             this.RaiseProgressUpdateEvent(progress);
                             percentageNeeded += .001;
-                        });
+                        };
+                    this.client.Progress += onProgress;
                     #endregion
 
                     foreach (var file in files)
@@ -240,8 +244,9 @@ namespace SELVEVIK.Controllers.Network.Http.Upload
                         this.RaiseUploadCancelledEvent(EventArgs.Empty);
                     }
 
-                    // Both flags are reset after every run, so the instance can start another
-                    // upload.
+                    // The progress handler is removed and both flags are reset after every run,
+                    // so the instance can start another upload.
+                    this.client.Progress -= onProgress;
                     IsCancelled = false;
                     this.IsUploading = false;
                 }
