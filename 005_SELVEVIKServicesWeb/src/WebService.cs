@@ -40,9 +40,17 @@ namespace SELVEVIK.Services.Web
 
             WebRequest request = WebRequest.Create(endpoint);
 
-            using (var response = (HttpWebResponse)request.GetResponse())
+            try
             {
-                return (response.StatusCode == HttpStatusCode.OK);
+                using (var response = (HttpWebResponse)request.GetResponse())
+                {
+                    return (response.StatusCode == HttpStatusCode.OK);
+                }
+            }
+            catch (WebException ex)
+            {
+                ex.Response?.Close();
+                return false;
             }
         }
 

@@ -65,6 +65,30 @@ namespace SELVEVIK.Tests
         }
 
         [Fact]
+        public async Task APanelAnsweringAnErrorOrNotAtAllIsNotOnline()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            var serving = Task.Run(async () =>
+            {
+                var context = await listener.GetContextAsync();
+                context.Response.StatusCode = 503;
+                context.Response.Close();
+            });
+
+            var webService = new WebServiceFactory().Create("127.0.0.1", port, null);
+            Assert.False(webService.IsOnline());
+            await serving;
+            listener.Stop();
+            Assert.False(webService.IsOnline());
+        }
+
+        [Fact]
         public async Task DiscoveryFindsEachPanelOnceOverLoopback()
         {
             var responder = new UdpClient { ExclusiveAddressUse = false };
