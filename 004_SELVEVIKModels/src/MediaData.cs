@@ -93,10 +93,10 @@ namespace SELVEVIK.Models
         {
             unchecked
             {
-                // Hashes the list references, not their contents, so two instances equal by Equals
-                // can still give different hash codes.
-                var hashCode = (Inventory != null ? Inventory.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (Playlists != null ? Playlists.GetHashCode() : 0);
+                // Hashes the list counts, not the list references, so instances equal by Equals
+                // give equal hash codes.
+                var hashCode = (Inventory != null ? Inventory.Count : 0);
+                hashCode = (hashCode * 397) ^ (Playlists != null ? Playlists.Count : 0);
                 hashCode = (hashCode * 397) ^ (SelectedPlaylist != null ? SelectedPlaylist.GetHashCode() : 0);
                 return hashCode;
             }

@@ -126,8 +126,8 @@ namespace SELVEVIK.Models
         {
             unchecked
             {
-                // Name is not part of the hash; Items contributes its list reference hash.
-                return (Id * 397) ^ (Items != null ? Items.GetHashCode() : 0);
+                // Name is not part of the hash; Items contributes its count.
+                return (Id * 397) ^ (Items != null ? Items.Count : 0);
             }
         }
 
@@ -325,8 +325,8 @@ namespace SELVEVIK.Models
                 {
                     playlistItemPosition = prevPlaylistItem.InventoryItem.Duration - TimeSpan.FromSeconds(1);
                     // Recurses into the previous item at one second before its end; that item's
-                    // own fade rules then apply again.
-                    playlistItem = GetPlaylistItemWithPosition(prevPlaylistItem, ref playlistItemPosition);
+                    // own fade rules then apply again, and its result is final.
+                    return GetPlaylistItemWithPosition(prevPlaylistItem, ref playlistItemPosition);
                 }
             }
 
