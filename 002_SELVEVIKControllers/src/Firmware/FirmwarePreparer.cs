@@ -22,9 +22,8 @@ namespace SELVEVIK.Controllers.Firmware
 
                 // FileMode.Create overwrites a firmware file left from an earlier run.
                 using (var stream = new FileStream(Path.Combine(directory, "phytec.frm"), FileMode.Create))
+                using (var cubeStream = GetType().Assembly.GetManifestResourceStream("SELVEVIK.Controllers.phytec.frm"))
                 {
-                    var cubeStream = GetType().Assembly.GetManifestResourceStream("SELVEVIK.Controllers.phytec.frm");
-
                     if (cubeStream != null)
                     {
                         cubeStream.CopyTo(stream);

@@ -324,6 +324,7 @@ namespace SELVEVIK.Controllers.Firmware
 
         public override void Dispose()
         {
+            UnsuscribeFromPreviousPlayerController();
         }
 
         private void RaiseUpdateablePanelsEvent(UpdateablePanelsEventArgs e)
