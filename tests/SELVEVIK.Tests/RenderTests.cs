@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using SELVEVIK.Controllers.Network;
 using SELVEVIK.Controllers.Player;
 using SELVEVIK.Controllers.Render;
@@ -52,6 +53,9 @@ namespace SELVEVIK.Tests
                 Assert.Equal(new byte[] { 7, 8, 9, 10, 11, 12 }, reader.GetImage(reader.Timelines[0].ItemReferences[1]));
                 Assert.Equal(first, reader.Timelines[2].ItemReferences[0].FrameOffsetInFile);
                 Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, reader.GetFrames(0, 80, 25, 0)[0]);
+                // Above 1000 fps a frame lasts under a millisecond: 2 ms hold 4 frames at 2000 fps.
+                var fast = Task.Run(() => reader.GetFrames(0, 2, 2000, 0));
+                Assert.True(fast.Wait(5000) && fast.Result.Count == 4);
             }
         }
 

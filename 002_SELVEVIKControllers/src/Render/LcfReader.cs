@@ -101,8 +101,14 @@ namespace SELVEVIK.Controllers.Render {
     public void Open(Stream inputStream) {
 
       // isValid stays false until every check passes, so GetImage refuses a file that failed
-      // part-way. This reader keeps the stream and disposes it later.
+      // part-way. This reader keeps the stream and disposes it later, or on the next Open.
       this.isValid = false;
+
+      if (this.lcfMemoryStream != null && this.lcfMemoryStream != inputStream) {
+
+        this.lcfMemoryStream.Dispose();
+
+      }
 
       // Offsets 0, 6 and 14 are fixed because the writer always emits a 6-byte FileChunk header
       // and an 8-byte version chunk before the image data. The FileChunk size must equal the whole
@@ -299,9 +305,9 @@ namespace SELVEVIK.Controllers.Render {
 
 
 
-      // This is integer division: 30 fps gives 33 ms, so a 1000 ms interval yields 31 frames, at
-      // times 0, 33 ... 990.
-      var frameDuration = 1000 / frameRate;
+      // 30 fps gives 33.3 ms, so a 1000 ms interval yields 30 frames, at times 0, 33.3 ... 966.7;
+      // above 1000 fps a frame lasts less than a millisecond.
+      var frameDuration = 1000.0 / frameRate;
 
 
 
@@ -376,10 +382,11 @@ namespace SELVEVIK.Controllers.Render {
 
 
 
-      // Times past the end of the timeline hold the last frame.
+      // Times past the end of the timeline hold the last frame; a timeline without frames gives a
+      // black frame.
       if (outputImage == null) {
 
-        outputImage = this.GetImage(timeline.ItemReferences[timeline.ItemReferences.Count - 1]);
+        outputImage = timeline.ItemReferences.Count > 0 ? this.GetImage(timeline.ItemReferences[timeline.ItemReferences.Count - 1]) : new byte[this.DisplaySizeInBytes];
 
       }
 
