@@ -17,7 +17,8 @@ namespace SELVEVIK.Tests
 {
     /// <summary>
     /// Jobs 10 and 12 from their parts; ContentTests renders through MainController. The slicer is run
-    /// on a playlist item without fades or repetitions.
+    /// on two playlist items of one file name without repetitions, the last with no fade or with a right
+    /// crossfade that has no next item.
     /// </summary>
     public class RenderTests : IDisposable
     {
@@ -109,11 +110,14 @@ namespace SELVEVIK.Tests
             Assert.InRange(frames, 3, 24);
         }
 
-        [Fact]
-        public void SlicerCutsTheVideoIntoOneLcfPerPanel()
+        [Theory]
+        [InlineData(FadeType.None)]
+        [InlineData(FadeType.CrossFade)]
+        public void SlicerCutsTheVideoIntoOneLcfPerPanel(FadeType rightFade)
         {
-            // A wall of 64 x 36 cm, red on its left half and blue on its right half, with one panel
-            // per half at pitch 2 (16 x 18 LEDs each), rendered the way RenderController drives it.
+            // A wall of 64 x 36 cm, green, then red on its left half and blue on its right half, with one
+            // panel per half at pitch 2 (16 x 18 LEDs each), rendered the way RenderController drives it.
+            // The green clip has the same file name in another folder.
             var wall = new WallData { Wall = new Models.Wall { Width = 64, Height = 36 } };
             foreach (var x in new[] { 0, 32 })
             {
@@ -130,9 +134,16 @@ namespace SELVEVIK.Tests
             slicer.FailedRendering += (s, e) => { failure = e.Exception; finished.Set(); };
             slicer.StartRendering(wall, generators);
             var playlist = new Playlist(1);
-            playlist.Items.Add(new PlaylistItem { Location = MakeVideo("-f lavfi -i color=red:s=32x36:r=25:d=1 -f lavfi -i color=blue:s=32x36:r=25:d=1 -filter_complex hstack") });
-            slicer.StartRenderingPlaylistItem(playlist.Items[0], new WallOffset { Size = new System.Windows.Size(64, 36), Offset = new System.Windows.Vector(0, 0) }, 0);
-            Assert.True(finished.Wait(30000));
+            playlist.Items.Add(new PlaylistItem { Location = MakeVideo("-f lavfi -i color=green:s=64x36:r=25:d=1", "green") });
+            playlist.Items.Add(new PlaylistItem { Location = MakeVideo("-f lavfi -i color=red:s=32x36:r=25:d=1 -f lavfi -i color=blue:s=32x36:r=25:d=1 -filter_complex hstack"), InventoryItem = new InventoryItem { DurationTicks = TimeSpan.TicksPerSecond } });
+            playlist.Items[1].FadingBlockRight = new FadingBlock { Type = rightFade, Duration = TimeSpan.FromMilliseconds(400) };
+            foreach (var item in playlist.Items)
+            {
+                finished.Reset();
+                slicer.StartRenderingPlaylistItem(item, new WallOffset { Size = new System.Windows.Size(64, 36), Offset = new System.Windows.Vector(0, 0) }, 0);
+                Assert.True(finished.Wait(30000));
+            }
+
             slicer.StartRenderingPlaylists(new List<Playlist> { playlist });
             generators.Values.ToList().ForEach(g => g.FinalizeFile());
 
@@ -145,11 +156,13 @@ namespace SELVEVIK.Tests
                 {
                     reader.Open(file);
                     var references = reader.Timelines.Single().ItemReferences;
-                    Assert.Equal(25, references.Count);
+                    Assert.Equal(50, references.Count);
                     Assert.All(references, r => Assert.Equal(40, r.FrameDuration));
-                    var image = reader.GetImage(references[12]);
-                    Assert.Equal(16 * 18 * 3, image.Length);
                     var pixel = (9 * 16 + 8) * 3;
+                    var green = reader.GetImage(references[12]);
+                    Assert.True(green[pixel] < 60 && green[pixel + 1] > 100);
+                    var image = reader.GetImage(references[37]);
+                    Assert.Equal(16 * 18 * 3, image.Length);
                     Assert.True(panel.X == 0 ? image[pixel] > 200 && image[pixel + 2] < 60 : image[pixel] < 60 && image[pixel + 2] > 200);
                 }
             }
@@ -222,11 +235,12 @@ namespace SELVEVIK.Tests
         }
 
         /// <summary>
-        /// Makes a one-second 25 fps WMV (64 x 36 unless the input says otherwise) with Debian's ffmpeg.
+        /// Makes a one-second 25 fps WMV (64 x 36 unless the input says otherwise) with Debian's ffmpeg, named t.wmv
+        /// in the folder or in the given folder inside it.
         /// </summary>
-        private string MakeVideo(string input = "-f lavfi -i testsrc=size=64x36:rate=25 -t 1")
+        private string MakeVideo(string input = "-f lavfi -i testsrc=size=64x36:rate=25 -t 1", string inside = "")
         {
-            var path = Path.Combine(folder, "t.wmv");
+            var path = Path.Combine(Directory.CreateDirectory(Path.Combine(folder, inside)).FullName, "t.wmv");
             using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", "-v error -y " + input + " -c:v wmv2 \"" + path + "\"") { UseShellExecute = false }))
             {
                 ffmpeg.WaitForExit();

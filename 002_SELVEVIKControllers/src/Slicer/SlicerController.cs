@@ -73,8 +73,6 @@ namespace SELVEVIK.Controllers.Slicer
             
             var lcfItemReferences = new Dictionary<string, List<LcfItemReference>>();
             
-            frameGrabber = frameGrabberFactory.Create(playlistItem.Location);
-
             // The key joins the location and the playlist id as text. A repeated item in the same
             // playlist is not grabbed again and is reported as finished with an empty reference
             // dictionary.
@@ -84,9 +82,17 @@ namespace SELVEVIK.Controllers.Slicer
                 return;
             }
 
+            // A grabber is made only for an item that is grabbed, and the previous item's grabber
+            // is disposed first.
+            if (frameGrabber != null)
+            {
+                frameGrabber.Dispose();
+            }
+            frameGrabber = frameGrabberFactory.Create(playlistItem.Location);
+
             var panelToLcfGeneratorDictionary = new Dictionary<string, ILcfGenerator>();
-            // Registered before any file is opened, so the key stays registered even when the
-            // setup below fails.
+            // Registered before any file is opened; a failed setup below removes it again, so
+            // the item is grabbed anew when it is rendered again.
             playlistItemLcfGenerators.Add(playlistItem.Location + currentLcfPlaylistId, panelToLcfGeneratorDictionary);
 
             try
@@ -100,9 +106,10 @@ namespace SELVEVIK.Controllers.Slicer
                     // create lcf file
                     var lcfGenerator = lcfGeneratorFactory.Create();
                     // This name must match the ones built in StartRenderingPlaylists and for the
-                    // next item's reader. For example, "intro.mp4" in playlist 2 gives
-                    // "intro.mp42.tmp".
-                    var tempFileName = Path.Combine(playerPath, Path.GetFileName(playlistItem.Location) + currentLcfPlaylistId + ".tmp");
+                    // next item's reader. The hash of the whole location keeps files of one name
+                    // in different folders apart. For example, "intro.mp4" with hash 123 in
+                    // playlist 2 gives "intro.mp41232.tmp".
+                    var tempFileName = Path.Combine(playerPath, Path.GetFileName(playlistItem.Location) + playlistItem.Location.GetHashCode() + currentLcfPlaylistId + ".tmp");
                     // The panel size in pixels is width or height divided by pitch, truncated; for
                     // example, 960 / 4 gives 240.
                     lcfGenerator.Init(new FileStream(tempFileName, FileMode.Create), 1, new Size((int)(wallPanel.Width / wallPanel.Pitch), (int)(wallPanel.Height / wallPanel.Pitch)));
@@ -111,8 +118,9 @@ namespace SELVEVIK.Controllers.Slicer
             }
             catch (Exception ex)
             {
-                // Generators created before the failure are disposed; the failing panel was never
-                // added.
+                // The key is removed, and generators created before the failure are disposed; the
+                // failing panel was never added.
+                playlistItemLcfGenerators.Remove(playlistItem.Location + currentLcfPlaylistId);
                 foreach (var generator in panelToLcfGeneratorDictionary.Values)
                 {
                     generator.Dispose();
@@ -160,11 +168,12 @@ namespace SELVEVIK.Controllers.Slicer
                     RenderImage(e.Frame, wallData, wallOffset, panelToLcfGeneratorDictionary, e.Duration);
                     UpdateProgress(elapsedTime, frameGrabber.TotalDuration);
 
-                    // The first frame and every 200th frame go to the preview; all others are
-                    // disposed here.
+                    // The first frame and every 200th frame go to the preview as a copy; every frame
+                    // is disposed here.
                     if (processedFrames % 200 == 0 || processedFrames == 1)
                     {
                         UpdateFrameProgress(e.Frame);
+                        e.Frame.Dispose();
                     }
                     else
                     {
@@ -226,7 +235,7 @@ namespace SELVEVIK.Controllers.Slicer
                          foreach (var wallPanel in wallData.WallPanels)
                          {
                              var playerPath = Path.Combine(DataController.ProjectDirectory, wallPanel.PlayerName);
-                             var tempFileName = Path.Combine(playerPath, Path.GetFileName(item.Location) + lcfGeneratorPlaylistId + ".tmp");
+                             var tempFileName = Path.Combine(playerPath, Path.GetFileName(item.Location) + item.Location.GetHashCode() + lcfGeneratorPlaylistId + ".tmp");
 
                              // An item touched by a fade gets different frames in each position,
                              // so it is always read again. Other items reuse the frame offsets
@@ -409,7 +418,8 @@ namespace SELVEVIK.Controllers.Slicer
                         {
                             fadingBlock = playlist.Items[index + 1].FadingBlockLeft;
                         }
-                        if (fadingBlock.Type == FadeType.CrossFade)
+                        // A right crossfade of the last item has no partner and is left out.
+                        if (fadingBlock.Type == FadeType.CrossFade && index + 1 < playlist.Items.Count)
                         {
                             durationOfPlaylistItem -= fadingBlock.Duration.TotalMilliseconds;
                         }
@@ -448,7 +458,7 @@ namespace SELVEVIK.Controllers.Slicer
                         {
                             fadingBlock = playlist.Items[index + 1].FadingBlockLeft;
                         }
-                        if (fadingBlock.Type == FadeType.CrossFade)
+                        if (fadingBlock.Type == FadeType.CrossFade && index + 1 < playlist.Items.Count)
                         {
                             var nextItem = playlist.Items[index + 1];
                             ILcfReader otherLcfReader = lcfReader;
@@ -462,7 +472,7 @@ namespace SELVEVIK.Controllers.Slicer
                                 {
                                     otherLcfReader = lcfReaderFactory.Create();
                                     var path = Path.Combine(DataController.ProjectDirectory, wallPanel.PlayerName);
-                                    var tempFileName = Path.Combine(path, Path.GetFileName(nextItem.Location) + lcfGeneratorPlaylistId + ".tmp");
+                                    var tempFileName = Path.Combine(path, Path.GetFileName(nextItem.Location) + nextItem.Location.GetHashCode() + lcfGeneratorPlaylistId + ".tmp");
                                     var otherLcfFs = new FileStream(tempFileName, FileMode.Open);
                                     otherLcfReader.Open(otherLcfFs);
                                 }
@@ -586,6 +596,12 @@ namespace SELVEVIK.Controllers.Slicer
                 var durationInMilliSeconds = (ushort)TimeSpan.FromSeconds(frameDuration).TotalMilliseconds;
 
                 lcfGenerators[wallPanel.Id].AddImage(data, durationInMilliSeconds, 0);
+            }
+
+            // The resized bitmaps serve only this frame.
+            foreach (var resizedBitmap in pitchedBitmaps.Values)
+            {
+                resizedBitmap.Dispose();
             }
         }
 
