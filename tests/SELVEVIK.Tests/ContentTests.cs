@@ -12,6 +12,7 @@ using SELVEVIK.Controllers;
 using SELVEVIK.Controllers.Data;
 using SELVEVIK.Controllers.Media;
 using SELVEVIK.Controllers.Preview;
+using SELVEVIK.Controllers.Slicer;
 using SELVEVIK.Controllers.Wall;
 using SELVEVIK.Models;
 using Xunit;
@@ -138,7 +139,7 @@ namespace SELVEVIK.Tests
         public void ProjectIsSavedRenderedAndLoaded()
         {
             Add(Import(Video("a", 1)));
-            main.AddWallPanel();
+            var second = Next<WallPanelAddedEventArgs>(h => main.WallPanelAdded += h, main.AddWallPanel).WallPanel;
             var package = Next<SaveWorkflowPackageEventArgs>(h => main.AskForSaveWanted += h, () => main.ExecuteSaveWorkflow(new SaveWorkflowPackage())).Package;
             package.SaveWanted = true;
             package = Next<SaveWorkflowPackageEventArgs>(h => main.AskForSaveLocation += h, () => main.ExecuteSaveWorkflow(package)).Package;
@@ -148,6 +149,12 @@ namespace SELVEVIK.Tests
             Assert.Equal(project, Next<RecentProjectsChangedEventArgs>(h => main.RecentProjectsChanged += h, () => main.ExecuteSaveWorkflow(package)).RecentProjects[0]);
             Assert.True(File.Exists(Path.ChangeExtension(project, ".lsc")));
 
+            // Two panels of one player would write one .lcf: rendering fails and closes the file it opened.
+            second.PlayerName = "Output1";
+            main.UpdateWallPanel(second);
+            Next<FailedRenderingEventArgs>(h => main.FailedRendering += h, () => main.StartRendering("show"));
+            second.PlayerName = "Output2";
+            main.UpdateWallPanel(second);
             Next<EventArgs>(h => main.FinishedRendering += (s, e) => h(s, e), () => main.StartRendering("show"));
             Assert.True(new[] { "Output1", "Output2" }.All(p => File.Exists(Path.Combine(folder, "show", p, "show.lcf"))));
 

@@ -305,7 +305,23 @@ namespace SELVEVIK.Controllers.Render
             }
 
             // Setup all the wall panels.
-            this.CreateLcfGenerators();
+            try
+            {
+                this.CreateLcfGenerators();
+            }
+            catch (Exception ex)
+            {
+                // For example, two panels with one player name open the same .lcf file. The files
+                // opened before the failure are closed again and rendering does not start.
+                foreach (var generator in this.lcfGenerators.Values)
+                {
+                    generator.Dispose();
+                }
+
+                this.lcfGenerators.Clear();
+                this.FailedRendering?.Invoke(this, new FailedRenderingEventArgs { Exception = ex });
+                return;
+            }
 
             // Setup the background rendering process
             this.startedRendering = true;
@@ -420,6 +436,13 @@ namespace SELVEVIK.Controllers.Render
 
         private void OnFinishedRenderingPlaylists(object sender, EventArgs e)
         {
+            // The slicer also raises this after a failure, which has already reset the state and
+            // been reported; it is then ignored, so no FinishedRendering follows FailedRendering.
+            if (!this.startedRendering)
+            {
+                return;
+            }
+
             // The .lcf files are finalized before the project is prepared for upload, and
             // FinishedRendering is raised only after both.
             this.FinalizeLcfGeneratorsAndResetRenderingState();
