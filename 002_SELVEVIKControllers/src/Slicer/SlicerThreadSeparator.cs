@@ -50,8 +50,8 @@ namespace SELVEVIK.Controllers.Slicer
                 throw new Exception("The logic dispatcher has not been registered.");
             }
 
-            // Subscribes once, for the life of this object. Every event below is forwarded the
-            // same way.
+            // Subscribes once, for the life of this object; Dispose disposes the wrapped
+            // controller. Every event below is forwarded the same way.
             SubscribeToSlicerController();
         }
 
@@ -129,9 +129,14 @@ namespace SELVEVIK.Controllers.Slicer
             slicerController.CancelRenderingPlaylistItem();
         }
 
+        /// <summary>
+        /// Outside subscribers are dropped first, then the wrapped controller is disposed, which
+        /// removes the forwarding handlers from it.
+        /// </summary>
         public override void Dispose()
         {
             Utilities.UnsubscribeAllEventHandlers(this);
+            (slicerController as IDisposable)?.Dispose();
         }
         #endregion ISlicerController Implementation
     }
