@@ -316,7 +316,7 @@ namespace SELVEVIK.Controllers.Slicer
                         var newPlaylistItem = (PlaylistItem)playlistItem.Clone();
                         newPlaylistItem.RepetitionCount = 1;
                         // FindIndex matches by Id, so every copy needs an Id that is distinct
-                        // within the expanded list; the first copy keeps the original Id.
+                        // within the expanded list: each appends its copy number to the Guid text.
                         newPlaylistItem.Id += i;
 
                         if (i == 0)
