@@ -29,23 +29,12 @@ namespace SELVEVIK.Tests
                 ["/api/info/service"] = "{\"driverBox\":{\"hasFactoryData\":true}}",
                 ["/api/config/network"] = "{\"dhcp\":false,\"static\":{\"address\":\"10.0.0.5\",\"gateway\":\"10.0.0.1\",\"netmask\":\"255.255.255.0\"}}",
             };
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            var serving = Task.Run(async () =>
+            var (listener, port, serving) = Serve(answers.Count, context =>
             {
-                for (var i = 0; i < answers.Count; i++)
-                {
-                    var context = await listener.GetContextAsync();
-                    var body = Encoding.UTF8.GetBytes(answers[context.Request.Url.AbsolutePath]);
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
+                var body = Encoding.UTF8.GetBytes(answers[context.Request.Url.AbsolutePath]);
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
             });
 
             var mac = "02:00:00:00:00:0a".ToPhysicalAddress();
@@ -67,16 +56,8 @@ namespace SELVEVIK.Tests
         [Fact]
         public async Task APanelAnsweringAnErrorOrNotAtAllIsNotOnline()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            var serving = Task.Run(async () =>
+            var (listener, port, serving) = Serve(1, context =>
             {
-                var context = await listener.GetContextAsync();
                 context.Response.StatusCode = 503;
                 context.Response.Close();
             });
@@ -115,6 +96,28 @@ namespace SELVEVIK.Tests
             Assert.Equal(new[] { "127.0.0.1", "Panel 1", "Master" }, new[] { panel.Address, panel.Name, panel.Role });
             Assert.Equal(new Version(3, 0, 0), panel.Revision);
             Assert.Equal(new Version(3, 0, 0), panel.Api);
+        }
+
+        /// <summary>
+        /// Answers the given number of requests on a free loopback port.
+        /// </summary>
+        private static (HttpListener listener, int port, Task serving) Serve(int count, Action<HttpListenerContext> answer)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            var serving = Task.Run(async () =>
+            {
+                for (var i = 0; i < count; i++)
+                {
+                    answer(await listener.GetContextAsync());
+                }
+            });
+            return (listener, port, serving);
         }
     }
 }
