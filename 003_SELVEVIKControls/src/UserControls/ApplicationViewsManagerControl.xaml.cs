@@ -246,7 +246,7 @@ namespace SELVEVIK.Controls.UserControls
 
         private static Version GetApplicationVersion()
         {
-            var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+            var assembly = System.Reflection.Assembly.GetEntryAssembly() ?? System.Reflection.Assembly.GetExecutingAssembly();
             var name = assembly.GetName();
             Version version = name.Version;
             return version;
