@@ -109,6 +109,18 @@ namespace SELVEVIK.Tests
         }
 
         [Fact]
+        public void ACrossfadeIsOfferedSetAndKeptWhenAnItemIsInsertedBeforeIt()
+        {
+            Add(Import(Video("a", 2)));
+            var second = Add(Import(Video("b", 2)));
+            Assert.Contains(FadeType.CrossFade, Next<PlaylistItemFadingBlockChangingEventArgs>(h => main.PlaylistItemFadingBlockChanging += h, () => main.GetConfigurablesForFadingBlock(second, FadeSide.Left)).AllowedFadeTypes);
+            second.FadingBlockLeft = new FadingBlock { Type = FadeType.CrossFade, Duration = TimeSpan.FromSeconds(1) };
+            Assert.Equal(TimeSpan.FromSeconds(3), Next<CumulativeDurationUpdateEventArgs>(h => main.CumulativeDurationUpdate += h, () => main.UpdatePlaylistItem(second)).Playlist.TotalDuration);
+            var playlist = Next<PlaylistItemAddedToPlaylistEventArgs>(h => main.PlaylistItemAddedToPlaylist += h, () => main.AddInventoryItemToPlaylist(selected.Id, Import(Video("c", 2)), 0)).Playlist;
+            Assert.Equal(FadeType.CrossFade, playlist.Items[2].FadingBlockLeft.Type);
+        }
+
+        [Fact]
         public void PreviewPlaysSeeksPausesStopsAndPlacesThePlaylistOnThePanels()
         {
             Add(Import(Video("a", 1)));
