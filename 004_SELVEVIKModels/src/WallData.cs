@@ -59,9 +59,9 @@ namespace SELVEVIK.Models
         {
             unchecked
             {
-                // The list part uses the list reference hash, so two equal instances can still
-                // hash differently.
-                return ((WallPanels != null ? WallPanels.GetHashCode() : 0) * 397) ^ (Wall != null ? Wall.GetHashCode() : 0);
+                // Hashes the panel count, not the list reference, so instances equal by Equals give
+                // equal hash codes.
+                return ((WallPanels != null ? WallPanels.Count : 0) * 397) ^ (Wall != null ? Wall.GetHashCode() : 0);
             }
         }
     }

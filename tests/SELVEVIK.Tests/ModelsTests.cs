@@ -58,9 +58,12 @@ namespace SELVEVIK.Tests
             Assert.NotEqual(saved, networkData);
 
             var wallData = new WallData();
-            wallData.WallPanels.Add(new WallPanel());
+            wallData.WallPanels.Add(new WallPanel { Pitch = 4 });
             var copy = (WallData)wallData.Clone();
             Assert.Equal(wallData, copy);
+            Assert.Equal(wallData.GetHashCode(), copy.GetHashCode());
+            // The clone's width equals its default, and its LED counts must still follow the pitch.
+            Assert.Equal(30, copy.WallPanels[0].WidthInLeds);
             copy.WallPanels[0].X = 50;
             copy.Wall.Width = 900;
             Assert.NotEqual(wallData.WallPanels[0], copy.WallPanels[0]);
