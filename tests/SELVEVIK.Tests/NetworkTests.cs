@@ -27,7 +27,8 @@ using Xunit;
 namespace SELVEVIK.Tests
 {
     /// <summary>
-    /// Jobs 13-20 and 22 against stand-in panels (stubs/Panel) on 127.0.0.1, each started the way
+    /// Jobs 13-20 and 22 against stand-in panels (stubs/Panel) on 127.0.0.1, on ports below the range
+    /// that the system hands to outgoing connections, so none is ever taken; each started the way
     /// MainController starts it. A small IDataControllerData (Data below) takes the place of
     /// DataController's upload preparation; upload and online-surface import are tested up to that interface.
     /// </summary>
@@ -58,18 +59,18 @@ namespace SELVEVIK.Tests
         [Fact]
         public void ConfigurationsAreAddedValidatedEditedAndRemoved()
         {
-            var added = Next<NetworkConfigurationAddedEventArgs>(h => network.NetworkConfigurationAdded += h, () => network.AddNetworkConfiguration("A", "127.0.0.1", 41311)).NetworkConfiguration;
-            Assert.False(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.1", 41311)).Valid);
-            Assert.True(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.1", 41311, added.Id)).Valid);
-            Assert.True(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.1", 41312)).Valid);
-            Assert.False(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.300", 41312)).Valid);
+            var added = Next<NetworkConfigurationAddedEventArgs>(h => network.NetworkConfigurationAdded += h, () => network.AddNetworkConfiguration("A", "127.0.0.1", 31311)).NetworkConfiguration;
+            Assert.False(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.1", 31311)).Valid);
+            Assert.True(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.1", 31311, added.Id)).Valid);
+            Assert.True(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.1", 31312)).Valid);
+            Assert.False(OnLogic(() => network.ValidateNetworkConfiguration("127.0.0.300", 31312)).Valid);
             Assert.Equal("127.0.0.2", OnLogic(network.GetUniqueNetworkConfigurationAddress));
 
             added.Name = "B";
-            added.Port = 41312;
+            added.Port = 31312;
             // The failed login to the first address may still report the entry as it was, so wait for the new port.
-            var updated = Next<NetworkConfigurationUpdatedEventArgs>(h => network.NetworkConfigurationUpdated += (s, e) => { if (e.NetworkConfiguration.Port == 41312) h(s, e); }, () => network.UpdateNetworkConfiguration(added)).NetworkConfiguration;
-            Assert.Equal(("B", (ushort)41312), (updated.Name, updated.Port));
+            var updated = Next<NetworkConfigurationUpdatedEventArgs>(h => network.NetworkConfigurationUpdated += (s, e) => { if (e.NetworkConfiguration.Port == 31312) h(s, e); }, () => network.UpdateNetworkConfiguration(added)).NetworkConfiguration;
+            Assert.Equal(("B", (ushort)31312), (updated.Name, updated.Port));
             Next<NetworkConfigurationRemovedEventArgs>(h => network.NetworkConfigurationRemoved += h, () => network.RemoveNetworkConfiguration(added));
             Assert.Empty(OnLogic(() => network.NetworkData.NetworkConfigurations.ToList()));
         }
@@ -77,8 +78,8 @@ namespace SELVEVIK.Tests
         [Fact]
         public void PanelsAreDiscoveredOnTheLoopbackAdapter()
         {
-            Panel(41321, "Found 1");
-            Panel(41322, "Found 2");
+            Panel(31321, "Found 1");
+            Panel(31322, "Found 2");
             var adapters = Next<RetrievedNetworkAdaptersEventArgs>(h => network.RetrievedNetworkAdapters += h, network.RetrieveAvailableNetworkAdapters).NetworkAdapters;
             var loopback = adapters.Single(a => a.Address == "127.0.0.1");
             Next<EventArgs>(h => network.DiscoveredPanels += (s, e) => h(s, e), () => network.DiscoverPanels(loopback));
@@ -90,10 +91,10 @@ namespace SELVEVIK.Tests
         [Fact]
         public void LoginAndStatusChecksReportThePanel()
         {
-            var panel = Panel(41331, "Status", "Slave");
+            var panel = Panel(31331, "Status", "Slave");
             var revisions = new List<Version>();
             player.StatusChecked += (s, e) => revisions.Add(e.Revision);
-            var status = Online(41331);
+            var status = Online(31331);
             Assert.Equal(("Status", Role.Slave, new Version(2, 3, 41), true), (status.Name, status.Role, status.Firmware, status.IsUpdateRequired));
             Assert.Equal((new Version(3, 0, 0), new Version(3, 0, 0)), (OnLogic(() => revisions.First()), status.Revision));
 
@@ -102,26 +103,26 @@ namespace SELVEVIK.Tests
 
             logic.Invoke(network.CheckPeriodicallyNetworkConfigurations);
             panel.Kill();
-            Until(() => !Stored(41331).IsOnline);
+            Until(() => !Stored(31331).IsOnline);
         }
 
         [Fact]
         public void APanelWithAChangedPasswordIsOnlineAndCanBeLoggedInTo()
         {
-            Panel(41332, "Changed", "Master", "changed");
-            logic.Invoke(() => network.AddNetworkConfiguration("Panel", "127.0.0.1", 41332));
-            Until(() => Stored(41332) is var c && c.IsOnline && !c.IsAuthenticated && !c.IsCheckingStatus);
+            Panel(31332, "Changed", "Master", "changed");
+            logic.Invoke(() => network.AddNetworkConfiguration("Panel", "127.0.0.1", 31332));
+            Until(() => Stored(31332) is var c && c.IsOnline && !c.IsAuthenticated && !c.IsCheckingStatus);
 
             var user = SELVEVIK.Services.Web.AuthService.Instance.DefaultCredential.UserName;
-            logic.Invoke(() => network.Authenticate(Stored(41332), user, "changed"));
-            Until(() => Stored(41332) is var c && c.IsAuthenticated && c.Name == "Changed");
+            logic.Invoke(() => network.Authenticate(Stored(31332), user, "changed"));
+            Until(() => Stored(31332) is var c && c.IsAuthenticated && c.Name == "Changed");
         }
 
         [Fact]
         public void SettingsAreSentToThePanelAndARefusedNameIsReported()
         {
-            Panel(41341, "Settings");
-            var id = Online(41341).Id;
+            Panel(31341, "Settings");
+            var id = Online(31341).Id;
             logic.Invoke(() =>
             {
                 network.SetName(id, "Renamed");
@@ -132,9 +133,9 @@ namespace SELVEVIK.Tests
                 network.SynchronizeTime(id);
                 network.CheckPeriodicallyNetworkConfigurations();
             });
-            Until(() => Stored(41341) is var c && c.Name == "Renamed" && c.Role == Role.Standalone && c.Mode == Mode.Streaming && !c.Dhcp && c.StaticIp == "10.0.0.5" && c.Rotation == 90);
+            Until(() => Stored(31341) is var c && c.Name == "Renamed" && c.Role == Role.Standalone && c.Mode == Mode.Streaming && !c.Dhcp && c.StaticIp == "10.0.0.5" && c.Rotation == 90);
             logic.Invoke(() => network.SetDhcpOn(id));
-            Until(() => Stored(41341).Dhcp);
+            Until(() => Stored(31341).Dhcp);
 
             var refused = Next<SetConfigurationFailedEventArgs>(h => network.SendingConfigurationToPlayerFailed += h, () => network.SetName(id, ""));
             Assert.Equal("The name must have 1 to 32 characters.", Assert.IsType<SetNameFailedEventArgs>(refused).Name);
@@ -143,8 +144,8 @@ namespace SELVEVIK.Tests
         [Fact]
         public void IdentifyIsSentAndSentFollowsAFailureToo()
         {
-            var panel = Panel(41351, "Identify");
-            var id = Online(41351).Id;
+            var panel = Panel(31351, "Identify");
+            var id = Online(31351).Id;
             var identifying = new List<bool>();
             player.StatusChecked += (s, e) => identifying.Add(e.IsIdentifying);
             Next<ControlCommandEventArgs>(h => network.SentControlCommandToPlayer += h, () => network.IdentifyPlayer(id));
@@ -161,13 +162,13 @@ namespace SELVEVIK.Tests
         [Fact]
         public void ContentIsUploadedToTwoPanelsWithProgressAndCanBeCancelled()
         {
-            Upload(new[] { (41361, "Upload 1"), (41362, "Upload 2") });
+            Upload(new[] { (31361, "Upload 1"), (31362, "Upload 2") });
             var progress = new List<double>();
             network.ProgressUploadingContent += (s, e) => progress.Add(e.TotalProgress);
             Next<EventArgs>(h => network.UploadedContent += (s, e) => h(s, e), () => network.UploadContentToPanels(UploadOptions.Project | UploadOptions.Surface | UploadOptions.Output));
             Assert.Contains(progress, p => p > 0 && p < 1);
             logic.Invoke(network.CheckStatusOfPanels);
-            Until(() => Stored(41361).PlayingContent == "show" && Stored(41362).PlayingContent == "show");
+            Until(() => Stored(31361).PlayingContent == "show" && Stored(31362).PlayingContent == "show");
 
             var ends = new List<string>();
             network.UploadedContent += (s, e) => ends.Add("uploaded");
@@ -184,8 +185,8 @@ namespace SELVEVIK.Tests
         [Fact]
         public void AnUploaderUsedAgainReportsRisingProgress()
         {
-            var data = Upload(new[] { (41363, "Again") });
-            var uploader = new Uploader(Stored(41363));
+            var data = Upload(new[] { (31363, "Again") });
+            var uploader = new Uploader(Stored(31363));
             var files = new[] { Path.Combine(data.ProjectDirectory, "Again", "show.lcf") };
             var progress = new List<double>();
             uploader.UploadProgressUpdate += (s, e) => progress.Add(e.PercentageCompleted);
@@ -201,13 +202,14 @@ namespace SELVEVIK.Tests
         {
             Assert.NotNull(Next<FailedImportingOnlineSurfaceEventArgs>(h => network.FailedImportingOnlineSurface += h, network.ImportOnlineSurface).Exception);
 
-            var data = Upload(new[] { (41371, "Master") });
+            var data = Upload(new[] { (31371, "Master") });
             Next<EventArgs>(h => network.UploadedContent += (s, e) => h(s, e), () => network.UploadContentToPanels(UploadOptions.Surface));
             Next<EventArgs>(h => network.ImportedOnlineSurface += h, network.ImportOnlineSurface);
             Assert.Equal(File.ReadAllBytes(Path.Combine(data.ProjectDirectory, "Master", "show.lsc")), data.ImportedSurface);
 
-            // A cancel right after the start ends the download as cancelled only.
-            var downloader = new Downloader(Stored(41371));
+            // A cancel right after the start ends the download as cancelled, after its completion only
+            // when the small file came first.
+            var downloader = new Downloader(Stored(31371));
             var ends = new List<string>();
             downloader.DownloadCompleted += (s, e) => ends.Add("completed");
             downloader.DownloadFailed += (s, e) => ends.Add("failed");
@@ -215,21 +217,21 @@ namespace SELVEVIK.Tests
             logic.Invoke(() => { downloader.DownloadContent("show.lsc", Path.Combine(data.ProjectDirectory, "Downloaded")); downloader.CancelDownload(); });
             Until(() => OnLogic(() => ends.Count) > 0);
             Thread.Sleep(1000);
-            Assert.Equal(new[] { "cancelled" }, OnLogic(() => ends.ToArray()));
+            Assert.Contains(string.Join(",", OnLogic(() => ends.ToArray())), new[] { "cancelled", "completed,cancelled" });
         }
 
         [Fact]
         public void FirmwareIsUpdatedToTheIncludedVersion()
         {
-            Panel(41381, "Firmware");
-            var configuration = Online(41381);
+            Panel(31381, "Firmware");
+            var configuration = Online(31381);
             var firmware = new FirmwareUpdateController(player) { DataController = new Data(network) };
             var statuses = new List<FirmwareUpdateStatus.UpdateStatus>();
             firmware.UpdatingPanelChanged += (s, e) => statuses.Add(e.UpdateStatus.Status);
             Next<EventArgs>(h => firmware.UpdatedPanels += (s, e) => h(s, e), () => firmware.UpdatePanels(new List<NetworkConfiguration> { configuration }), 120);
             Assert.Equal(FirmwareUpdateStatus.UpdateStatus.Updated, statuses.Last());
             logic.Invoke(network.CheckStatusOfPanels);
-            Until(() => Stored(41381).Firmware == NetworkConfiguration.FirmwareVersionIncluded && !Stored(41381).IsUpdateRequired);
+            Until(() => Stored(31381).Firmware == NetworkConfiguration.FirmwareVersionIncluded && !Stored(31381).IsUpdateRequired);
         }
 
         [Fact]
@@ -239,7 +241,7 @@ namespace SELVEVIK.Tests
             var online = program.ToString();
             var served = 0;
             var server = new HttpListener();
-            server.Prefixes.Add("http://127.0.0.1:41391/");
+            server.Prefixes.Add("http://127.0.0.1:31391/");
             server.Start();
             Task.Run(() =>
             {

@@ -131,7 +131,7 @@ namespace SELVEVIK.Tests
             var finished = new ManualResetEventSlim();
             Exception failure = null;
             slicer.FinishedRenderingPlaylistItem += (s, e) => finished.Set();
-            slicer.FailedRendering += (s, e) => { failure = e.Exception; finished.Set(); };
+            slicer.FailedRendering += (s, e) => { failure = failure ?? e.Exception; finished.Set(); };
             slicer.StartRendering(wall, generators);
             var playlist = new Playlist(1);
             playlist.Items.Add(new PlaylistItem { Location = MakeVideo("-f lavfi -i color=green:s=64x36:r=25:d=1", "green") });

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -43,7 +44,7 @@ namespace SELVEVIK.Controllers.Slicer
                 if (finished)
                     return;
                 cancelled = true;
-                try { process?.Kill(); } catch (InvalidOperationException) { }
+                try { process?.Kill(); } catch (InvalidOperationException) { } catch (Win32Exception) { }
             }
         }
 
