@@ -545,7 +545,7 @@ namespace SELVEVIK.Controllers
             playerThreadSeparator.Dispose();
             playerController.Dispose();
             // The pack and go separator also disposes packAndGoController.
-            packAndGoThreadSeperator.Dispose();
+            packAndGoThreadSeparator.Dispose();
         }
 
         #endregion IDisposable

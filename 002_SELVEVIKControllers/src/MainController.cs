@@ -35,7 +35,7 @@ namespace SELVEVIK.Controllers
         private readonly PlayerController playerController;
         private readonly PlayerThreadSeparator playerThreadSeparator;
         private readonly PackAndGoController packAndGoController;
-        private readonly PackAndGoThreadSeparator packAndGoThreadSeperator;
+        private readonly PackAndGoThreadSeparator packAndGoThreadSeparator;
         private readonly FirmwareUpdateController firmwareUpdateController;
 
         public static MainController Instance { get; set; }
@@ -69,11 +69,11 @@ namespace SELVEVIK.Controllers
             // its constructor argument.
             renderController = new RenderController(slicerThreadSeparator);
             packAndGoController = new PackAndGoController();
-            packAndGoThreadSeperator = new PackAndGoThreadSeparator(packAndGoController);
+            packAndGoThreadSeparator = new PackAndGoThreadSeparator(packAndGoController);
             // Built after every controller named in the initializer, because the initializer reads
             // those fields. Moved earlier, it would receive null for each one not yet assigned. It
-            // also needs packAndGoThreadSeperator from the line above.
-            dataController = new DataController(packAndGoThreadSeperator)
+            // also needs packAndGoThreadSeparator from the line above.
+            dataController = new DataController(packAndGoThreadSeparator)
                 {
                     MediaController = mediaController,
                     WallController = wallController,

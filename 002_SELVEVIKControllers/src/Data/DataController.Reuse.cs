@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Reflection;
-using System.Windows.Media.Imaging;
 using SELVEVIK.Common;
 using SELVEVIK.Models;
 
@@ -341,7 +340,7 @@ namespace SELVEVIK.Controllers.Data
 
           foreach (var sampleFile in sampleFiles)
           {
-            var inventoryItem = new InventoryItem(sampleFile, (BitmapSource) null);
+            var inventoryItem = new InventoryItem(sampleFile, null);
             inventoryItem.UpdateMediaInformation();
             inventoryItem.UpdateThumbnail();
             mediaData.Inventory.Add(inventoryItem);
@@ -1035,7 +1034,7 @@ namespace SELVEVIK.Controllers.Data
           // The default project is default\default.lcp inside the application's common data
           // folder. If it is missing or unreadable, LoadProject falls back to a new project and
           // raises LoadingProjectFailed.
-          var location = Path.Combine(Path.Combine(defaulProjectDirectory, defaulProjectName), defaulProjectName + ProjectExtension);
+          var location = Path.Combine(Path.Combine(defaultProjectDirectory, defaultProjectName), defaultProjectName + ProjectExtension);
           LoadProject(location);
           break;
         case SaveWorkflowPackage.Action.Nothing:
@@ -1232,11 +1231,10 @@ namespace SELVEVIK.Controllers.Data
     {
       get
       {
-        var commonApplicationDataFolderRecentProjects = commonApplicationDataFolder;
         string recentProjectLocation = @"recentprojects.xml";
-        if (commonApplicationDataFolderRecentProjects != null)
+        if (commonApplicationDataFolder != null)
         {
-          recentProjectLocation = Path.Combine(commonApplicationDataFolderRecentProjects, recentProjectLocation);
+          recentProjectLocation = Path.Combine(commonApplicationDataFolder, recentProjectLocation);
         }
 
         return string.IsNullOrEmpty(recentProjectLocation) ? null : recentProjectLocation;

@@ -35,12 +35,12 @@ namespace SELVEVIK.Controllers.Data
     /// <summary>
     ///   The default content project directory.
     /// </summary>
-    private readonly string defaulProjectDirectory = "";
+    private readonly string defaultProjectDirectory = "";
 
     /// <summary>
     ///   The default content project name.
     /// </summary>
-    private readonly string defaulProjectName = "";
+    private readonly string defaultProjectName = "";
 
     /// <summary>
     ///   The corrupted surface file importing message.
@@ -156,10 +156,10 @@ namespace SELVEVIK.Controllers.Data
       }
 
       // set the default project directory
-      defaulProjectDirectory = commonApplicationDataFolder;
+      defaultProjectDirectory = commonApplicationDataFolder;
 
       // set the default project name
-      defaulProjectName = "default";
+      defaultProjectName = "default";
 
       #endregion
     }

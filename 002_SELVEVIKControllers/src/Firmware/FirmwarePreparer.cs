@@ -22,11 +22,11 @@ namespace SELVEVIK.Controllers.Firmware
 
                 // FileMode.Create overwrites a firmware file left from an earlier run.
                 using (var stream = new FileStream(Path.Combine(directory, "phytec.frm"), FileMode.Create))
-                using (var cubeStream = GetType().Assembly.GetManifestResourceStream("SELVEVIK.Controllers.phytec.frm"))
+                using (var resourceStream = GetType().Assembly.GetManifestResourceStream("SELVEVIK.Controllers.phytec.frm"))
                 {
-                    if (cubeStream != null)
+                    if (resourceStream != null)
                     {
-                        cubeStream.CopyTo(stream);
+                        resourceStream.CopyTo(stream);
                     }
                     else
                     {

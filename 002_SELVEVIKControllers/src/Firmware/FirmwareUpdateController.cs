@@ -45,7 +45,7 @@ namespace SELVEVIK.Controllers.Firmware
             private get { return playerController; }
             set
             {
-                UnsuscribeFromPreviousPlayerController();
+                UnsubscribeFromPreviousPlayerController();
                 playerController = value;
                 SubscribeToPlayerController();
             }
@@ -149,7 +149,7 @@ namespace SELVEVIK.Controllers.Firmware
             UploadFirmwareToPanels(selectedConfigurations, phytecFilesToBeUploaded[0]);
         }
 
-        private void UploadFirmwareToPanels(IEnumerable<NetworkConfiguration> selectedConfigurations, string phytecFiles)
+        private void UploadFirmwareToPanels(IEnumerable<NetworkConfiguration> selectedConfigurations, string phytecFile)
         {
             // A new run replaces both collections, so panels from an earlier run are no longer
             // tracked or cancellable.
@@ -175,7 +175,7 @@ namespace SELVEVIK.Controllers.Firmware
 
                 ChangePanelStatus(firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus.Uploading);
                 uploader.UploadCompleted += (s, e) => ChangePanelStatus(firmwareUpdateStatus, FirmwareUpdateStatus.UpdateStatus.Installing);
-                uploader.UploadFirmware(phytecFiles);
+                uploader.UploadFirmware(phytecFile);
             }
         }
 
@@ -314,7 +314,7 @@ namespace SELVEVIK.Controllers.Firmware
             }
         }
 
-        private void UnsuscribeFromPreviousPlayerController()
+        private void UnsubscribeFromPreviousPlayerController()
         {
             if (playerController != null)
             {
@@ -324,7 +324,7 @@ namespace SELVEVIK.Controllers.Firmware
 
         public override void Dispose()
         {
-            UnsuscribeFromPreviousPlayerController();
+            UnsubscribeFromPreviousPlayerController();
         }
 
         private void RaiseUpdateablePanelsEvent(UpdateablePanelsEventArgs e)

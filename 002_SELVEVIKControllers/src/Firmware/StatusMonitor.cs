@@ -37,23 +37,23 @@ namespace SELVEVIK.Controllers.Firmware
         {
             Task.Factory.StartNew(() =>
             {
-                WebService webService = webServiceFactory.Create(config.Address, (int)config.Port, config.Mac);
-                bool isConnecting = true;
+                WebService webService = webServiceFactory.Create(config.Address, config.Port, config.Mac);
+                bool isOnline = true;
                 // The timeout is measured with the local clock from when the task starts, not from
                 // the call.
                 DateTime startingTime = DateTime.Now;
 
                 try
                 {
-                    while (isConnecting && !isStopping)
+                    while (isOnline && !isStopping)
                     {
                         try
                         {
-                            isConnecting = webService.IsOnline();
+                            isOnline = webService.IsOnline();
                         }
                         catch (Exception)
                         {
-                            isConnecting = false;
+                            isOnline = false;
                         }
 
                         // Checked after every poll, so a poll that blocks can run past the
@@ -68,7 +68,7 @@ namespace SELVEVIK.Controllers.Firmware
                     isStopping = false;
                 }
 
-                if (!isConnecting)
+                if (!isOnline)
                 {
                     RaiseOfflineEvent();
                 }
@@ -84,21 +84,21 @@ namespace SELVEVIK.Controllers.Firmware
         {
             Task.Factory.StartNew(() =>
             {
-                WebService webService = webServiceFactory.Create(config.Address, (int)config.Port, config.Mac);
-                bool isConnecting = false;
+                WebService webService = webServiceFactory.Create(config.Address, config.Port, config.Mac);
+                bool isOnline = false;
                 DateTime startingTime = DateTime.Now;
 
                 try
                 {
-                    while (!isConnecting && !isStopping)
+                    while (!isOnline && !isStopping)
                     {
                         try
                         {
-                            isConnecting = webService.IsOnline();
+                            isOnline = webService.IsOnline();
                         }
                         catch
                         {
-                            isConnecting = false;
+                            isOnline = false;
                         }
 
                         if (RaiseCheckingFailedWhenTimeout(timeout, startingTime))
@@ -110,7 +110,7 @@ namespace SELVEVIK.Controllers.Firmware
                     isStopping = false;
                 }
 
-                if (isConnecting)
+                if (isOnline)
                 {
                     RaiseOnlineEvent();
                 }
@@ -119,12 +119,12 @@ namespace SELVEVIK.Controllers.Firmware
         }
 
         /// <summary>
-        /// currentTime is the time the wait began. The timeout has passed once the elapsed time is
+        /// startingTime is the time the wait began. The timeout has passed once the elapsed time is
         /// greater than or equal to it.
         /// </summary>
-        private bool RaiseCheckingFailedWhenTimeout(TimeSpan timeout, DateTime currentTime)
+        private bool RaiseCheckingFailedWhenTimeout(TimeSpan timeout, DateTime startingTime)
         {
-            TimeSpan timeSpan = DateTime.Now - currentTime;
+            TimeSpan timeSpan = DateTime.Now - startingTime;
             bool hasTimedOut = timeSpan >= timeout;
 
             if (hasTimedOut)

@@ -204,7 +204,7 @@ namespace SELVEVIK.Controllers.Media
             // get all unused inventory items
             foreach (var inventoryItem in MediaData.Inventory)
             {
-                var shouldBeRemoved = false;
+                var isUsed = false;
                 foreach (var playlist in MediaData.Playlists)
                 {
                     var item = inventoryItem;
@@ -212,10 +212,10 @@ namespace SELVEVIK.Controllers.Media
                     // no such reference are collected.
                     foreach (var unused in playlist.Items.Where(playlistItem => playlistItem.InventoryItem.Id == item.Id))
                     {
-                        shouldBeRemoved = true;
+                        isUsed = true;
                     }
                 }
-                if (!shouldBeRemoved)
+                if (!isUsed)
                 {
                     inventoryItems.Add(inventoryItem);
                 }
@@ -537,12 +537,12 @@ namespace SELVEVIK.Controllers.Media
             // Without wall data, only PlaylistId is set.
             if (DataController.WallData != null)
             {
-                var numberOfPlaylistsWithoutWallOffset = DataController.WallOffsetData.WallOffsets.Count;
-                if (numberOfPlaylistsWithoutWallOffset > 0)
+                var wallOffsetCount = DataController.WallOffsetData.WallOffsets.Count;
+                if (wallOffsetCount > 0)
                 {
                     // A new playlist starts with the same size and offset as the last stored one.
                     // The first playlist fills the whole wall.
-                    var lastWallOffset = DataController.WallOffsetData.WallOffsets[numberOfPlaylistsWithoutWallOffset - 1];
+                    var lastWallOffset = DataController.WallOffsetData.WallOffsets[wallOffsetCount - 1];
                     newWallOffset.Size = lastWallOffset.Size;
                     newWallOffset.Offset = lastWallOffset.Offset;
                 }
@@ -984,9 +984,9 @@ namespace SELVEVIK.Controllers.Media
                     //The item we update
                     var item = playlist.Items[index];
                     //The duration of the inventory of the item we update
-                    var inventoryItem = item.InventoryItem.Duration;
+                    var inventoryItemDuration = item.InventoryItem.Duration;
 
-                    var inventoryItemDurationMilliseconds = inventoryItem.TotalMilliseconds;
+                    var inventoryItemDurationMilliseconds = inventoryItemDuration.TotalMilliseconds;
                     
                     //Check if the crossfade override or match the duration of the item itself. If so correct the crossfade to the maximum posibility
                     if (leftFadeDurationStillNotSetRightMilliSeconds > inventoryItemDurationMilliseconds)
@@ -1229,29 +1229,28 @@ namespace SELVEVIK.Controllers.Media
             FadeType leftNeighbourFadeType = FadeType.None;
             FadeType rightNeighbourFadeType = FadeType.None;
 
-            // Despite their names, these two hold seconds, taken from TotalSeconds.
-            var durationLeftNeightbourInMilliseconds = 0.0;
-            var durationRightNeightbourInMilliseconds = 0.0;
+            var durationLeftNeighbourInSeconds = 0.0;
+            var durationRightNeighbourInSeconds = 0.0;
 
             if (playlistItemIndex - 1 >= 0)
             {
                 leftNeighbourFadeType = MediaData.SelectedPlaylist.Items[playlistItemIndex - 1].FadingBlockRight.Type;
-                var durationOfLeftNeightbourInMilliseconds = MediaData.SelectedPlaylist.Items[playlistItemIndex - 1].InventoryItem.Duration;
-                durationLeftNeightbourInMilliseconds = durationOfLeftNeightbourInMilliseconds.TotalSeconds;
+                var durationOfLeftNeighbour = MediaData.SelectedPlaylist.Items[playlistItemIndex - 1].InventoryItem.Duration;
+                durationLeftNeighbourInSeconds = durationOfLeftNeighbour.TotalSeconds;
             }
 
             if (playlistItemIndex + 1 < MediaData.SelectedPlaylist.Items.Count)
             {
                 rightNeighbourFadeType = MediaData.SelectedPlaylist.Items[playlistItemIndex + 1].FadingBlockLeft.Type;
-                var durationOfRightNeightbourInMilliseconds = MediaData.SelectedPlaylist.Items[playlistItemIndex + 1].InventoryItem.Duration;
-                durationRightNeightbourInMilliseconds = durationOfRightNeightbourInMilliseconds.TotalSeconds;
+                var durationOfRightNeighbour = MediaData.SelectedPlaylist.Items[playlistItemIndex + 1].InventoryItem.Duration;
+                durationRightNeighbourInSeconds = durationOfRightNeighbour.TotalSeconds;
             }
 
             // None is always offered. A clip shorter than 2 s gets only None, with both
             // maximums at 0.
-            List<FadeType> allowedCrossFadeTypes = new List<FadeType> { FadeType.None };
+            List<FadeType> allowedFadeTypes = new List<FadeType> { FadeType.None };
             double maximumFadeDuration = 0;
-            double maximumFadeDurationInMilliSeconds = 0;
+            double maximumCrossFadeDurationInSeconds = 0;
             // first check for the maximum value
             if (playlistItem.InventoryItem.Duration.TotalSeconds >= 2)
             {
@@ -1263,14 +1262,14 @@ namespace SELVEVIK.Controllers.Media
                     // is offered.
                     if (leftNeighbourFadeType != FadeType.CrossFade)
                     {
-                        allowedCrossFadeTypes.Add(FadeType.FadeIn);
-                        if (playlistItemIndex != 0 && leftNeighbourFadeType == FadeType.None && durationLeftNeightbourInMilliseconds >= 2)
+                        allowedFadeTypes.Add(FadeType.FadeIn);
+                        if (playlistItemIndex != 0 && leftNeighbourFadeType == FadeType.None && durationLeftNeighbourInSeconds >= 2)
                         {
-                            allowedCrossFadeTypes.Add(FadeType.CrossFade);
+                            allowedFadeTypes.Add(FadeType.CrossFade);
                             // A crossfade is limited by the shorter of the two clips. Example:
                             // this clip at 9 s and the neighbour at 5 s give Floor(5 / 2) = 2 s.
-                            var maximumIngoingFadeDuration = Math.Min(durationLeftNeightbourInMilliseconds, playlistItem.InventoryItem.Duration.TotalSeconds);
-                            maximumFadeDurationInMilliSeconds = (int)Math.Floor((maximumIngoingFadeDuration) / 2);
+                            var maximumIngoingFadeDuration = Math.Min(durationLeftNeighbourInSeconds, playlistItem.InventoryItem.Duration.TotalSeconds);
+                            maximumCrossFadeDurationInSeconds = (int)Math.Floor((maximumIngoingFadeDuration) / 2);
                         }
                     }
                 }
@@ -1278,12 +1277,12 @@ namespace SELVEVIK.Controllers.Media
                 {
                     if (rightNeighbourFadeType != FadeType.CrossFade)
                     {
-                        allowedCrossFadeTypes.Add(FadeType.FadeOut);
-                        if (playlistItemIndex != MediaData.SelectedPlaylist.Items.Count - 1 && rightNeighbourFadeType == FadeType.None && durationRightNeightbourInMilliseconds >= 2)
+                        allowedFadeTypes.Add(FadeType.FadeOut);
+                        if (playlistItemIndex != MediaData.SelectedPlaylist.Items.Count - 1 && rightNeighbourFadeType == FadeType.None && durationRightNeighbourInSeconds >= 2)
                         {
-                            allowedCrossFadeTypes.Add(FadeType.CrossFade);
-                            var maximumIngoingFadeDuration = Math.Min(durationRightNeightbourInMilliseconds, playlistItem.InventoryItem.Duration.TotalSeconds);
-                            maximumFadeDurationInMilliSeconds = (int)Math.Floor((maximumIngoingFadeDuration) / 2);
+                            allowedFadeTypes.Add(FadeType.CrossFade);
+                            var maximumIngoingFadeDuration = Math.Min(durationRightNeighbourInSeconds, playlistItem.InventoryItem.Duration.TotalSeconds);
+                            maximumCrossFadeDurationInSeconds = (int)Math.Floor((maximumIngoingFadeDuration) / 2);
                         }
                     }
                 }
@@ -1295,18 +1294,18 @@ namespace SELVEVIK.Controllers.Media
                 maximumFadeDuration = MaximumFadeDurationSeconds;
             }
 
-            if (maximumFadeDurationInMilliSeconds > MaximumFadeDurationSeconds)
+            if (maximumCrossFadeDurationInSeconds > MaximumFadeDurationSeconds)
             {
-                maximumFadeDurationInMilliSeconds = MaximumFadeDurationSeconds;
+                maximumCrossFadeDurationInSeconds = MaximumFadeDurationSeconds;
             }
 
             RaisePlaylistItemFadingBlockChangingEvent(new PlaylistItemFadingBlockChangingEventArgs
             {
                 PlaylistItem = (PlaylistItem)playlistItem.Clone(),
                 MaximumFadeDurationInSeconds = (int)maximumFadeDuration,
-                AllowedFadeTypes = allowedCrossFadeTypes,
+                AllowedFadeTypes = allowedFadeTypes,
                 FadeSide = fadeSide,
-                MaximumCrossFadeDurationInSeconds = (int)maximumFadeDurationInMilliSeconds
+                MaximumCrossFadeDurationInSeconds = (int)maximumCrossFadeDurationInSeconds
             });
         }
 

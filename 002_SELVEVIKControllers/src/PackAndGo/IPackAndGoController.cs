@@ -23,7 +23,7 @@ namespace SELVEVIK.Controllers.PackAndGo
         void AddContentFiles(List<string> files);
         void AddOutputFolders(List<string> folders);
         void AddProjectFile(byte[] project, string name);
-        void AddSurfaceFile(byte[] project, string name);
+        void AddSurfaceFile(byte[] surface, string name);
         void SetProjectName(string name);
 
         void Cancel();

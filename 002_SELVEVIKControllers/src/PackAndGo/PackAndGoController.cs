@@ -62,15 +62,15 @@ namespace SELVEVIK.Controllers.PackAndGo
         {
             get
             {
-                bool flag = false;
+                bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(this.totalBytesToProcessLocker, ref flag);
+                    Monitor.Enter(this.totalBytesToProcessLocker, ref lockTaken);
                     return this.totalBytesToProcess;
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Monitor.Exit(this.totalBytesToProcessLocker);
                     }
@@ -78,15 +78,15 @@ namespace SELVEVIK.Controllers.PackAndGo
             }
             set
             {
-                bool flag = false;
+                bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(this.totalBytesToProcessLocker, ref flag);
+                    Monitor.Enter(this.totalBytesToProcessLocker, ref lockTaken);
                     this.totalBytesToProcess = value;
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Monitor.Exit(this.totalBytesToProcessLocker);
                     }
@@ -102,15 +102,15 @@ namespace SELVEVIK.Controllers.PackAndGo
         {
             get
             {
-                bool flag = false;
+                bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(this.progressLocker, ref flag);
+                    Monitor.Enter(this.progressLocker, ref lockTaken);
                     return this.baseBytesProcessed;
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Monitor.Exit(this.progressLocker);
                     }
@@ -118,15 +118,15 @@ namespace SELVEVIK.Controllers.PackAndGo
             }
             set
             {
-                bool flag = false;
+                bool lockTaken = false;
                 try
                 {
-                    Monitor.Enter(this.progressLocker, ref flag);
+                    Monitor.Enter(this.progressLocker, ref lockTaken);
                     this.baseBytesProcessed = value;
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Monitor.Exit(this.progressLocker);
                     }
@@ -226,7 +226,7 @@ namespace SELVEVIK.Controllers.PackAndGo
                     var fileEntry = new ZipEntry(ZipEntry.CleanName(zipFilePath))
                     {
                         DateTime = file.LastWriteTime,
-                        Size = (long)file.Length
+                        Size = file.Length
                     };
                     this.zipOutputStream.PutNextEntry(fileEntry);
 
@@ -253,7 +253,7 @@ namespace SELVEVIK.Controllers.PackAndGo
                         var fileEntry = new ZipEntry(ZipEntry.CleanName(zipFilePath))
                         {
                             DateTime = file.LastWriteTime,
-                            Size = (long)file.Length
+                            Size = file.Length
                         };
                         this.zipOutputStream.PutNextEntry(fileEntry);
 
@@ -271,7 +271,7 @@ namespace SELVEVIK.Controllers.PackAndGo
                 var projectFileEntry = new ZipEntry(ZipEntry.CleanName(Path.Combine(this.projectName, projectFileNameInZip)))
                 {
                     DateTime = DateTime.Now,
-                    Size = (long)this.projectFile.Length
+                    Size = this.projectFile.Length
                 };
                 this.zipOutputStream.PutNextEntry(projectFileEntry);
 
@@ -287,7 +287,7 @@ namespace SELVEVIK.Controllers.PackAndGo
                 var surfaceFileEntry = new ZipEntry(ZipEntry.CleanName(Path.Combine(this.projectName, surfaceFileNameInZip)))
                 {
                     DateTime = DateTime.Now,
-                    Size = (long)this.surfaceFile.Length
+                    Size = this.surfaceFile.Length
                 };
                 this.zipOutputStream.PutNextEntry(surfaceFileEntry);
 
@@ -377,9 +377,9 @@ namespace SELVEVIK.Controllers.PackAndGo
             this.projectFileName = name;
         }
 
-        public void AddSurfaceFile(byte[] project, string name)
+        public void AddSurfaceFile(byte[] surface, string name)
         {
-            this.surfaceFile = project;
+            this.surfaceFile = surface;
             this.surfaceFileName = name;
         }
 

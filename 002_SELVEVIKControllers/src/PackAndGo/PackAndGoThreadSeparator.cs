@@ -144,9 +144,9 @@ namespace SELVEVIK.Controllers.PackAndGo
             packAndGoDispatcher.BeginInvoke(() => packAndGoController.AddProjectFile(project, name));
         }
 
-        public void AddSurfaceFile(byte[] project, string name)
+        public void AddSurfaceFile(byte[] surface, string name)
         {
-            packAndGoDispatcher.BeginInvoke(() => packAndGoController.AddSurfaceFile(project, name));
+            packAndGoDispatcher.BeginInvoke(() => packAndGoController.AddSurfaceFile(surface, name));
         }
 
         public void SetProjectName(string name)

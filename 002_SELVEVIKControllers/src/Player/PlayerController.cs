@@ -40,7 +40,7 @@ namespace SELVEVIK.Controllers.Player
         /// </summary>
         public async void Authenticate(NetworkConfiguration configuration)
         {
-            var web = webServiceFactory.Create(configuration.Address, (int)configuration.Port, configuration.Mac);
+            var web = webServiceFactory.Create(configuration.Address, configuration.Port, configuration.Mac);
 
             await Authenticate(configuration, () =>
                 web.Login(AuthService.Instance.DefaultCredential.UserName, AuthService.Instance.DefaultCredential.Password)
@@ -49,7 +49,7 @@ namespace SELVEVIK.Controllers.Player
 
         public async void Authenticate(NetworkConfiguration configuration, string username, string password)
         {
-            var web = webServiceFactory.Create(configuration.Address, (int)configuration.Port, configuration.Mac);
+            var web = webServiceFactory.Create(configuration.Address, configuration.Port, configuration.Mac);
 
             await Authenticate(configuration, () => web.Login(username, password));
         }
@@ -139,7 +139,7 @@ namespace SELVEVIK.Controllers.Player
                 // The same configuration-to-args map also builds both failure events below.
                 RaiseStatusCheckingEvent(Mapper.Map<StatusCheckEventArgs>(configuration));
 
-                var statusService = new StatusService(configuration.Address, (int)configuration.Port, configuration.Mac, webServiceFactory);
+                var statusService = new StatusService(configuration.Address, configuration.Port, configuration.Mac, webServiceFactory);
 
                 var panel = await statusService.Check();
 

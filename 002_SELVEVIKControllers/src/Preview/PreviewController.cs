@@ -391,9 +391,9 @@ namespace SELVEVIK.Controllers.Preview
 
         public void RaiseWallOffsetChangedEvent(WallOffsetChangedEventArgs e)
         {
-            var wallOffsetDataUpdated = WallOffsetChanged;
-            if (wallOffsetDataUpdated != null)
-                wallOffsetDataUpdated(this, e);
+            var wallOffsetChanged = WallOffsetChanged;
+            if (wallOffsetChanged != null)
+                wallOffsetChanged(this, e);
         }
 
         private void RaiseStartPlayingPlaylistItemEvent(StartPlayingPlaylistItemEventArgs e)

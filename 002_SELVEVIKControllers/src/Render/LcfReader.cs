@@ -444,7 +444,7 @@ namespace SELVEVIK.Controllers.Render {
 
 
 
-      var numberOfFrames = 0;
+      var summedFrameDuration = 0;
 
       foreach (var frame in timeline.ItemReferences) {
 
@@ -464,7 +464,7 @@ namespace SELVEVIK.Controllers.Render {
           returnList.Add(frame);
 
           // This sums the durations of the taken items in milliseconds.
-          numberOfFrames += frame.FrameDuration;
+          summedFrameDuration += frame.FrameDuration;
 
         }
 
@@ -483,11 +483,11 @@ namespace SELVEVIK.Controllers.Render {
 
         var frameToAdd = timeline.ItemReferences[timeline.ItemReferences.Count - 1];
 
-        while (numberOfFrames < durationInMilliSeconds) {
+        while (summedFrameDuration < durationInMilliSeconds) {
 
           returnList.Add(frameToAdd);
 
-          numberOfFrames += frameToAdd.FrameDuration;
+          summedFrameDuration += frameToAdd.FrameDuration;
 
         }
 

@@ -557,11 +557,11 @@ namespace SELVEVIK.Controllers.Render
                 DirectoryInfo playerDirectoryInfo = Directory.CreateDirectory(playerPath);
                 // File.Create overwrites an .lcf file left from an earlier run. The open stream is
                 // handed to the generator.
-                string tempLcfPath = Path.Combine(playerDirectoryInfo.FullName, this.RenderSettings.LcfFileName + ".lcf");
+                string lcfPath = Path.Combine(playerDirectoryInfo.FullName, this.RenderSettings.LcfFileName + ".lcf");
 
                 // Panel size in pixels is the physical size divided by pitch, truncated. For
                 // example, width 1000 at pitch 3.9 gives 256.4, which becomes 256.
-                generator.Init(File.Create(tempLcfPath), this.DataController.MediaData.NonEmptyPlaylistCount, new System.Windows.Size((int)(wallPanel.Width / wallPanel.Pitch), (int)(wallPanel.Height / wallPanel.Pitch)));
+                generator.Init(File.Create(lcfPath), this.DataController.MediaData.NonEmptyPlaylistCount, new System.Windows.Size((int)(wallPanel.Width / wallPanel.Pitch), (int)(wallPanel.Height / wallPanel.Pitch)));
             }
         }
 

@@ -262,7 +262,7 @@ namespace SELVEVIK.Controllers.Slicer
             }
 
             // Also raised after a failure event, because the catch doesn't return.
-            RaiseFinishedRenderingPlaylistEvent(EventArgs.Empty);
+            RaiseFinishedRenderingPlaylistsEvent(EventArgs.Empty);
         }
 
         private static bool IsPlaylistItemInfluencedByFadingBlocks(PlaylistItem playlistItem, Playlist playlist)
@@ -677,7 +677,7 @@ namespace SELVEVIK.Controllers.Slicer
             }
         }
 
-        private void RaiseFinishedRenderingPlaylistEvent(EventArgs e)
+        private void RaiseFinishedRenderingPlaylistsEvent(EventArgs e)
         {
             var handler = FinishedRenderingPlaylists;
 

@@ -66,7 +66,7 @@ namespace SELVEVIK.Controllers.Network.Http.Download
             this.Id = Guid.NewGuid();
             this.address = config.Address;
             this.port = config.Port;
-            this.client = new DownloadService(config.Address, (int) config.Port, config.Mac, AuthService.Instance);
+            this.client = new DownloadService(config.Address, config.Port, config.Mac, AuthService.Instance);
             this.IsDownloading = false;
             this.IsCancelled = false;
 

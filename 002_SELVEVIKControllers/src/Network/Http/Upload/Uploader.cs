@@ -73,7 +73,7 @@ namespace SELVEVIK.Controllers.Network.Http.Upload
             this.Id = Guid.NewGuid();
             this.address = config.Address;
             this.port = config.Port;
-            this.client = new UploadService(config.Address, (int) config.Port, config.Mac, AuthService.Instance);
+            this.client = new UploadService(config.Address, config.Port, config.Mac, AuthService.Instance);
             this.IsUploading = false;
             this.IsCancelled = false;
 
@@ -165,7 +165,7 @@ namespace SELVEVIK.Controllers.Network.Http.Upload
                                                 .Select(info => info.Length)
                                                 .Sum();
 
-                    var totalBytesTransfered = 0L;
+                    var totalBytesTransferred = 0L;
 
                     // Progress is raised only when the fraction (0 to 1) reaches this threshold,
                     // which then rises by 0.001. Because it rises one step per raise, after a jump
@@ -179,9 +179,9 @@ namespace SELVEVIK.Controllers.Network.Http.Upload
                             // the second gives (500 + 750) / 2000 = 0.625.
                             var percentageComplete = totalBytesToTransfer == 0
                                                          ? 0
-                                                         : ((double)(totalBytesTransfered + e.BytesTransferred) / totalBytesToTransfer);
+                                                         : ((double)(totalBytesTransferred + e.BytesTransferred) / totalBytesToTransfer);
 
-                            if (!(percentageComplete >= percentageNeeded))
+                            if (percentageComplete < percentageNeeded)
                             {
                                 return;
                             }
@@ -203,7 +203,7 @@ namespace SELVEVIK.Controllers.Network.Http.Upload
                         await action(this.client, file);
                         // The total moves on by each finished file's size, so e.BytesTransferred
                         // is treated as a count within the current file.
-                        totalBytesTransfered += new FileInfo(file).Length;
+                        totalBytesTransferred += new FileInfo(file).Length;
 
                         // Cancellation is checked only between files. The remaining files are
                         // skipped by throwing into catch and finally.
