@@ -17,7 +17,7 @@ namespace SELVEVIK.Controls.Converters
                 throw new ArgumentException();
             }
 
-            if (!(value is bool flag))
+            if (!(value is bool))
             {
                 throw new ArgumentException();
             }
@@ -40,7 +40,7 @@ namespace SELVEVIK.Controls.Converters
                 return Binding.DoNothing;
             }
 
-            if (!(value is string flag))
+            if (!(value is string))
             {
                 return Binding.DoNothing;
             }

@@ -23,11 +23,11 @@ namespace SELVEVIK.Controls.Converters
                 // Rounded to the nearest sixteenth first, so a fraction that rounds up carries into
                 // the whole inches and feet.
                 var inches = Math.Round(meters * 39.370078740157474 * 16) / 16;
-                var feetAndInches = new { Feets = Math.Floor(inches / 12), Inches = Math.Round(inches % 12, 2) };
+                var feetAndInches = new { Feet = Math.Floor(inches / 12), Inches = Math.Round(inches % 12, 2) };
                 // Only the fractional part of the total inches feeds the sixteenths.
                 var remainder = inches % 1;
 
-                return $"{feetAndInches.Feets}' {Math.Floor(feetAndInches.Inches)} {this.ConvertToSixteenthFraction(remainder)}''";
+                return $"{feetAndInches.Feet}' {Math.Floor(feetAndInches.Inches)} {this.ConvertToSixteenthFraction(remainder)}''";
             }
             catch
             {

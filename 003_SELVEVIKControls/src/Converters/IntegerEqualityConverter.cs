@@ -48,7 +48,7 @@ namespace SELVEVIK.Controls.Converters
             }
 
             return int.TryParse(s: integerAsString, result: out var integer)
-                ? (int)integer
+                ? integer
                 : Binding.DoNothing;
         }
     }

@@ -46,8 +46,8 @@ namespace SELVEVIK.Controls.Converters
             int integerTestVar;
             // Text outside the Int32 range, such as 3000000000, fails parsing and gets the same
             // ErrorMessage as a range failure.
-            var parsedSucessfully = int.TryParse(value.ToString(), out integerTestVar);
-            if (parsedSucessfully)
+            var parsedSuccessfully = int.TryParse(value.ToString(), out integerTestVar);
+            if (parsedSuccessfully)
             {
                 if (integerTestVar < MinimumValue || integerTestVar > MaximumValue)
                     result = new ValidationResult(false, ErrorMessage);

@@ -15,7 +15,7 @@ namespace SELVEVIK.Controls.Converters
         {
             if (values.Length != 1)
             {
-                return ((Enum)NetworkConfigurationStatus.UnassignedOffline).GetDescription();
+                return NetworkConfigurationStatus.UnassignedOffline.GetDescription();
             }
 
             // A null value or a value of another type is treated as UnassignedOffline.

@@ -17,16 +17,16 @@ namespace SELVEVIK.Controls.Converters
         {
             // The suffix selects the normal or hover variant, so both keys must exist for each
             // role.
-            var resourceSize = "org";
+            var resourceSuffix = "org";
             // Any parameter other than "true" (any case), such as "false", "1" or none, gives the
             // normal icon.
             if (string.Equals(parameter?.ToString().ToLower(), "true"))
             {
-                resourceSize = "hov";
+                resourceSuffix = "hov";
             }
             #region Null value
             //Null value
-            if (value == null) return Application.Current.Resources["icon_unassigned_"+resourceSize] as ImageSource;
+            if (value == null) return Application.Current.Resources["icon_unassigned_"+resourceSuffix] as ImageSource;
             #endregion
 
             //Wrong type
@@ -39,11 +39,11 @@ namespace SELVEVIK.Controls.Converters
                 case Role.Master:
                     // The "as" cast gives null if the resource is missing or is not an
                     // ImageSource.
-                    return Application.Current.Resources["icon_master_"+resourceSize] as ImageSource;
+                    return Application.Current.Resources["icon_master_"+resourceSuffix] as ImageSource;
                 case Role.Slave:
-                    return Application.Current.Resources["icon_slave_"+resourceSize] as ImageSource;
+                    return Application.Current.Resources["icon_slave_"+resourceSuffix] as ImageSource;
                 case Role.Standalone:
-                    return Application.Current.Resources["icon_standalone_"+resourceSize] as ImageSource;
+                    return Application.Current.Resources["icon_standalone_"+resourceSuffix] as ImageSource;
             }
             // A role outside the three handled cases gives no image.
             return null;

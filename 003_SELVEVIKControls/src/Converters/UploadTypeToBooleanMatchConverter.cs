@@ -7,7 +7,7 @@ namespace SELVEVIK.Controls.Converters
 {
     /// <summary>
     /// Reports whether an upload type matches the type named in the converter parameter;
-    /// SurfaceFile matches every parameter.
+    /// Surface matches every parameter.
     /// </summary>
     public class UploadTypeToBooleanMatchConverter : IValueConverter
     {
@@ -19,7 +19,7 @@ namespace SELVEVIK.Controls.Converters
 
             //All types
             if ((UploadType) value == UploadType.Surface) return true;
-            // The comparison ignores case, so a parameter of "surfacefile" or "SURFACEFILE"
+            // The comparison ignores case, so a parameter of "surface" or "SURFACE"
             // matches the same enum member.
             if (((UploadType) value).ToString().ToLower() == parameter.ToString().ToLower()) return true;
 

@@ -142,15 +142,15 @@ namespace SELVEVIK.Controls.CustomControls
             }
         }
 
-        private static object CreateSnapShot(UIElement sender)
+        private static object CreateSnapShot(UIElement element)
         {
             // The snapshot is a VisualBrush, so it mirrors the live element rather than a frozen
             // bitmap. It uses the element's current rendered size.
             var snapshot = new Rectangle
                 {
-                    Width = sender.RenderSize.Width,
-                    Height = sender.RenderSize.Height,
-                    Fill = new VisualBrush(sender),
+                    Width = element.RenderSize.Width,
+                    Height = element.RenderSize.Height,
+                    Fill = new VisualBrush(element),
                     Opacity = 0.6
                 };
 
@@ -185,11 +185,10 @@ namespace SELVEVIK.Controls.CustomControls
         /// </summary>
         private static bool AllowedToDrop(ICommand command, DragDropCommandEventArgs data)
         {
-            var commandAllowed = command;
             var allowedToDrop = false;
-            if (commandAllowed != null)
+            if (command != null)
             {
-                allowedToDrop = commandAllowed.CanExecute(data);
+                allowedToDrop = command.CanExecute(data);
             }
 
             return allowedToDrop;

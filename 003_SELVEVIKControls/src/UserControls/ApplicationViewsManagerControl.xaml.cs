@@ -737,25 +737,25 @@ namespace SELVEVIK.Controls.UserControls
         /// </summary>
         public void OnImportMediaExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            string content = this.latestContentDirectory;
-            if (string.IsNullOrEmpty(content))
+            string initialDirectory = this.latestContentDirectory;
+            if (string.IsNullOrEmpty(initialDirectory))
             {
-                content = MainController.Instance.ProjectDirectory;
+                initialDirectory = MainController.Instance.ProjectDirectory;
             }
 
-            if (string.IsNullOrEmpty(content))
+            if (string.IsNullOrEmpty(initialDirectory))
             {
-                content = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                initialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             }
 
-            if (string.IsNullOrEmpty(content))
+            if (string.IsNullOrEmpty(initialDirectory))
             {
-                content = @"C:\";
+                initialDirectory = @"C:\";
             }
 
             var openFileDialog = new OpenFileDialog
             {
-                InitialDirectory = content,
+                InitialDirectory = initialDirectory,
                 Multiselect = true,
                 Filter = "All Supported Files|*.wmv"
             };
@@ -790,25 +790,25 @@ namespace SELVEVIK.Controls.UserControls
         /// </summary>
         public void OnImportSurfaceExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            string content = this.latestSurfaceDirectory;
-            if (string.IsNullOrEmpty(content))
+            string initialDirectory = this.latestSurfaceDirectory;
+            if (string.IsNullOrEmpty(initialDirectory))
             {
-                content = MainController.Instance.ProjectDirectory;
+                initialDirectory = MainController.Instance.ProjectDirectory;
             }
 
-            if (string.IsNullOrEmpty(content))
+            if (string.IsNullOrEmpty(initialDirectory))
             {
-                content = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                initialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             }
 
-            if (string.IsNullOrEmpty(content))
+            if (string.IsNullOrEmpty(initialDirectory))
             {
-                content = @"C:\";
+                initialDirectory = @"C:\";
             }
 
             var openFileDialog = new OpenFileDialog
             {
-                InitialDirectory = content,
+                InitialDirectory = initialDirectory,
                 Multiselect = false,
                 Filter = "All Supported Files|*.lsc|Surface Configuration(*.lsc)|*.lsc"
             };
@@ -930,7 +930,7 @@ namespace SELVEVIK.Controls.UserControls
         private void ChangeApplicationView(ViewIdentifier id)
         {
             // Get the application view that has the specified ViewIdentifier.
-            var applicationView = this.ApplicationViews.Where(applicationView1 => applicationView1.Id == id).FirstOrDefault();
+            var applicationView = this.ApplicationViews.Where(view => view.Id == id).FirstOrDefault();
             if (applicationView == null)
             {
                 // No view that has the specified ViewIdentifier was found.

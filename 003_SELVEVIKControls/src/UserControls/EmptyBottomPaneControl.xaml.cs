@@ -2,7 +2,6 @@ namespace SELVEVIK.Controls.UserControls
 {
     #region Using Directives
 
-    using System.ComponentModel;
     using System.Windows.Controls;
 
     #endregion
@@ -15,8 +14,6 @@ namespace SELVEVIK.Controls.UserControls
         public EmptyBottomPaneControl()
         {
             this.InitializeComponent();
-
-            DesignerProperties.GetIsInDesignMode(this);
         }
     }
 }

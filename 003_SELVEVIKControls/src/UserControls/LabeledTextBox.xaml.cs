@@ -76,7 +76,7 @@ namespace SELVEVIK.Controls.UserControls
 			// Only direct children in the panel's Children collection are updated;
 			// LabeledTextBoxes nested deeper are not. Each child gets a local value, which
 			// overwrites any WidthHeader set on it before.
-			foreach (LabeledTextBox obj in panel.Children.OfType<LabeledTextBox>().Select(child => child))
+			foreach (LabeledTextBox obj in panel.Children.OfType<LabeledTextBox>())
 				obj.WidthHeader = value;
 		}
 		#endregion
@@ -137,8 +137,7 @@ namespace SELVEVIK.Controls.UserControls
 				return;
 
 			// Direct children only; a WidthText set on a child before is overwritten.
-			foreach (LabeledTextBox obj in panel.Children.OfType<LabeledTextBox>()
-					.Select(child => child))
+			foreach (LabeledTextBox obj in panel.Children.OfType<LabeledTextBox>())
 				obj.WidthText = value;
 		}
 		#endregion

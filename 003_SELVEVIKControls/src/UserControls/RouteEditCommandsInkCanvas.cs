@@ -16,20 +16,19 @@ namespace SELVEVIK.Controls.UserControls
 		{
 			get
 			{
-				return (bool) this.GetValue(AllowCommandsProperty);
+				return (bool) this.GetValue(AllowRoutingCommandsProperty);
 			}
 
 			set
 			{
-				this.SetValue(AllowCommandsProperty, value);
+				this.SetValue(AllowRoutingCommandsProperty, value);
 			}
 		}
 
 		/// <summary>
-		/// Registered under the name "AllowRoutingCommands" although the field is named
-		/// AllowCommandsProperty; the default is true.
+		/// The default is true.
 		/// </summary>
-		public static readonly DependencyProperty AllowCommandsProperty =
+		public static readonly DependencyProperty AllowRoutingCommandsProperty =
 			DependencyProperty.Register("AllowRoutingCommands", typeof(bool), typeof(RouteEditCommandsInkCanvas), 
 			new UIPropertyMetadata(true));
 
@@ -38,8 +37,8 @@ namespace SELVEVIK.Controls.UserControls
 		{
 			this.CommandBindings.Add(new CommandBinding(
 				ApplicationCommands.Cut,
-				OnExecuted,
-				OnCanExecute));
+				OnCutExecuted,
+				OnCutCanExecute));
 			this.CommandBindings.Add(new CommandBinding(
 				ComponentCommands.MoveDown,
 				OnMoveDownBigStepExecuted));
@@ -67,7 +66,7 @@ namespace SELVEVIK.Controls.UserControls
 			this.CommandBindings.Add(new CommandBinding(
 				ApplicationCommands.Copy,
 				OnCopyExecuted,
-				OnCanCopyExecute));
+				OnCopyCanExecute));
 			this.CommandBindings.Add(new CommandBinding(
 				ApplicationCommands.Paste,
 				OnPasteExecuted,
@@ -192,13 +191,13 @@ namespace SELVEVIK.Controls.UserControls
 		/// <summary>
 		/// Cut is enabled only when something is selected and AllowRoutingCommands is true.
 		/// </summary>
-		private void OnCanExecute(object sender, CanExecuteRoutedEventArgs e)
+		private void OnCutCanExecute(object sender, CanExecuteRoutedEventArgs e)
 		{
 			e.CanExecute = this.GetSelectedElements().Count > 0 && AllowRoutingCommands;
 			e.Handled = true;
 		}
 
-		private void OnExecuted(object sender, ExecutedRoutedEventArgs e)
+		private void OnCutExecuted(object sender, ExecutedRoutedEventArgs e)
 		{
 			// Copy is sent to each selected element with parameter true, and the Where filter lets
 			// elements through only when the incoming parameter is null or false.
@@ -221,7 +220,7 @@ namespace SELVEVIK.Controls.UserControls
 			ApplicationCommands.Paste.Execute(e.Parameter, this.Parent as IInputElement);
 		}
 
-		private void OnCanCopyExecute(object sender, CanExecuteRoutedEventArgs e)
+		private void OnCopyCanExecute(object sender, CanExecuteRoutedEventArgs e)
 		{
 			e.CanExecute = ApplicationCommands.Copy.CanExecute(e.Parameter, this.Parent as IInputElement);
 		}

@@ -41,7 +41,7 @@ namespace SELVEVIK.Controls.Windows
         /// <summary>
         /// Shows a message dialog.
         /// </summary>
-        private void ShowDialog(string message, MessageBoxButton buttons, MessageBoxImage image)
+        private void ShowMessage(string message, MessageBoxButton buttons, MessageBoxImage image)
         {
             MessageBox.Show(this, message, Title, buttons, image);
         }
@@ -72,7 +72,7 @@ namespace SELVEVIK.Controls.Windows
             }
 
 
-            ShowDialog(builder.ToString(), MessageBoxButton.OK, image);
+            ShowMessage(builder.ToString(), MessageBoxButton.OK, image);
 
             // The window stays open when the update is not reported as successful, so the user can
             // retry or read the view.
@@ -101,7 +101,7 @@ namespace SELVEVIK.Controls.Windows
         {
             // Informs the user and closes; the window's OnClosing still checks CanClose and may
             // cancel this close.
-            ShowDialog(string.Format("Every reachable panel is up to date!{0}No update needed!", Environment.NewLine), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            ShowMessage(string.Format("Every reachable panel is up to date!{0}No update needed!", Environment.NewLine), MessageBoxButton.OK, MessageBoxImage.Asterisk);
             Close();
         }
 

@@ -31,7 +31,7 @@ namespace SELVEVIK.Controls.Windows
             InitializeComponent();
             // Subscribes before LoadFiles runs in the public constructor, so a finish raised
             // during loading still closes the window.
-            importContentControl.FinishedImportingImporting += OnFinishedImporting;
+            importContentControl.FinishedImporting += OnFinishedImporting;
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace SELVEVIK.Controls.Windows
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             // Detaches first so a finish event raised during closing does not call Close again.
-            importContentControl.FinishedImportingImporting -= OnFinishedImporting;
+            importContentControl.FinishedImporting -= OnFinishedImporting;
             base.OnClosing(e);
         }
 

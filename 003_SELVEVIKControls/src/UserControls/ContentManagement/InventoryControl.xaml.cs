@@ -52,7 +52,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
             MainController.Instance.InventoryItemAddedSuccesfully += OnInventoryItemAddedSuccesfully;
             MainController.Instance.InventoryItemRemoved += OnInventoryItemRemoved;
             MainController.Instance.InventoryItemRemovedIsInUse += OnInventoryItemRemovedIsInUse;
-            MainController.Instance.ProjectCreating += OnMediaManagerNewProjectFinished;
+            MainController.Instance.ProjectCreating += OnProjectCreating;
             MainController.Instance.ProjectLoaded += OnProjectLoaded;
             MainController.Instance.InventoryItemChangeNotSuccesfullBecauseNoEqualContent += OnInventoryItemChangeNotSuccesfullBecauseNoEqualContent;
             MainController.Instance.StopPlayingInventoryItem += OnStopPlayingInventoryItem;
@@ -77,7 +77,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
             MessageBox.Show("The duration does not meet the minimum requirements.", "Invalid inventory item selected", MessageBoxButton.OK, MessageBoxImage.Hand);
         }
 
-        private void OnMediaManagerNewProjectFinished(object sender, EventArgs e)
+        private void OnProjectCreating(object sender, EventArgs e)
         {
             StopMedia();
             selectedInventoryItem = null;

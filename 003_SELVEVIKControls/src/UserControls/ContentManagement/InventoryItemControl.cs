@@ -4,7 +4,6 @@ using SELVEVIK.Controls.CustomControls;
 using SELVEVIK.Models;
 using Microsoft.Win32;
 using System;
-using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.IO;
 using System.Windows;
@@ -159,7 +158,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
       var inventoryItemData = new InventoryItemClipboardData(inventoryItem);
       // The custom format name must match the one used when reading the data back from the
       // clipboard.
-      Clipboard.SetData("InventoryItemClipboardData", inventoryItemData);
+      Clipboard.SetData(InventoryItemClipboardData.DataFormat, inventoryItemData);
     }
 
     private void OnDeleteExecuted(object sender, ExecutedRoutedEventArgs e)

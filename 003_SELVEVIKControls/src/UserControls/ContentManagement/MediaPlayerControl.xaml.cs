@@ -470,7 +470,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
             nextFadingMediaElement.PlayMedia();
         }
 
-        private void PlayUpcomingMediaElementAndRefillCache(TimeSpan fromSeconds)
+        private void PlayUpcomingMediaElementAndRefillCache(TimeSpan startPlayTime)
         {
             if (Cache.Count == 0)
             {
@@ -491,7 +491,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
                 playingMediaElement.Visibility = Visibility.Visible;
                 playingMediaElement.PlayMedia();
                 // Position is set after PlayMedia, once the media is running.
-                playingMediaElement.Position = fromSeconds;
+                playingMediaElement.Position = startPlayTime;
             }
             if (isPaused)     
                 playingMediaElement.Pause();
@@ -499,7 +499,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
             this.currentPlaylistItemIndex++;
             // After the increment the cache holds the next two items, so the element two ahead is
             // loaded to keep it full.
-            this.CacheMediaElementOnIndex(this.currentPlaylistItemIndex + 2);
+            this.CacheMediaElementOnIndex(this.currentPlaylistItemIndex + CacheSize);
         }
 
         private void CacheMediaElementOnIndex(int playlistItemIndex)

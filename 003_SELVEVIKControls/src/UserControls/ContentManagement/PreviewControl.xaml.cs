@@ -118,7 +118,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
         }
 
         /// <summary>
-        /// Unloading sets the app-wide preview mode to Empty.
+        /// Unloading sets the app-wide preview mode to Disabled.
         /// </summary>
         private static void OnPreviewControlUnloaded(object sender, RoutedEventArgs e)
         {
@@ -127,7 +127,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
 
         private void OnPreviewModeChanged(object sender, PreviewModeChangedEventArgs e)
         {
-            // Clipping is on unless the mode is Empty.
+            // Clipping is on unless the mode is Disabled.
             clipGrid.ClipToBounds = e.PreviewMode != PreviewMode.Disabled;
             checkPreview.IsChecked = e.PreviewMode == PreviewMode.Enabled;
         }
@@ -249,12 +249,12 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement
             MainController.Instance.StopPreview();
         }
 
-        private void OnbBtnNextPlaylistClick(object sender, RoutedEventArgs e)
+        private void OnBtnNextPlaylistClick(object sender, RoutedEventArgs e)
         {
             MainController.Instance.PlayNextPlaylist();
         }
 
-        private void OnbBtnPreviousPlaylistClick(object sender, RoutedEventArgs e)
+        private void OnBtnPreviousPlaylistClick(object sender, RoutedEventArgs e)
         {
             MainController.Instance.PlayPreviousPlaylist();
         }

@@ -132,7 +132,7 @@ namespace SELVEVIK.Controls.UserControls.Fading
                 this.fadeTimer.Interval = TimeSpan.FromMilliseconds(FadeTimerInterval);
 
                 // Hook the MediaEnded event.
-                this.MediaEnded += (param0, param1) =>
+                this.MediaEnded += (sender, e) =>
                 {
                     // Once the media ends the ticks stop, so opacity keeps its last value.
                     this.fadeTimer.Stop();

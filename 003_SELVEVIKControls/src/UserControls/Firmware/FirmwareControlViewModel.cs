@@ -294,12 +294,12 @@ namespace SELVEVIK.Controls.UserControls.Firmware
 
     private void OnUpdatePanelsFailed(object sender, UpdatePanelsFailedEventArgs e)
     {
-      this.DetermineFinishedUpdatingReults();
+      this.DetermineFinishedUpdatingResults();
     }
 
     private void OnUpdatedPanels(object sender, EventArgs e)
     {
-      this.DetermineFinishedUpdatingReults();
+      this.DetermineFinishedUpdatingResults();
     }
 
     /// <summary>
@@ -307,7 +307,7 @@ namespace SELVEVIK.Controls.UserControls.Firmware
     /// raised at all. Otherwise 3 Updated, 1 UpdateFailed and 2 other rows report 3 successful and
     /// 1 failed.
     /// </summary>
-    private void DetermineFinishedUpdatingReults()
+    private void DetermineFinishedUpdatingResults()
     {
       // Busy is cleared before the early return, so closing is enabled even when no result is
       // reported.

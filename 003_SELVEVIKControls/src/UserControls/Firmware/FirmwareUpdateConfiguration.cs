@@ -203,7 +203,7 @@ namespace SELVEVIK.Controls.UserControls.Firmware
         switch (this.Status)
         {
           case UpdateStatus.Uploading:
-            return string.Format("Uploading firmware ...");
+            return "Uploading firmware ...";
 
           case UpdateStatus.Installing:
             // Uses the Minutes and Seconds components, not totals. For example, 90 s shows "1:30",
@@ -211,17 +211,17 @@ namespace SELVEVIK.Controls.UserControls.Firmware
             return string.Format("Installing {0:0}:{1:00} remaining", this.InstallTimeLeft.Minutes, this.InstallTimeLeft.Seconds);
 
           case UpdateStatus.Validating:
-            return string.Format("Validating firmware ...");
+            return "Validating firmware ...";
 
           case UpdateStatus.Updated:
-            return string.Format("Succesfully updated");
+            return "Succesfully updated";
 
           case UpdateStatus.UpdateFailed:
             // A null FailedMessage shows "unknown.".
             return string.Format("Failed updating: {0}", this.FailedMessage ?? "unknown.");
 
           case UpdateStatus.Cancelled:
-            return string.Format("Cancelled");
+            return "Cancelled";
 
           default:
             return string.Empty;
@@ -303,7 +303,7 @@ namespace SELVEVIK.Controls.UserControls.Firmware
 
       var newTimeLeft = this.InstallTimeLeft - TimeSpan.FromSeconds(1);
       // Clamped at zero, so the countdown stops at 0:00 however long installing takes.
-      this.InstallTimeLeft = newTimeLeft < TimeSpan.FromSeconds(0) ? TimeSpan.FromSeconds(0) : newTimeLeft;
+      this.InstallTimeLeft = newTimeLeft < TimeSpan.Zero ? TimeSpan.Zero : newTimeLeft;
 
       // Fraction of the estimate that has elapsed, from 0 to 1. With a 120 s estimate and 30 s
       // left, 1 - 30/120 = 0.75. With a zero estimate, 0/0 yields NaN.

@@ -18,9 +18,9 @@ namespace SELVEVIK.Controls.UserControls.Import
     {
         #region Events and Delegates.
         /// <summary>
-        /// Eventhandler for FinishedImportingImporting event.
+        /// Eventhandler for FinishedImporting event.
         /// </summary>
-        public event EventHandler<EventArgs> FinishedImportingImporting;
+        public event EventHandler<EventArgs> FinishedImporting;
         #endregion
 
         #region Fields and Properties.
@@ -56,7 +56,6 @@ namespace SELVEVIK.Controls.UserControls.Import
             // Each instance gets its own collection; a default value in the property metadata
             // would be shared by every control.
             ImportFiles = new ObservableCollection<ImportedContent>();
-            DesignerProperties.GetIsInDesignMode(this);
         }
         #endregion
 
@@ -143,7 +142,7 @@ namespace SELVEVIK.Controls.UserControls.Import
         /// <param name="e">Event argument.</param>
         private void OnBtnCancelClick(object sender, RoutedEventArgs e)
         {
-            RaiseFinishedImportingImportingEvent(new EventArgs());
+            RaiseFinishedImportingEvent(new EventArgs());
         }
 
         /// <summary>
@@ -165,18 +164,18 @@ namespace SELVEVIK.Controls.UserControls.Import
                 }
             }
             this.DisableBusyIndicator();
-            RaiseFinishedImportingImportingEvent(new EventArgs());
+            RaiseFinishedImportingEvent(new EventArgs());
         }
 
         /// <summary>
-        /// Raises the FinishedImportingImporting event.
+        /// Raises the FinishedImporting event.
         /// </summary>
         /// <param name="e">The event argument.</param>
-        private void RaiseFinishedImportingImportingEvent(EventArgs e)
+        private void RaiseFinishedImportingEvent(EventArgs e)
         {
             // Copying the delegate first avoids a null call if the last handler is removed between
             // the check and the call.
-            EventHandler<EventArgs> handler = FinishedImportingImporting;
+            EventHandler<EventArgs> handler = FinishedImporting;
             if (handler != null)
             {
                 handler(this, e);

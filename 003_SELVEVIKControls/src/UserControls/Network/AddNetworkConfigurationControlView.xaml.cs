@@ -1,9 +1,7 @@
 using SELVEVIK.Controllers;
 using SELVEVIK.Controllers.Network;
 using SELVEVIK.Models;
-using System.CodeDom.Compiler;
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -12,7 +10,7 @@ namespace SELVEVIK.Controls.UserControls.Network
 	/// <summary>
 	/// Interaction logic for AddNetworkConfigurationControlView.xaml
 	/// </summary>
-	public partial class AddNetworkConfigurationControlView : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
+	public partial class AddNetworkConfigurationControlView : UserControl
 	{
 		public AddNetworkConfigurationControlView(object context)
 		{

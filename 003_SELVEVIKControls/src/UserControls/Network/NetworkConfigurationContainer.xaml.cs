@@ -3,9 +3,7 @@ using SELVEVIK.Controllers.Network;
 using SELVEVIK.Controls.Windows;
 using SELVEVIK.Models;
 using System;
-using System.CodeDom.Compiler;
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -14,7 +12,7 @@ namespace SELVEVIK.Controls.UserControls.Network
 	/// <summary>
 	/// Interaction logic for NetworkPanelContainer.xaml
 	/// </summary>
-	public partial class NetworkPanelContainer : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
+	public partial class NetworkPanelContainer : UserControl
 	{
 		/// <summary>
 		/// The four flags choose which child of the grid is visible. At most one is true at a time.

@@ -1,10 +1,8 @@
 using SELVEVIK.Controllers;
 using SELVEVIK.Controllers.Network;
 using SELVEVIK.Models;
-using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -15,7 +13,7 @@ namespace SELVEVIK.Controls.UserControls.Network
 	/// <summary>
 	/// Interaction logic for NetworkPanelEditorView.xaml
 	/// </summary>
-	public partial class NetworkPanelEditorView : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
+	public partial class NetworkPanelEditorView : UserControl
 	{
 		/// <summary>
 		/// The form binds to this mapped copy, not to the original. Each handler compares the copy
@@ -602,26 +600,26 @@ namespace SELVEVIK.Controls.UserControls.Network
 		/// <param name="e">The Event Arguments</param>
 		private void OnSendingConfigurationToPlayerFailed(object sender, SetConfigurationFailedEventArgs e)
 		{
-			var networkException = e as SetNetworkFailedEventArgs;
-			var nameException = e as SetNameFailedEventArgs;
-			var modeExceptions = e as SetModeFailedEventArgs;
+			var networkError = e as SetNetworkFailedEventArgs;
+			var nameError = e as SetNameFailedEventArgs;
+			var modeError = e as SetModeFailedEventArgs;
 
 			// set the error for the network settings
-			if (networkException != null)
+			if (networkError != null)
 			{
 				// Network, name and mode failures attach field errors to the copy and leave the
 				// user's values in place.
-				this.SetStaticNetworkSettingsError(networkException);
+				this.SetStaticNetworkSettingsError(networkError);
 				return;
 			}
-			else if (nameException != null)
+			else if (nameError != null)
 			{
-				this.SetNameError(nameException);
+				this.SetNameError(nameError);
 				return;
 			}
-			else if (modeExceptions != null)
+			else if (modeError != null)
 			{
-				this.SetModeError(modeExceptions);
+				this.SetModeError(modeError);
 				return;
 			}
 

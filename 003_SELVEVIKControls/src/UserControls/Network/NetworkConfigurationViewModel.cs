@@ -528,7 +528,7 @@ namespace SELVEVIK.Controls.UserControls.Network
                 // colon.
                 if (this.Port != 80)
                 {
-                    summary = $"{summary}{string.Format(":{0}", this.Port)}";
+                    summary = $"{summary}:{this.Port}";
                 }
 
                 return summary;

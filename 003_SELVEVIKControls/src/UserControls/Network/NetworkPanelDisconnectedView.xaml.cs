@@ -1,6 +1,4 @@
 using SELVEVIK.Controllers;
-using System.CodeDom.Compiler;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -9,7 +7,7 @@ namespace SELVEVIK.Controls.UserControls.Network
 	/// <summary>
 	/// Interaction logic for NetworkPanelDisconnectedView.xaml
 	/// </summary>
-	public partial class NetworkPanelDisconnectedView : global::System.Windows.Controls.UserControl, global::System.Windows.Markup.IComponentConnector
+	public partial class NetworkPanelDisconnectedView : UserControl
 	{
 		/// <summary>
 		/// Command that binds the user interaction with the controller.

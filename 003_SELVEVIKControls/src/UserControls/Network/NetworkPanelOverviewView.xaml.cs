@@ -66,8 +66,8 @@ namespace SELVEVIK.Controls.UserControls.Network
             DependencyProperty.Register("HasNetworkConnectionChanged", typeof(bool), typeof(NetworkPanelOverviewView),
                 new PropertyMetadata(false));
 
-        public static readonly DependencyProperty RemoveNetwokSwitchedWarningProperty =
-            DependencyProperty.Register("RemoveNetwokSwitchedWarning", typeof(DelegateCommand),
+        public static readonly DependencyProperty RemoveNetworkSwitchedWarningProperty =
+            DependencyProperty.Register("RemoveNetworkSwitchedWarning", typeof(DelegateCommand),
                 typeof(NetworkPanelOverviewView),
                 new PropertyMetadata(null));
 
@@ -119,10 +119,10 @@ namespace SELVEVIK.Controls.UserControls.Network
             set { SetValue(HasNetworkConnectionChangedProperty, value); }
         }
 
-        public DelegateCommand RemoveNetwokSwitchedWarning
+        public DelegateCommand RemoveNetworkSwitchedWarning
         {
-            get { return (DelegateCommand)GetValue(RemoveNetwokSwitchedWarningProperty); }
-            set { SetValue(RemoveNetwokSwitchedWarningProperty, value); }
+            get { return (DelegateCommand)GetValue(RemoveNetworkSwitchedWarningProperty); }
+            set { SetValue(RemoveNetworkSwitchedWarningProperty, value); }
         }
 
         public NetworkPanelOverviewView()
@@ -165,9 +165,9 @@ namespace SELVEVIK.Controls.UserControls.Network
             UnsupportedNetworkConfigurations.SortDescriptions.Add(new SortDescription("Name",
                 ListSortDirection.Ascending));
 
-            UpdateConfiguration = new DelegateCommand(OnUpdateConfurationExecuted);
+            UpdateConfiguration = new DelegateCommand(OnUpdateConfigurationExecuted);
 
-            RemoveNetwokSwitchedWarning = new DelegateCommand(OnRemoveNetwokSwitchedWarningExecuted);
+            RemoveNetworkSwitchedWarning = new DelegateCommand(OnRemoveNetworkSwitchedWarningExecuted);
 
             // Subscriptions to the long-lived controller singleton are never removed in this
             // class, so the controller keeps this view alive for as long as it exists.
@@ -185,7 +185,7 @@ namespace SELVEVIK.Controls.UserControls.Network
             MainController.Instance.Unauthenticated += OnUnauthenticated;
         }
 
-        private void OnRemoveNetwokSwitchedWarningExecuted(object obj)
+        private void OnRemoveNetworkSwitchedWarningExecuted(object obj)
         {
             // Hides the address-change banner until the next NetworkAddressChanged event sets it
             // again.
@@ -197,7 +197,7 @@ namespace SELVEVIK.Controls.UserControls.Network
         /// The Edit button passes its row's view model as the parameter; any other value is
         /// ignored.
         /// </summary>
-        private void OnUpdateConfurationExecuted(object obj)
+        private void OnUpdateConfigurationExecuted(object obj)
         {
             var networkConfiguration = obj as NetworkConfigurationViewModel;
             if (networkConfiguration == null)
@@ -229,7 +229,7 @@ namespace SELVEVIK.Controls.UserControls.Network
             var result = networkSelectionWindow.ShowDialog();
             // ShowDialog returns a nullable bool; only an explicit true counts as confirmation,
             // while false or a closed window does nothing.
-            if (result.GetValueOrDefault(false) && result.HasValue)
+            if (result == true)
             {
                 MainController.Instance.ImportOnlineSurface(networkSelectionWindow
                     .SelectedNetworkConfiguration);
@@ -293,11 +293,11 @@ namespace SELVEVIK.Controls.UserControls.Network
             // The list is built in on-screen order, supported view first then unsupported, each
             // sorted by Role then Name, so stepping back one index picks the row shown just above
             // the removed one.
-            var unsupportedNetworkConfiguratios =
+            var unsupportedNetworkConfigurations =
                 UnsupportedNetworkConfigurations.View.Cast<NetworkConfigurationViewModel>().ToList();
             var supportedNetworkConfigurations = SupportedNetworkConfigurations.View
                 .Cast<NetworkConfigurationViewModel>().ToList();
-            supportedNetworkConfigurations.AddRange(unsupportedNetworkConfiguratios);
+            supportedNetworkConfigurations.AddRange(unsupportedNetworkConfigurations);
 
             NetworkConfigurationViewModel newSelectedItem = null;
             // Only pick a neighbour when something would remain after removal; with a single row
@@ -398,7 +398,7 @@ namespace SELVEVIK.Controls.UserControls.Network
             var window = new NetworkAdapterSelectionWindow { Owner = Application.Current.MainWindow };
             var result = window.ShowDialog();
             // Discovery starts only when the adapter dialog is confirmed with true.
-            if (result.GetValueOrDefault(false) && result.HasValue)
+            if (result == true)
             {
                 MainController.Instance.DiscoverPanels(window.NetworkAdapter);
             }

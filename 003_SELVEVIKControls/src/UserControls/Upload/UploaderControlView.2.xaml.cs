@@ -123,12 +123,12 @@ namespace SELVEVIK.Controls.UserControls.Upload
                     return;
                 // Only entries the filter currently accepts get the flag. Unassigned entries keep
                 // whatever value they last had.
-                var nc = AssignedNetworkConfigurations.View.Cast<UploadConfiguration>().ToList();
+                var assignedConfigurations = AssignedNetworkConfigurations.View.Cast<UploadConfiguration>().ToList();
 
-                foreach (var network in nc)
+                foreach (var configuration in assignedConfigurations)
                 {
 
-                    network.IsUploading = IsUploading;
+                    configuration.IsUploading = IsUploading;
                 }
 
             }
@@ -241,12 +241,12 @@ namespace SELVEVIK.Controls.UserControls.Upload
 
         private bool OnUploadCanExecute(object obj)
         {
-            var nc = AssignedNetworkConfigurations.View.Cast<UploadConfiguration>().ToList();
+            var assignedConfigurations = AssignedNetworkConfigurations.View.Cast<UploadConfiguration>().ToList();
 
             // All() is true for an empty list, so the count check is needed to keep Upload
             // disabled when nothing is assigned. For example, with two assigned entries where one
             // is not connected, Upload stays disabled.
-            return nc.All(n => n.IsAuthorized && n.IsConnected && n.IsSupported) && nc.Count > 0 &&
+            return assignedConfigurations.All(n => n.IsAuthorized && n.IsConnected && n.IsSupported) && assignedConfigurations.Count > 0 &&
                    !IsUploading;
         }
 
@@ -326,9 +326,9 @@ namespace SELVEVIK.Controls.UserControls.Upload
 
             // Copying to a local keeps the null check and the invoke on the same delegate, even if
             // a handler unsubscribes in between.
-            var eh = PropertyChanged;
+            var handler = PropertyChanged;
 
-            eh?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            handler?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
         }
     }

@@ -16,14 +16,14 @@ namespace SELVEVIK.Controls.UserControls.Wall
     {
         #region <---------- Dependency properties ---------->
 
-        public static readonly DependencyProperty WallPanelPropertiesProperty =
+        public static readonly DependencyProperty WallPropertiesProperty =
             DependencyProperty.Register("WallProperties", typeof(WallProperties), typeof(WallEditorControl),
                 new UIPropertyMetadata(null));
 
         public WallProperties WallProperties
         {
-            get { return (WallProperties) GetValue(WallPanelPropertiesProperty); }
-            set { SetValue(WallPanelPropertiesProperty, value); }
+            get { return (WallProperties) GetValue(WallPropertiesProperty); }
+            set { SetValue(WallPropertiesProperty, value); }
         }
 
         #endregion
@@ -344,12 +344,12 @@ namespace SELVEVIK.Controls.UserControls.Wall
 
         private void OnAutoSizeSelectedPanelsExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            var walls =
+            var wallPanels =
                 wallCanvas.GetSelectedElements()
                     .OfType<WallPanelControl>()
                     .Select(control => control.WallPanel)
                     .ToList();
-            MainController.Instance.AutoCorrectWallPanels(walls);
+            MainController.Instance.AutoCorrectWallPanels(wallPanels);
         }
 
         private void OnAutoSizeSelectedPanelsCanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -394,7 +394,7 @@ namespace SELVEVIK.Controls.UserControls.Wall
 
         private void OnPasteCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = Clipboard.ContainsData("WallPanelClipboardData");
+            e.CanExecute = Clipboard.ContainsData(WallPanelClipboardData.DataFormat);
         }
 
         /// <summary>
@@ -403,7 +403,7 @@ namespace SELVEVIK.Controls.UserControls.Wall
         /// </summary>
         private void OnPasteExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            var clipboardData = (WallPanelClipboardData) Clipboard.GetData("WallPanelClipboardData");
+            var clipboardData = (WallPanelClipboardData) Clipboard.GetData(WallPanelClipboardData.DataFormat);
             MainController.Instance.PasteWallPanels(clipboardData.ToWallPanel());
         }
 
@@ -412,7 +412,7 @@ namespace SELVEVIK.Controls.UserControls.Wall
             var wallPanels =
                 wallCanvas.GetSelectedElements().OfType<WallPanelControl>().Select(control => control.WallPanel).ToList();
             var clipboardData = new WallPanelClipboardData(wallPanels);
-            Clipboard.SetData("WallPanelClipboardData", clipboardData);
+            Clipboard.SetData(WallPanelClipboardData.DataFormat, clipboardData);
         }
 
         private void OnCopyCanExecute(object sender, CanExecuteRoutedEventArgs e)

@@ -62,7 +62,7 @@ namespace SELVEVIK.Controls.UserControls.Wall
             if (DesignerProperties.GetIsInDesignMode(this)) return;
 
             // Starts in the preview look, dimmed to a quarter and ignoring the mouse, until
-            // PreviewModeChanged switches it to Edit.
+            // PreviewModeChanged switches it to Disabled.
             Opacity = 0.25;
             IsHitTestVisible = false;
 
@@ -81,8 +81,8 @@ namespace SELVEVIK.Controls.UserControls.Wall
         }
 
         /// <summary>
-        /// Only Edit and Preview change the look. Any other mode leaves opacity and hit testing as
-        /// they were.
+        /// Disabled gives the full look with the mouse; Enabled dims the wall and ignores the
+        /// mouse.
         /// </summary>
         private void OnPreviewModeChanged(object sender, PreviewModeChangedEventArgs e)
         {

@@ -356,7 +356,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement.Playlists
       var result = fadingBlockWindow.ShowDialog();
       // ShowDialog returns bool?, and both null and false mean the dialog was cancelled, which
       // leaves the model untouched.
-      if (result == false || result == null)
+      if (result != true)
       {
         return;
       }

@@ -478,12 +478,12 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement.Playlists
         private bool OnPasteItemCanExecute(object obj)
         {
             // This format name must match the one used in OnCopyItemExecuted.
-            return Clipboard.ContainsData("InventoryItemClipboardData");
+            return Clipboard.ContainsData(InventoryItemClipboardData.DataFormat);
         }
 
         private void OnPasteItemExecuted(object obj)
         {
-            var data = (InventoryItemClipboardData)Clipboard.GetData("InventoryItemClipboardData");
+            var data = (InventoryItemClipboardData)Clipboard.GetData(InventoryItemClipboardData.DataFormat);
             // No index is given here, so the controller chooses where the pasted item goes.
             MainController.Instance.AddInventoryItemToPlaylist(Id, data.ToInventoryItem());
         }
@@ -524,7 +524,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement.Playlists
             if (selectedItem == null)
                 return;
             var clipboardData = new InventoryItemClipboardData(selectedItem.PlaylistItem.InventoryItem);
-            Clipboard.SetData("InventoryItemClipboardData", clipboardData);
+            Clipboard.SetData(InventoryItemClipboardData.DataFormat, clipboardData);
         }
 
         #endregion
@@ -550,7 +550,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement.Playlists
 
         private void OnItemRemoved(object sender, PlaylistItemRemovedEventArgs e)
         {
-            // The event carries the item Id as a string, so the int Id is converted before
+            // The event carries the item Id as a string, so the Guid Id is converted before
             // comparing. Items that belong to other playlists won't match and are ignored.
             PlaylistItemViewModel item = Items.FirstOrDefault(i => i.Id.ToString() == e.PlaylistItem.Id);
             if (item == null)

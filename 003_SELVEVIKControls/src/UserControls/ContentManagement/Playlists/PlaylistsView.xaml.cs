@@ -27,7 +27,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement.Playlists
             InitializeComponent();
 
             //Is design mode?
-            if (DesignerProperties.GetIsInDesignMode(this) == false)
+            if (!DesignerProperties.GetIsInDesignMode(this))
             {
                 //Set context
                 DataContext = context;

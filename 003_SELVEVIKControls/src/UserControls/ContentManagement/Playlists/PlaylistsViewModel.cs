@@ -20,7 +20,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement.Playlists
     #endregion
 
     /// <summary>
-    /// The view model for the <see cref="T:SELVEVIK.Controls.PlaylistsView"/>.
+    /// The view model for the <see cref="PlaylistsView"/>.
     /// </summary>
     public class PlaylistsViewModel : INotifyPropertyChanged, IDisposable
     {
@@ -262,7 +262,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement.Playlists
         {
             // Commands only ask the controller to act; the collection itself changes only when the
             // controller raises the matching event.
-            this.AddPlaylist = new DelegateCommand(this.OnAddPlaylistsExecuted, true);
+            this.AddPlaylist = new DelegateCommand(this.OnAddPlaylistExecuted, true);
             this.RemovePlaylist = new DelegateCommand(this.OnRemovePlaylistExecuted, this.CanRemovePlaylistExecute, true);
             this.MovePlaylist = new DelegateCommand(this.OnMovePlaylistExecuted, true);
         }
@@ -271,7 +271,7 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement.Playlists
         /// Handles the AddPlaylist execute event
         /// </summary>
         /// <param name="obj">object that raised the event</param>
-        private void OnAddPlaylistsExecuted(object obj)
+        private void OnAddPlaylistExecuted(object obj)
         {
             MainController.Instance.AddPlaylist();
         }
@@ -394,13 +394,13 @@ namespace SELVEVIK.Controls.UserControls.ContentManagement.Playlists
         {
             // Only the total duration is copied here, unlike the full mapping done for
             // PlaylistChanged.
-            PlaylistViewModel first = this.Playlists.FirstOrDefault(p => p.Id == e.Playlist.Id);
-            if (first == null)
+            PlaylistViewModel playlist = this.Playlists.FirstOrDefault(p => p.Id == e.Playlist.Id);
+            if (playlist == null)
             {
                 return;
             }
 
-            first.TotalDuration = e.Playlist.TotalDuration;
+            playlist.TotalDuration = e.Playlist.TotalDuration;
         }
 
         /// <summary>
