@@ -23,8 +23,7 @@ namespace SELVEVIK.Models
             {
                 // Throws if any playlist has null Items; a playlist with zero items is not
                 // counted.
-                var l = Playlists.Where(playList => playList.Items.Count > 0);
-                return l.Count();
+                return Playlists.Where(playlist => playlist.Items.Count > 0).Count();
             }
         }
 
@@ -80,13 +79,13 @@ namespace SELVEVIK.Models
 
             // All three comparisons run even after one fails; the result is true only if each
             // matches.
-            var b = true;
+            var equal = true;
 
-            b &= EnumerableExtensions.SequenceEqual(Inventory, other.Inventory);
-            b &= EnumerableExtensions.SequenceEqual(Playlists, other.Playlists);
-            b &= Equals(other.SelectedPlaylist, SelectedPlaylist);
+            equal &= EnumerableExtensions.SequenceEqual(Inventory, other.Inventory);
+            equal &= EnumerableExtensions.SequenceEqual(Playlists, other.Playlists);
+            equal &= Equals(other.SelectedPlaylist, SelectedPlaylist);
 
-            return b;
+            return equal;
         }
 
         public override int GetHashCode()

@@ -347,7 +347,7 @@ namespace SELVEVIK.Models
 
             // Positions inside the closing fade move one second before it starts, and the call is
             // then re-checked through recursion.
-            if ((usedFadingBlock.Type == FadeType.FadeOut || usedFadingBlock.Type == FadeType.CrossFade))
+            if (usedFadingBlock.Type == FadeType.FadeOut || usedFadingBlock.Type == FadeType.CrossFade)
             {
                 TimeSpan peakEndPosition = playlistItem.InventoryItem.Duration - usedFadingBlock.Duration;
 

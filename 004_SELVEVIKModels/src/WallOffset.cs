@@ -30,10 +30,10 @@ namespace SELVEVIK.Models
         }
 
         /// <summary>
-        /// Gets or sets the size (portion of the panel that is visible in percents: 100% width and 100% heigth: complete panel).
+        /// Gets or sets the size (portion of the panel that is visible in percents: 100% width and 100% height: complete panel).
         /// </summary>
         /// <value>
-        /// The size: In percents: 100% width and 100% heigth: complete panel.
+        /// The size: In percents: 100% width and 100% height: complete panel.
         /// </value>
         public Size Size { get; set; }
 

@@ -29,7 +29,7 @@ namespace SELVEVIK.Models
 
         /// <summary>
         /// WidthLimit bounds the shorter side and HeightLimit the longer side, as applied in
-        /// IsToLarge.
+        /// IsTooLarge.
         /// </summary>
         public static double WidthLimit = 120;
         public static double HeightLimit = 432;
@@ -112,9 +112,9 @@ namespace SELVEVIK.Models
                 }
                 RaisePropertyChangedEvent("Width");
                 RaisePropertyChangedEvent("WidthInLeds");
-                // IsToLarge depends on Width and Height, so listeners are told to re-read it after
+                // IsTooLarge depends on Width and Height, so listeners are told to re-read it after
                 // either changes.
-                RaisePropertyChangedEvent("IsToLarge");
+                RaisePropertyChangedEvent("IsTooLarge");
             }
         }
 
@@ -140,7 +140,7 @@ namespace SELVEVIK.Models
                 }
                 RaisePropertyChangedEvent("Height");
                 RaisePropertyChangedEvent("HeightInLeds");
-                RaisePropertyChangedEvent("IsToLarge");
+                RaisePropertyChangedEvent("IsTooLarge");
             }
         }
 
@@ -165,7 +165,7 @@ namespace SELVEVIK.Models
                 width = widthInLeds * Pitch;
                 RaisePropertyChangedEvent("WidthInLeds");
                 RaisePropertyChangedEvent("Width");
-                RaisePropertyChangedEvent("IsToLarge");
+                RaisePropertyChangedEvent("IsTooLarge");
             }
         }
 
@@ -186,7 +186,7 @@ namespace SELVEVIK.Models
                 height = heightInLeds * Pitch;
                 RaisePropertyChangedEvent("HeightInLeds");
                 RaisePropertyChangedEvent("Height");
-                RaisePropertyChangedEvent("IsToLarge");
+                RaisePropertyChangedEvent("IsTooLarge");
             }
         }
 
@@ -306,7 +306,7 @@ namespace SELVEVIK.Models
         }
 
         [XmlIgnore]
-        public bool IsToLarge
+        public bool IsTooLarge
         {
             // Orientation does not matter: the shorter side is checked against WidthLimit and the
             // longer against HeightLimit. So 432 x 120 and 120 x 432 both pass.

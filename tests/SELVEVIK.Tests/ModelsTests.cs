@@ -39,10 +39,10 @@ namespace SELVEVIK.Tests
 
             Assert.Equal(20, panel.WidthInLeds);
             Assert.Equal(432, panel.Height);
-            Assert.True(panel.IsToLarge);
+            Assert.True(panel.IsTooLarge);
             panel.WidthInLeds = 19;
             Assert.Equal(114, panel.Width);
-            Assert.False(panel.IsToLarge);
+            Assert.False(panel.IsTooLarge);
         }
 
         [Fact]
