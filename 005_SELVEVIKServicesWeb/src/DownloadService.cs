@@ -43,7 +43,7 @@ namespace SELVEVIK.Services.Web
 
             using (var client = new HttpClient(handler))
             {
-                client.Timeout = TimeSpan.FromMilliseconds(-1);
+                client.Timeout = Timeout.InfiniteTimeSpan;
                 client.DefaultRequestHeaders.Add("x-access-token", authService.GetToken(mac));
 
                 using (var response = await client.GetAsync(requestUri, tokenSource.Token))

@@ -47,12 +47,12 @@ namespace SELVEVIK.Services.Web
 
             using (var client = new HttpClient(handler))
             {
-                client.Timeout = TimeSpan.FromMilliseconds(-1);
+                client.Timeout = Timeout.InfiniteTimeSpan;
                 client.DefaultRequestHeaders.Add("x-access-token", authService.GetToken(mac));
                 client.DefaultRequestHeaders.Add("crc32", Crc.Generate(path).ToString(CultureInfo.InvariantCulture));
 
-                using (var filestream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
-                using (var fileContent = new StreamContent(filestream))
+                using (var fileStream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (var fileContent = new StreamContent(fileStream))
                 {
                     fileContent.Headers.ContentType = System.Net.Http.Headers.MediaTypeHeaderValue.Parse("application/json");
                     var content = new MultipartFormDataContent();
@@ -84,7 +84,7 @@ namespace SELVEVIK.Services.Web
             var args = new ProgressEventArgs();
             args.BytesTransferred = e.BytesTransferred;
             args.ProgressPercentage = e.ProgressPercentage / 100.0;
-            args.TotalBytes = e.TotalBytes.HasValue ? e.TotalBytes.GetValueOrDefault() : 0;
+            args.TotalBytes = e.TotalBytes ?? 0;
             RaiseProgressEvent(args);
         }
     }

@@ -81,11 +81,11 @@ namespace SELVEVIK.Services.Status
         /// </summary>
         private static Version ExtractFirmwareVersion(string version)
         {
-            var result = FirmwareMatch(version);
-            var value = string.Format("{0}.{1}.{2}", result.Groups["major"].Value, result.Groups["minor"].Value, result.Groups["build"].Value);
-            Version instance;
+            var match = FirmwareMatch(version);
+            var value = string.Format("{0}.{1}.{2}", match.Groups["major"].Value, match.Groups["minor"].Value, match.Groups["build"].Value);
+            Version parsed;
 
-            return Version.TryParse(value, out instance) ? instance : new Version(0, 0, 0);
+            return Version.TryParse(value, out parsed) ? parsed : new Version(0, 0, 0);
         }
 
         /// <summary>
